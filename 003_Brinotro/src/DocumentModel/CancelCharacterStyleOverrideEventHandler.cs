@@ -1,0 +1,7 @@
+namespace Brinotro.DocumentModel
+{
+	/// <summary>
+	/// Handler that can cancel a character style override.
+	/// </summary>
+	public delegate void CancelCharacterStyleOverrideEventHandler(object sender, CancelCharacterStyleOverrideEventArgs e);
+}

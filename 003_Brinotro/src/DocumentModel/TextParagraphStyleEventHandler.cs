@@ -1,0 +1,7 @@
+namespace Brinotro.DocumentModel
+{
+	/// <summary>
+	/// Handler raised for a text paragraph style change.
+	/// </summary>
+	public delegate void TextParagraphStyleEventHandler(object sender, TextParagraphStyleEventArgs e);
+}

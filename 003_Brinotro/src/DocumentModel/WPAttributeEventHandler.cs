@@ -1,0 +1,7 @@
+namespace Brinotro.DocumentModel
+{
+	/// <summary>
+	/// Handler carrying word processor attribute arguments.
+	/// </summary>
+	public delegate void WPAttributeEventHandler(object sender, WPAttributeEventArgs e);
+}

@@ -1,0 +1,12 @@
+using Brinotro.DocumentModel;
+
+namespace Brinotro.Windows.Forms
+{
+	/// <summary>
+	/// Supplies the laid-out display for a paragraph.
+	/// </summary>
+	public interface IParagraphDisplayProvider
+	{
+		ParagraphDisplay GetDisplayForParagraph(Paragraph paragraph);
+	}
+}

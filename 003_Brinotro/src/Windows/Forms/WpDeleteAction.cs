@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using Brinotro.DocumentModel;
+using System.Drawing;
+
+namespace Brinotro.Windows.Forms
+{
+    /// <summary>
+    /// Deletes either the selection or the single item after the caret, remembering what it removed
+    /// so undo can put it back.
+    /// </summary>
+    public class WpDeleteAction : WpAction
+    {
+        private enum DeleteType
+        {
+            SingleChar,
+            Selection
+        }
+
+        #region Private Data
+        private string _text;
+        #endregion
+
+        #region Public Data
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public WpDeleteAction()
+        {
+        }
+        #endregion
+
+        #region protected
+        protected override void UnperformAction(WordProcessor wordProcessor)
+        {
+            // Undo puts the saved text back in place of the current selection. The marker strings
+            // from PerformAction are inserted as they are.
+            wordProcessor.Selection.Replace(_text);
+        }
+
+        public static WpTransaction Perform(WordProcessor wordProcessor)
+        {
+            WpTransaction transaction = new WpTransaction();
+            // Only a selection marker is recorded here; the delete action itself is not appended.
+            transaction.AppendTransaction(new WpSelectionMarkerAction(wordProcessor.Selection.GetSelectionInfo()));
+            return transaction;
+        }
+
+        protected override void PerformAction(WordProcessor wordProcessor)
+        {
+            if (wordProcessor.Selection.IsEmpty)
+            {
+                if (wordProcessor.Selection.End.Paragraph is TextParagraph)
+                {
+                    TextParagraph Tp = (TextParagraph)wordProcessor.Selection.End.Paragraph;
+                    // The caret is inside the paragraph, so a single character is deleted.
+                    if (wordProcessor.Selection.End.InsertIndex < Tp.Length)
+                    {
+                        _text = Tp.Text[wordProcessor.Selection.End.InsertIndex].ToString();
+                        Tp.Clear(new CharacterRange(wordProcessor.Selection.End.InsertIndex, 1));
+                        wordProcessor.UpdateCaretPosition();
+                    }
+                    else
+                    {
+                        Paragraph nextParagraph = Tp.NextParagraph;
+                        if (nextParagraph != null)
+                        {
+                            if (nextParagraph is TextParagraph)
+                            {
+                                // At the end of a paragraph, deleting merges the next text
+                                // paragraph into this one, and "\r\n" stands for the removed
+                                // break.
+                                Tp.Join((TextParagraph)nextParagraph);
+                                _text = "\r\n";
+                            }
+                            else if (nextParagraph is PageBreak)
+                            {
+                                wordProcessor.Document.Paragraphs.Remove(nextParagraph);
+                                _text = "__PAGEBREAK__";
+                            }
+                        }
+                    }
+                }
+                else if (wordProcessor.Selection.End.Paragraph is PageBreak)
+                {
+                    if (wordProcessor.Selection.End.InsertIndex == 0)
+                    {
+                        Paragraph nextParagraph = wordProcessor.Selection.End.Paragraph.NextParagraph;
+                        wordProcessor.Document.Paragraphs.Remove(wordProcessor.Selection.End.Paragraph);
+                        // Removing the last paragraph leaves nowhere for the caret, so a new text
+                        // paragraph modelled on the new last paragraph is added.
+                        if (nextParagraph == null)
+                        {
+                            nextParagraph = new TextParagraph(wordProcessor.GetModelTextParagraph(wordProcessor.Document.Paragraphs.Last));
+                            wordProcessor.Document.Paragraphs.AddLast(nextParagraph);
+                        }
+                        wordProcessor.Selection.SetSelection(new DocumentPosition(nextParagraph, 0));
+                    }
+                }
+            }
+            else
+            {
+                // The text is saved before Clear so undo can restore it.
+                _text = wordProcessor.Selection.Text;
+                wordProcessor.Selection.Clear();
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brinotro.SoftwareUpdate.Net
+{
+	public class DeselectProjectResponse: ProtocolResponse
+	{
+		public DeselectProjectResponse(): base()
+		{
+		}
+	}
+}

@@ -30,9 +30,9 @@ namespace Brinotro.Core.Expressions
 			double periods = args[3].Evaluate().AsDouble();
 
 			NumberField result = new NumberField();
-            // The arguments go to APR.Calculate in this order: loan amount, financed amount,
-            // percent, and periods.
-            result.SetValue(APR.Calculate(loanAmount, finAmount, percent, periods));
+            // APR.Calculate takes the loan amount, the payment amount, the number of payments
+            // and the starting rate.
+            result.SetValue(APR.Calculate(loanAmount, finAmount, periods, percent));
 			return result;
 		}
 

@@ -597,6 +597,9 @@ namespace Brinotro.Core.Expressions
                             case TokenTypes.Or:
                             case TokenTypes.LessThanOrEqual:
                             case TokenTypes.GreaterThanOrEqual:
+                            case TokenTypes.Modulus:
+                            case TokenTypes.EqualsCaseInsensitive:
+                            case TokenTypes.NotEqualsCaseInsensitive:
                                 if (sb.Length == 0)
                                     throw new ExpressionException("Invalid expression");
 
@@ -820,8 +823,7 @@ namespace Brinotro.Core.Expressions
                             {
                                 case TokenTypes.Addition:
                                     double a = value1.AsDouble() + value2.AsDouble();
-                                    value1 = new NumberField();
-                                    ((NumberField)value1).DecimalPlaces = GetMaxDecimalPlaces(value1, value2);
+                                    value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
                                     value1.SetValue(a);
                                     break;
                                 case TokenTypes.And:
@@ -838,8 +840,7 @@ namespace Brinotro.Core.Expressions
                                 // not an exception.
                                 case TokenTypes.Division:
                                     double d = value1.AsDouble() / value2.AsDouble();
-                                    value1 = new NumberField();
-                                    ((NumberField)value1).DecimalPlaces = GetMaxDecimalPlaces(value1, value2);
+                                    value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
                                     value1.SetValue(d);
                                     break;
                                 case TokenTypes.Equals:
@@ -874,14 +875,12 @@ namespace Brinotro.Core.Expressions
                                     break;
                                 case TokenTypes.Modulus:
                                     double m = value1.AsDouble() % value2.AsDouble();
-                                    value1 = new NumberField();
-                                    ((NumberField)value1).DecimalPlaces = GetMaxDecimalPlaces(value1, value2);
+                                    value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
                                     value1.SetValue(m);
                                     break;
                                 case TokenTypes.Multiplication:
                                     double ap = value1.AsDouble() * value2.AsDouble();
-                                    value1 = new NumberField();
-                                    ((NumberField)value1).DecimalPlaces = GetMaxDecimalPlaces(value1, value2);
+                                    value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
                                     value1.SetValue(ap);
                                     break;
                                 case TokenTypes.NotEquals:
@@ -901,8 +900,7 @@ namespace Brinotro.Core.Expressions
                                     break;
                                 case TokenTypes.Subtraction:
                                     double bs = value1.AsDouble() - value2.AsDouble();
-                                    value1 = new NumberField();
-                                    ((NumberField)value1).DecimalPlaces = GetMaxDecimalPlaces(value1, value2);
+                                    value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
                                     value1.SetValue(bs);
                                     break;
                             }
@@ -1118,7 +1116,7 @@ namespace Brinotro.Core.Expressions
             List<string> fieldNames = GetIdentifiers();
             foreach (string fieldName in fieldNames)
             {
-                if (fieldName.ToString() == "%" + identifier + "%")
+                if (fieldName == identifier)
                     return true;
             }
             return false;

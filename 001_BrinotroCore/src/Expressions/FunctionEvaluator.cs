@@ -47,9 +47,9 @@ namespace Brinotro.Core.Expressions
 
         public void Parse(string function, FieldCollection identifiers, FieldCollection constants)
         {
-            // Only trailing whitespace is trimmed, but the checks below use the untrimmed text, so
-            // a trailing space makes the ")" check fail.
+            // Only trailing whitespace is trimmed; the checks below use the trimmed text.
             _functionText = function.TrimEnd();
+            function = _functionText;
             _identifiers = identifiers;
             _constants = constants;
             _arguments.Clear();

@@ -15,8 +15,8 @@ namespace Brinotro.Core.Expressions
         }
 
         /// <summary>
-        /// Arguments are amount, APR, months and factor, in that order, passed straight to
-        /// Payment.Calculate.
+        /// Arguments are amount, APR, months and factor, in that order; Payment.Calculate takes
+        /// months before the APR.
         /// </summary>
         public Field Evaluate(List<ExpressionEvaluator> args)
         {
@@ -26,7 +26,7 @@ namespace Brinotro.Core.Expressions
             double factor = args[ 3 ].Evaluate().AsDouble();
             
             NumberField res = new NumberField();
-            res.SetValue( Brinotro.Core.Mathematics.Payment.Calculate( amount, apr, months, factor ) );
+            res.SetValue( Brinotro.Core.Mathematics.Payment.Calculate( amount, months, apr, factor ) );
             return res;
             
         }

@@ -5,12 +5,12 @@ namespace Brinotro.Core.Expressions
     public class StringExpression
     {
         /// <summary>
-        /// Order matters: "\\\\" is replaced after the single-letter escapes, so "\\\\n" becomes
-        /// "\\n" followed by n rather than a newline.
+        /// Order matters: "\\\\" is replaced first, through a placeholder, so an escaped backslash
+        /// followed by n stays a backslash and an n.
         /// </summary>
         public static string Unescape(string s)
         {
-            string res = s.Replace( @"\t", "\t" ).Replace( @"\n", "\n" ).Replace( @"\r", "\r" ).Replace( @"\p", "\r\n" ).Replace( @"\\", "\\" ).Replace( @"\%", "%" ).Replace( "\\\"", "\"" );
+            string res = s.Replace( @"\\", "\0" ).Replace( @"\t", "\t" ).Replace( @"\n", "\n" ).Replace( @"\r", "\r" ).Replace( @"\p", "\r\n" ).Replace( @"\%", "%" ).Replace( "\\\"", "\"" ).Replace( "\0", "\\" );
             return res;
         }
     }

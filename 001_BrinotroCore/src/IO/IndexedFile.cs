@@ -290,9 +290,9 @@ namespace Brinotro.Core.IO {
 		/// within the index</value>
 		public T CurrentItem {
 			get {
-				// The record is read lazily and cached until the cursor moves. A reference-type T
-				// that reads as null is read again on each access.
-				if (_currentItem == null && !IsEndOfFile) {
+				// The record is read lazily and cached until the cursor moves. A T that reads as
+				// its default (null, or zero for a value type) is read again on each access.
+				if (EqualityComparer<T>.Default.Equals(_currentItem, default(T)) && !IsEndOfFile) {
 					_dataStream.Seek(_currentKeyPosition, SeekOrigin.Begin);
 					_currentItem = _reader.Read(_dataStream);
 				}

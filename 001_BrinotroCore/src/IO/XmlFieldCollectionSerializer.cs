@@ -89,7 +89,7 @@ namespace Brinotro.Core.IO
 			reader.MoveToContent();
 			// A missing attribute is read as "0". Text that is not a number throws
 			// FormatException.
-			int formatVersion = Convert.ToInt32(reader.GetAttribute("format-version", "0"));
+			int formatVersion = Convert.ToInt32(reader.GetAttribute("format-version") ?? "0");
 
 			while (reader.Read())
 			{
@@ -144,7 +144,8 @@ namespace Brinotro.Core.IO
 
 				writer.WriteAttributeString("name", field.Name);
 				writer.WriteAttributeString("type", type);
-				writer.WriteString(field.AsString());
+				// A number is stored in full, not as its rounded, grouped display text.
+				writer.WriteString(field is NumberField ? field.AsDouble().ToString("R") : field.AsString());
 				writer.WriteEndElement();
 			}
 

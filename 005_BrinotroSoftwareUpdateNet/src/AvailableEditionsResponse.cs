@@ -95,7 +95,7 @@ namespace Brinotro.SoftwareUpdate.Net
 						}
 						Guid editionGuid = (protocolVersion > new Version(1,0) ? new Guid(dependencyAttributes[1]) : Guid.Empty);
                         if ((VersionCheckType)(Enum.Parse(typeof(VersionCheckType), dependencyAttributes[dependencyAttributeCount - 2])) ==
-                            VersionCheckType.ByEditionDate)
+                            VersionCheckType.Date)
 						{
 							newEdition.EditionDependencies.Add(new UpdateEditionDependency(
 								dependencyAttributes[0], 
@@ -190,7 +190,7 @@ namespace Brinotro.SoftwareUpdate.Net
 						}
 						Guid editionGuid = (protocolVersion > new Version(1,0) ? new Guid(dependencyAttributes[1]) : Guid.Empty);
 						if ((VersionCheckType)(Enum.Parse(typeof(VersionCheckType), dependencyAttributes[dependencyAttributeCount - 2])) == 
-							VersionCheckType.ByEditionDate)
+							VersionCheckType.Date)
 						{
 							newEdition.EditionDependencies.Add(new UpdateEditionDependency(
 								dependencyAttributes[0], 
@@ -264,7 +264,7 @@ namespace Brinotro.SoftwareUpdate.Net
 						dependencyAttributes.Add(dependency.EditionGuid.ToString());
 					}
 					dependencyAttributes.Add(dependency.VersionCheckType.ToString());
-					if (dependency.VersionCheckType == VersionCheckType.ByEditionDate)
+					if (dependency.VersionCheckType == VersionCheckType.Date)
 					{
 						dependencyAttributes.Add(dependency.EditionDate.ToString("s"));
 					}

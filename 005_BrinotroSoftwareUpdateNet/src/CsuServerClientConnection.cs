@@ -57,8 +57,8 @@ namespace Brinotro.SoftwareUpdate.Net {
         }
 
         public override void Connect() {
-            // Parse host and port number from the server string.
-            string[] parts = ServerString.Split(':');
+            // Parse host and port number from the server string, after its csu:// prefix.
+            string[] parts = (ServerString.StartsWith("csu://") ? ServerString.Substring(6) : ServerString).Split(':');
             string host = "updates.vendor.example";
             int port = 9200;
 

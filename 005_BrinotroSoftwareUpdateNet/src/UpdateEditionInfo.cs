@@ -12,16 +12,16 @@ namespace Brinotro.SoftwareUpdate.Net
     {
         public int Compare( UpdateEditionInfo x, UpdateEditionInfo y )
         {
-            if ( x.VersionCheckType == VersionCheckType.BuildDate )
+            if ( x.VersionCheckType == VersionCheckType.Date )
             {
-                if ( y.VersionCheckType == VersionCheckType.BuildDate )
+                if ( y.VersionCheckType == VersionCheckType.Date )
                     return x.Date.CompareTo( y.Date );
                 else
                     return -1;
             }
             else
             {
-                if ( y.VersionCheckType == VersionCheckType.BuildDate )
+                if ( y.VersionCheckType == VersionCheckType.Date )
                     return 1;
                 else
                     return x.Version.CompareTo( y.Version );

@@ -510,6 +510,7 @@ namespace Brinotro.SoftwareUpdate.Client
 									break;
 								case System.Windows.Forms.DialogResult.Abort:
 									userAborted = true;
+									canInstall = false;
 									break;
 							}
 						}
@@ -518,6 +519,7 @@ namespace Brinotro.SoftwareUpdate.Client
 						{
 							if (userAborted)
 								_ownerPlan.LogText("The user cancelled the update due to an in-use file.");
+							userCanceled = true;
 							break;
 						}
 

@@ -18,6 +18,9 @@ namespace Brinotro.SoftwareUpdate.Client
         Fail,
 
         /// <summary>The update was interrupted by the user.</summary>
-        UserCancel
+        UserCancel,
+
+        /// <summary>No connection could be made to the update server.</summary>
+        NoUpdateServerAvailable
     }
 }

@@ -308,7 +308,7 @@ namespace Brinotro.SoftwareUpdate.Client {
                     li.Text = (item.AvailableEdition.IsTestMode ? "TEST " : "") +
                             item.AvailableEdition.Title;
                             
-                    if (item.AvailableEdition.VersionCheckType == VersionCheckType.ReleaseDate)
+                    if (item.AvailableEdition.VersionCheckType == VersionCheckType.Date)
                         li.SubItems.Add(item.AvailableEdition.Date.ToString(item.AvailableEdition.DateDisplayFormat));
                     else
                         li.SubItems.Add(item.AvailableEdition.Version.ToString());
@@ -340,7 +340,7 @@ namespace Brinotro.SoftwareUpdate.Client {
                         // Disable this item
                         li.ForeColor = __DISABLED_ITEM_COLOR;
 
-						if (item.AvailableEdition.VersionCheckType == VersionCheckType.ReleaseDate)
+						if (item.AvailableEdition.VersionCheckType == VersionCheckType.Date)
 							li.SubItems.Add(item.AvailableEdition.Date.ToString(item.AvailableEdition.DateDisplayFormat));
 						else
 							li.SubItems.Add(item.AvailableEdition.Version.ToString());
@@ -433,7 +433,7 @@ namespace Brinotro.SoftwareUpdate.Client {
                     itemsToCheck.Add((UpdateItem) li.Tag);
             }
 
-            LinkedList<ApplicationUpdatePlan> plans = ProjectUpdatePlan.GenerateUpdatePlans(itemsToCheck);
+            LinkedList<ApplicationUpdatePlan> plans = ApplicationUpdatePlan.GenerateUpdatePlans(itemsToCheck);
 
             // GetTempFileName creates an empty file, which the serializer then fills. The
             // installer receives its path through the /p= argument.
@@ -508,7 +508,7 @@ namespace Brinotro.SoftwareUpdate.Client {
                         
                     if (dep.VersionCheckType == VersionCheckType.Version && dependantItem.AvailableEdition.Version == dep.EditionVersion)
                             li.Checked = true;
-                    else if (dep.VersionCheckType == VersionCheckType.ReleaseDate && dependantItem.AvailableEdition.Date == dep.EditionDate)
+                    else if (dep.VersionCheckType == VersionCheckType.Date && dependantItem.AvailableEdition.Date == dep.EditionDate)
                             li.Checked = true;
                 }
             }
@@ -530,7 +530,7 @@ namespace Brinotro.SoftwareUpdate.Client {
                         
                     if (dep.VersionCheckType == VersionCheckType.Version && item.AvailableEdition.Version == dep.EditionVersion)
                             li.Checked = false;
-                    else if (dep.VersionCheckType == VersionCheckType.ReleaseDate && item.AvailableEdition.Date == dep.EditionDate)
+                    else if (dep.VersionCheckType == VersionCheckType.Date && item.AvailableEdition.Date == dep.EditionDate)
                             li.Checked = false;
                 }
             }

@@ -1,10 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Threading;
-using Brinotro.SoftwareUpdate.Client.BackgroundThreads;
-using Brinotro.SoftwareUpdate.Utils.Logging;
 using System.Runtime.InteropServices;
-using Brinotro.SoftwareUpdate.Client.UserInterface;
 
 namespace Brinotro.SoftwareUpdate.Client
 {

@@ -427,19 +427,19 @@ namespace Brinotro.SoftwareUpdate.Client
                             {
                                 switch (item.VersionCheckType)
                                 {
-                                    case AvailabilityCheckType.FileVersion:
+                                    case AvailabilityCheckType.Version:
                                         sVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(path).FileVersion;
                                         break;
-                                    case AvailabilityCheckType.FileDate:
+                                    case AvailabilityCheckType.Date:
                                         // The "s" sortable format can be read back by
                                         // Convert.ToDateTime below without depending on the
                                         // culture.
                                         sVersion = File.GetLastWriteTime(path).ToString("s");
                                         break;
-                                    case AvailabilityCheckType.FileExistance:
+                                    case AvailabilityCheckType.Exists:
                                         sVersion = path;
                                         break;
-                                    case AvailabilityCheckType.UserConfirm:
+                                    case AvailabilityCheckType.Text:
                                         sVersion = "1"; // assume it is up to date
                                         break;
                                     default:
@@ -452,10 +452,10 @@ namespace Brinotro.SoftwareUpdate.Client
                                 sVersion = null;
                             }
                             break;
-                        case ItemVersionInfoType.RegistryKey:
+                        case ItemVersionInfoType.RegistryValue:
                             // Registry items are parsed with the item's VersionCheckType as well.
-                            // A UserConfirm or FileExistance item counts as present whenever the
-                            // key or value exists, and FileVersion is parsed with new Version.
+                            // A Text or Exists item counts as present whenever the
+                            // key or value exists, and Version is parsed with new Version.
                             sVersion = GetRegistryValue(path);
                             break;
                         default:
@@ -467,18 +467,18 @@ namespace Brinotro.SoftwareUpdate.Client
                     {
                         switch (item.VersionCheckType)
                         {
-                            case AvailabilityCheckType.FileDate:
+                            case AvailabilityCheckType.Date:
                                 objectVersion = Convert.ToDateTime(sVersion);
                                 break;
-                            case AvailabilityCheckType.FileVersion:
+                            case AvailabilityCheckType.Version:
                                 // new Version throws on strings such as "1.0 (build 5)" or on
                                 // fewer than two parts. The catch below then drops the item.
                                 objectVersion = new Version(sVersion);
                                 break;
-                            case AvailabilityCheckType.FileExistance:
+                            case AvailabilityCheckType.Exists:
                                 objectVersion = sVersion;
                                 break;
-                            case AvailabilityCheckType.UserConfirm:
+                            case AvailabilityCheckType.Text:
                                 objectVersion = "";
                                 break;
                             default:

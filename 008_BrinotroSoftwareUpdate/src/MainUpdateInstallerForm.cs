@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Brinotro.SoftwareUpdate.Utils;
 using System.Reflection;
 using System.IO.Compression;
 using System.Drawing.Drawing2D;
@@ -18,9 +17,9 @@ namespace Brinotro.SoftwareUpdate {
 
         private bool _requiresReboot = false;
         /// <summary>
-        /// When the worker reports cancelled, this tells Error apart from a user cancel.
+        /// When the worker reports cancelled, this tells Failed apart from a user cancel.
         /// </summary>
-        private InstallResult _installResult = InstallResult.Successful;
+        private InstallResult _installResult = InstallResult.Success;
 
         private ConnectionProvider _connectionProvider = new ConnectionProvider();
         /// <summary>
@@ -181,7 +180,7 @@ namespace Brinotro.SoftwareUpdate {
         #region Background Function (FUN!)
         private void InstallUpdates_DoWork(object sender, DoWorkEventArgs e) {
             _requiresReboot = false;
-            _installResult = InstallResult.Successful;
+            _installResult = InstallResult.Success;
 
             SetProgressMainText("");
             SetProgressSubText("");
@@ -192,7 +191,7 @@ namespace Brinotro.SoftwareUpdate {
             foreach (var updatePlan in UpdateInstallerApplication.UpdatePlans) {
                 if (bgwkrInstaller.CancellationPending) {
                     e.Cancel = true;
-                    _installResult = InstallResult.Cancelled;
+                    _installResult = InstallResult.UserCancel;
                     break;
                 }
 
@@ -207,31 +206,31 @@ namespace Brinotro.SoftwareUpdate {
                 updatePlan.PerformInitialize(_connectionProvider, UpdateInstallerApplication.SessionLog);
                     if (bgwkrInstaller.CancellationPending) {
                         e.Cancel = true;
-                        _installResult = InstallResult.Cancelled;
+                        _installResult = InstallResult.UserCancel;
                         break;
                     }
 
-                    // Successful and any unlisted result leave the flags alone and move on to the
-                    // next plan. After RequiresReboot the loop keeps going, and a later Error or
-                    // Cancelled overwrites _installResult while _requiresReboot stays true.
+                    // Success and any unlisted result leave the flags alone and move on to the
+                    // next plan. After RequireReboot the loop keeps going, and a later Fail or
+                    // UserCancel overwrites _installResult while _requiresReboot stays true.
                     switch (updatePlan.PerformInstall()) {
-                        case UpdatePlanResult.Error:
-                            _installResult = InstallResult.Error;
+                        case UpdatePlanResult.Fail:
+                            _installResult = InstallResult.Failed;
                             e.Cancel = true;
                             break;
-                        case UpdatePlanResult.RequiresReboot:
+                        case UpdatePlanResult.RequireReboot:
                             e.Cancel = false;
                             _installResult = InstallResult.RequiresReboot;
                             _requiresReboot = true;
                             break;
-                        case UpdatePlanResult.Cancelled:
+                        case UpdatePlanResult.UserCancel:
                             e.Cancel = true;
-                            _installResult = InstallResult.Cancelled;
+                            _installResult = InstallResult.UserCancel;
                             break;
                     }
 
                     // A break inside the switch only leaves the switch, so this check is what
-                    // stops the foreach after Error or Cancelled.
+                    // stops the foreach after Fail or UserCancel.
                     if (e.Cancel) {
                         break;
                     }
@@ -340,7 +339,7 @@ namespace Brinotro.SoftwareUpdate {
                 // Get the connection
                 var initResult = editionFile.PerformInitialize(_connectionProvider, UpdateInstallerApplication.SessionLog);
                 // A failed initialization ends all downloading.
-                if (initResult == UpdatePlanResult.Successful) {
+                if (initResult == UpdatePlanResult.Success) {
                         if (bgwkrDownloader.CancellationPending) {
                             e.Cancel = true;
                             break;
@@ -348,9 +347,9 @@ namespace Brinotro.SoftwareUpdate {
 
                         // Get the file; a failed or cancelled download cancels the process.
                         switch (editionFile.PerformDownload(_connectionProvider)) {
-                            case UpdatePlanResult.Error:
+                            case UpdatePlanResult.Fail:
                             case UpdatePlanResult.NoUpdateServerAvailable:
-                            case UpdatePlanResult.Cancelled:
+                            case UpdatePlanResult.UserCancel:
                                 e.Cancel = true;
                                 break;
                         }
@@ -380,7 +379,7 @@ namespace Brinotro.SoftwareUpdate {
                     SetProgressMainText("The updates were installed successfully.");
                 }
             } else {
-                if (_installResult == InstallResult.Error) {
+                if (_installResult == InstallResult.Failed) {
                     SetProgressMainText("Installation of the updates failed.");
                 } else {
                     SetProgressMainText("Updates were cancelled before they finished installing.");
@@ -404,13 +403,13 @@ namespace Brinotro.SoftwareUpdate {
             }
         }
         /// <summary>
-        /// A plan still at None or Downloading is not downloaded; every other phase counts as
+        /// A plan still at NotStarted or Initialize is not downloaded; every other phase counts as
         /// downloaded. With no plans this returns true.
         /// </summary>
         private bool DownloadCompleted() {
             bool completed = true;
             foreach (var editionFile in UpdateInstallerApplication.UpdatePlans) {
-                if (editionFile.LastCompletedPhase == UpdatePlanPhase.Downloading || editionFile.LastCompletedPhase == UpdatePlanPhase.None) {
+                if (editionFile.LastCompletedPhase == UpdatePlanPhase.Initialize || editionFile.LastCompletedPhase == UpdatePlanPhase.NotStarted) {
                     completed = false;
                     break;
                 }
@@ -420,7 +419,7 @@ namespace Brinotro.SoftwareUpdate {
         private bool InstallCompleted() {
             bool completed = true;
             foreach (var editionFile in UpdateInstallerApplication.UpdatePlans) {
-                if (editionFile.LastCompletedPhase != UpdatePlanPhase.Completed) {
+                if (editionFile.LastCompletedPhase != UpdatePlanPhase.Complete) {
                     completed = false;
                     break;
                 }

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Brinotro.SoftwareUpdate.Client;
+using Xunit;
+
+namespace Brinotro.Tests
+{
+	public class UpdatePlanTests
+	{
+		const string PlanXml = @"<CsuUpdatePlan FormatVersion=""1.0"">
+  <Application Root=""/opt/app"" ProjectName=""Editor"" LastCompletedPhase=""Download"" EditionGuid=""6f1c1a52-2b8e-4a55-9a43-0c1d4c1f0a11"" UpdateTitle=""Editor 2.0"" UpdateServer=""http://127.0.0.1:9/"" SizeInBytes=""2048"">
+    <Files>
+      <File FileName=""editor.exe"" LastCompletedPhase=""Download"" />
+      <File FileName=""readme.txt"" LastCompletedPhase=""Copy"" />
+    </Files>
+  </Application>
+  <Application Root=""/opt/other"" ProjectName=""Other"" LastCompletedPhase=""NotStarted"" EditionGuid=""0b7f2a10-7c55-4a6f-8f0e-2d2f3c4b5a69"" UpdateTitle=""Other 1.1"" UpdateServer=""csu://127.0.0.1:9"" SizeInBytes=""0"">
+    <Files />
+  </Application>
+</CsuUpdatePlan>";
+
+		static string Describe(IEnumerable<ApplicationUpdatePlan> plans)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (ApplicationUpdatePlan p in plans)
+			{
+				sb.AppendFormat("{0}|{1}|{2}|{3}|{4}|{5}|{6}:", p.ApplicationRoot, p.ProjectName, p.LastCompletedPhase, p.EditionGuid, p.Title, p.UpdateServer, p.SizeInBytes);
+				for (LinkedListNode<FileUpdatePlan> f = p.FirstFile; f != null; f = f.Next)
+					sb.AppendFormat(" {0}={1}", f.Value.FileName, f.Value.LastCompletedPhase);
+				sb.AppendLine();
+			}
+			return sb.ToString();
+		}
+
+		[Fact]
+		public void PlanFileReadsBackIntoTheSamePlansAndFiles()
+		{
+			LinkedList<ApplicationUpdatePlan> plans = UpdatePlansSerializer.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(PlanXml)));
+			Assert.Equal(2, plans.Count);
+			Assert.Equal(UpdatePlanPhase.Copy, plans.First.Value.FirstFile.Next.Value.LastCompletedPhase);
+
+			string file = Path.GetTempFileName();
+			try
+			{
+				UpdatePlansSerializer.SaveToFile(file, plans);
+				Assert.Equal(Describe(plans), Describe(UpdatePlansSerializer.LoadFromFile(file)));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+	}
+}

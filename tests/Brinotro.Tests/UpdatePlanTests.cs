@@ -4,12 +4,20 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Brinotro.SoftwareUpdate.Client;
+using Brinotro.SoftwareUpdate.Net;
 using Xunit;
 
 namespace Brinotro.Tests
 {
-	public class UpdatePlanTests
+	public class UpdatePlanTests : IClassFixture<UpdateServerFixture>
 	{
+		readonly UpdateServerFixture _server;
+
+		public UpdatePlanTests(UpdateServerFixture server)
+		{
+			_server = server;
+		}
+
 		const string PlanXml = @"<CsuUpdatePlan FormatVersion=""1.0"">
   <Application Root=""/opt/app"" ProjectName=""Editor"" LastCompletedPhase=""Download"" EditionGuid=""6f1c1a52-2b8e-4a55-9a43-0c1d4c1f0a11"" UpdateTitle=""Editor 2.0"" UpdateServer=""http://127.0.0.1:9/"" SizeInBytes=""2048"">
     <Files>
@@ -52,6 +60,40 @@ namespace Brinotro.Tests
 			{
 				File.Delete(file);
 			}
+		}
+	
+		[Fact]
+		public void InitialisedPlanHasOneFilePlanPerEditionFile()
+		{
+			ApplicationUpdatePlan plan = new ApplicationUpdatePlan("/opt/app", "Editor", _server.Edition.Guid, "Editor 2025", _server.HttpServer, 0);
+			try
+			{
+				Assert.Equal(UpdatePlanResult.Success, plan.PerformInitialize(new ConnectionProvider(), null));
+				Assert.Equal(UpdatePlanPhase.Initialize, plan.LastCompletedPhase);
+				Assert.Equal(new[] { "editor.txt", "readme.txt" }, Files(plan));
+				Assert.Equal(UpdatePlanResult.Success, plan.PerformInitialize(new ConnectionProvider(), null));
+				Assert.Equal(2, Files(plan).Length);
+			}
+			finally
+			{
+				Directory.Delete(plan.CacheDirectory, true);
+			}
+		}
+
+		[Fact]
+		public void InitialiseWithoutServerReportsNoUpdateServer()
+		{
+			ApplicationUpdatePlan plan = new ApplicationUpdatePlan("/opt/app", "Editor", _server.Edition.Guid, "Editor 2025", "http://127.0.0.1:1/", 0);
+			Assert.Equal(UpdatePlanResult.NoUpdateServerAvailable, plan.PerformInitialize(new ConnectionProvider(), null));
+			Assert.Null(plan.FirstFile);
+		}
+
+		static string[] Files(ApplicationUpdatePlan plan)
+		{
+			List<string> names = new List<string>();
+			for (LinkedListNode<FileUpdatePlan> f = plan.FirstFile; f != null; f = f.Next)
+				names.Add(f.Value.FileName);
+			return names.ToArray();
 		}
 	}
 }

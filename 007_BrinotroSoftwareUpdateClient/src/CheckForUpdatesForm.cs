@@ -40,6 +40,8 @@ namespace Brinotro.SoftwareUpdate.Client {
         
         private bool _isCancelled = false;
 
+        private bool _showInterface = false;
+
         #endregion
 
         #region Constructors
@@ -182,7 +184,8 @@ namespace Brinotro.SoftwareUpdate.Client {
         }
         #endregion
         #region System Update Methods
-        public void BeginUpdateCheck(string discoveryLocations) {
+        public void BeginUpdateCheck(string discoveryLocations, bool showInterface) {
+            _showInterface = showInterface;
             btnInstallUpdates.Enabled = false;
             UpdateCheckApplication.SessionLog.ClearLog();
             UpdateCheckApplication.SessionLog.LogLine(string.Format("Updater version: {0}", FileVersionInfo.GetVersionInfo(Application.ExecutablePath).FileVersion));
@@ -210,7 +213,7 @@ namespace Brinotro.SoftwareUpdate.Client {
             pictBoxWorking.Visible = true;
             bgwkrCheckForUpdates.RunWorkerAsync();
             
-            if (UpdateCheckApplication.IsInteractive)
+            if (showInterface)
                 Show();
         }
         
@@ -269,7 +272,7 @@ namespace Brinotro.SoftwareUpdate.Client {
                 li.SubItems.Add("");
                 lvUpdateItems.Items.Add(li);
                 // A non-interactive run with a hidden form closes quietly when nothing is found.
-                if (UpdateCheckApplication.IsInteractive || this.Visible) {
+                if (_showInterface || this.Visible) {
                     Show();
                     BringToFront();
                 } else {
@@ -433,7 +436,7 @@ namespace Brinotro.SoftwareUpdate.Client {
                     itemsToCheck.Add((UpdateItem) li.Tag);
             }
 
-            LinkedList<ApplicationUpdatePlan> plans = ApplicationUpdatePlan.GenerateUpdatePlans(itemsToCheck);
+            LinkedList<ApplicationUpdatePlan> plans = _updatePlans = ApplicationUpdatePlan.GenerateUpdatePlans(itemsToCheck);
 
             // GetTempFileName creates an empty file, which the serializer then fills. The
             // installer receives its path through the /p= argument.
@@ -567,7 +570,7 @@ namespace Brinotro.SoftwareUpdate.Client {
             OptionsDialog.SetOptions();
         }
         private void menuViewRefresh_Click(object sender, EventArgs e) {
-            BeginUpdateCheck(UpdateCheckApplication.DiscoveryLocationOverride);
+            BeginUpdateCheck(UpdateCheckApplication.DiscoveryLocationOverride, true);
         }
         private void menuViewMoreInformation_Click(object sender, EventArgs e) {
             if (lvUpdateItems.FocusedItem == null)

@@ -223,10 +223,10 @@ namespace Brinotro.SoftwareUpdate.Client
 
                                     LogText(string.Format("License check for {0}", licenseId));
                                     // The third argument is true when the licence is not yet
-                                    // verified. When the server answers, a permanent result
-                                    // disables the licence with the returned code. Otherwise an
+                                    // verified. A permanent rejection disables the licence with
+                                    // the returned code. Otherwise, when the server answers, an
                                     // unverified licence is verified with that code.
-                                    if (connection.NotifyLicense(licenseSchema, licenseId, !verified, out code, out permanent))
+                                    if (connection.NotifyLicense(licenseSchema, licenseId, !verified, out code, out permanent) || permanent)
                                     {
                                         if (permanent)
                                         {

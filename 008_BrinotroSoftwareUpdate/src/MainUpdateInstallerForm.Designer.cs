@@ -116,6 +116,7 @@ namespace Brinotro.SoftwareUpdate {
             this.btnRestartNow.Text = "Restart Now";
             this.btnRestartNow.UseVisualStyleBackColor = true;
             this.btnRestartNow.Visible = false;
+            this.btnRestartNow.Click += new System.EventHandler(this.btnRestartNow_Click);
             // 
             // btnRestartLater
             // 
@@ -127,6 +128,7 @@ namespace Brinotro.SoftwareUpdate {
             this.btnRestartLater.Text = "Restart Later";
             this.btnRestartLater.UseVisualStyleBackColor = true;
             this.btnRestartLater.Visible = false;
+            this.btnRestartLater.Click += new System.EventHandler(this.btnRestartLater_Click);
             // 
             // notifyIcon
             // 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.IO.Compression;
 using System.Drawing.Drawing2D;
 using Brinotro.SoftwareUpdate.Net;
@@ -175,6 +176,29 @@ namespace Brinotro.SoftwareUpdate {
         #endregion
         #region Abstract Member Overrides
         private void MainUpdateInstallerForm_FormClosing(object sender, FormClosingEventArgs e) {
+            // The system is ending the session while updates run: keep where they stopped.
+            if (e.CloseReason == CloseReason.WindowsShutDown && IsRunning()) {
+                UpdateInstallerApplication.SaveUpdatePlanState();
+            }
+        }
+
+        private const uint EWX_REBOOT = 0x02;
+        // SHTDN_REASON_MAJOR_APPLICATION | SHTDN_REASON_MINOR_INSTALLATION | SHTDN_REASON_FLAG_PLANNED
+        private const uint SHTDN_REASON_INSTALLATION = 0x80040002;
+
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern bool ExitWindowsEx(uint uFlags, uint dwReason);
+
+        private void btnRestartNow_Click(object sender, EventArgs e) {
+            if (!ExitWindowsEx(EWX_REBOOT, SHTDN_REASON_INSTALLATION)) {
+                MessageBox.Show(this, "The system could not be restarted. Please restart it yourself to complete the updates.",
+                                "Brinotro Software Update", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+            Close();
+        }
+
+        private void btnRestartLater_Click(object sender, EventArgs e) {
+            Close();
         }
         #endregion
         #region Background Function (FUN!)
@@ -372,7 +396,10 @@ namespace Brinotro.SoftwareUpdate {
         private void InstallUpdates_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             lblStatusHeader.Text = "Update Completed";
             SetProgressSubText("");
-            if (!e.Cancelled) {
+            if (e.Error != null) {
+                UpdatePlan_Error(this, new ConnectionErrorEventArgs(e.Error));
+                SetProgressMainText("Installation of the updates failed.");
+            } else if (!e.Cancelled) {
                 if (_requiresReboot) {
                     SetProgressMainText("The system must be restarted for the updates to be completed.");
                 } else {
@@ -391,13 +418,16 @@ namespace Brinotro.SoftwareUpdate {
             SetProgressMainText("");
             SetProgressSubText("");
             // _isCancelled is checked as well, because a cancel can arrive after the worker's last
-            // poll.
-            if (!_isCancelled && !e.Cancelled) {
+            // poll. A download that threw does not go on to install.
+            if (!_isCancelled && !e.Cancelled && e.Error == null) {
                 LayoutForInstalling();
                 bgwkrInstaller.RunWorkerAsync();
             } else {
                 LayoutForClosing();
-                if (_isCancelled || e.Cancelled) {
+                if (e.Error != null) {
+                    UpdatePlan_Error(this, new ConnectionErrorEventArgs(e.Error));
+                    SetProgressMainText("Downloading the updates failed.");
+                } else if (_isCancelled || e.Cancelled) {
                     SetProgressMainText("Updates were cancelled before they finished installing.");
                 }
             }

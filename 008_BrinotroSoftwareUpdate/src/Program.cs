@@ -65,13 +65,13 @@ namespace Brinotro.SoftwareUpdate
             {
 				try
                 {
-					// If loading throws, _updatePlans stays null and the installer window still
-					// opens.
+					// A plan file that cannot be loaded ends the installer before its window opens.
 					_updatePlans = UpdatePlansSerializer.LoadFromFile(_updatePlanFileName);
 				}
-				catch
+				catch (Exception ex)
 				{
-					_sessionLog.LogLine("The update plan file does not exist.  Update installer is exiting.");
+					_sessionLog.LogLine("The update plan file could not be read: " + ex.Message + "  Update installer is exiting.");
+					return;
 				}
 
                 try
@@ -175,7 +175,8 @@ namespace Brinotro.SoftwareUpdate
         }
 
         /// <summary>
-        /// Overwrites the plan file named by /p= with the plans as they are now in memory.
+        /// Overwrites the plan file named by /p= with the plans as they are now in memory, and keeps
+        /// it even under /d, so that the installer started again on it goes on from there.
         /// </summary>
         static public void SaveUpdatePlanState()
         {
@@ -184,6 +185,7 @@ namespace Brinotro.SoftwareUpdate
 			{
 				SessionLog.LogLine("Saving session state for automatic restart.");
 				UpdatePlansSerializer.SaveToFile(UpdatePlanFileName, _updatePlans);
+				_deleteUpdateFileOnCompletion = false;
 			}
 			else
 			{

@@ -9,6 +9,8 @@
  *   MOVEFILE_DELAY_UNTIL_REBOOT, records "source<TAB>target" in pending-file-renames.txt beside
  *   this library (there is no reboot here). GetShortPathName gives the path as it is, as on a
  *   volume without short names.
+ * user32: ExitWindowsEx records the request ("flags<TAB>reason") in restart-requests.txt beside
+ *   this library and never restarts or logs off anything.
  * oleaut32: there is no COM running-object table, so RegisterActiveObject answers as Windows does
  *   when the service is unavailable (MK_E_UNAVAILABLE, cookie 0).
  * CBLicMgr.dll: the vendor's licence manager is outside code. This stand-in lists the licences in
@@ -23,6 +25,7 @@
 #include <dirent.h>
 #include <dlfcn.h>
 #include <errno.h>
+#include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -91,21 +94,29 @@ static void own_folder(char *buf, size_t size)
 	}
 }
 
+/* Appends a line to a text file beside this library: the requests that only Windows can carry out. */
+static BOOL record(const char *fileName, const char *format, ...)
+{
+	char path[4096];
+	own_folder(path, sizeof path - 64);
+	strcat(path, fileName);
+	FILE *f = fopen(path, "a");
+	if (!f) {
+		last_error = ERROR_FILE_NOT_FOUND;
+		return 0;
+	}
+	va_list args;
+	va_start(args, format);
+	vfprintf(f, format, args);
+	va_end(args);
+	fclose(f);
+	return 1;
+}
+
 BOOL MoveFileEx(const char *existing, const char *newName, DWORD flags)
 {
-	if (flags & MOVEFILE_DELAY_UNTIL_REBOOT) {
-		char path[4096];
-		own_folder(path, sizeof path - 32);
-		strcat(path, "pending-file-renames.txt");
-		FILE *f = fopen(path, "a");
-		if (!f) {
-			last_error = ERROR_FILE_NOT_FOUND;
-			return 0;
-		}
-		fprintf(f, "%s\t%s\n", existing, newName ? newName : "");
-		fclose(f);
-		return 1;
-	}
+	if (flags & MOVEFILE_DELAY_UNTIL_REBOOT)
+		return record("pending-file-renames.txt", "%s\t%s\n", existing, newName ? newName : "");
 	if (!(flags & MOVEFILE_REPLACE_EXISTING) && newName && access(newName, F_OK) == 0) {
 		last_error = ERROR_ALREADY_EXISTS;
 		return 0;
@@ -120,6 +131,13 @@ BOOL MoveFileEx(const char *existing, const char *newName, DWORD flags)
 long GetLastError(void)
 {
 	return last_error;
+}
+
+/* ---------- user32 ---------- */
+
+BOOL ExitWindowsEx(DWORD flags, DWORD reason)
+{
+	return record("restart-requests.txt", "%u\t%u\n", flags, reason);
 }
 
 /* ---------- oleaut32 ---------- */

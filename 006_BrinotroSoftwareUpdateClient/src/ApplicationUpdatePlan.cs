@@ -307,7 +307,8 @@ namespace Brinotro.SoftwareUpdate.Client
 
 		private void OnTotalProgressChanged(ProgressEventArgs e)
 		{
-			if (TotalProgressChanged != null)
+			// A plan that knows no total size has no total progress.
+			if (TotalProgressChanged != null && _sizeInBytes > 0)
 				TotalProgressChanged(this, e);
 		}
 

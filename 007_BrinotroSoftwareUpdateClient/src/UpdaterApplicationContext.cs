@@ -62,7 +62,8 @@ namespace Brinotro.SoftwareUpdate.Client
             if (_form == null || _form.IsDisposed)
             {
                 _form = new CheckForUpdatesForm();
-                _form.FormClosed += delegate
+                // A window that was never shown is disposed by Close without a FormClosed event.
+                _form.Disposed += delegate
                 {
                     if (UpdateCheckApplication.ExitAfterCheck)
                         ExitThread();

@@ -9,13 +9,14 @@ using Xunit;
 
 namespace Brinotro.Tests
 {
-	public class UpdatePlanTests : IClassFixture<UpdateServerFixture>
+	[Collection("CSU")]
+	public class UpdatePlanTests
 	{
 		readonly UpdateServerFixture _server;
 
-		public UpdatePlanTests(UpdateServerFixture server)
+		public UpdatePlanTests(CsuEnvironment env)
 		{
-			_server = server;
+			_server = env.Server;
 		}
 
 		const string PlanXml = @"<CsuUpdatePlan FormatVersion=""1.0"">

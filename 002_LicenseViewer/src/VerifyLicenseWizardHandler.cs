@@ -151,14 +151,9 @@ namespace LicenseViewer
                 message.Body = htmlBuilder.ToString();
                 message.IsBodyHtml = true;
 
-                // Host and port are set here rather than taken from application configuration, so
-                // every request goes to one mailbox.
+                // Host and port come from the program's configuration (system.net/mailSettings),
+                // which names the licensing mail server.
                 SmtpClient client = new SmtpClient();
-                // Always send the email through the licensing mail server.
-                // We want all of the emails to go to the same email account so we can 
-                // process them.
-                client.Host = "mail.licensing.example";
-                client.Port = 25;
                 client.Send(message);
 
             }

@@ -50,6 +50,7 @@ namespace Brinotro.Tests
 
 		void AssertInstalled()
 		{
+			Assert.True(File.Exists(Path.Combine(_env.AppDir, "readme.txt")), CsuEnvironment.SessionLog);
 			Assert.Equal(UpdateServerFixture.Text, File.ReadAllText(Path.Combine(_env.AppDir, "editor.txt")));
 			Assert.Equal(UpdateServerFixture.Readme, File.ReadAllText(Path.Combine(_env.AppDir, "readme.txt")));
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\BrinotroTests\" + _env.Server.Edition.Guid))

@@ -1,0 +1,16 @@
+using System.Windows.Forms;
+using Brinotro.Core.Applications;
+
+namespace LicenseViewer
+{
+    /// <summary>
+    /// Tells the user that the request was sent.
+    /// </summary>
+    public partial class VerifyWizardEmailSentPage : UserControl
+    {
+        public VerifyWizardEmailSentPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

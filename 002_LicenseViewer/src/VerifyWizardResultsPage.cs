@@ -1,0 +1,16 @@
+using System.Windows.Forms;
+using Brinotro.Core.Applications;
+
+namespace LicenseViewer
+{
+    /// <summary>
+    /// Reports that the licence was verified.
+    /// </summary>
+    public partial class VerifyWizardResultsPage : UserControl
+    {
+        public VerifyWizardResultsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -186,7 +186,10 @@ namespace Brinotro.Tests
 			Unblock();
 			File.Delete(Path.Combine(CsuUtilities.DataDirectory, "Logs/Session.log"));
 			using (MainUpdateInstallerForm form = Open(plan, true))
+			{
 				CsuEnvironment.Pump(() => !Busy(form) && ((Button)CsuEnvironment.Get(form, "btnCancel")).Text == "Close");
+				Assert.True(File.Exists(Path.Combine(_env.AppDir, "readme.txt")), Status(form) + "\n" + CsuEnvironment.SessionLog);
+			}
 			Assert.DoesNotContain("Download file:", CsuEnvironment.SessionLog);
 			AssertInstalled();
 			File.Delete(plan);

@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using LormeNix.WPEditor;
-using LormeNix.ExtendedGraphics;
 
 namespace Brinotro.DocumentModel
 {

@@ -87,6 +87,61 @@ namespace Brinotro.DocumentModel
 		}
 	}
 
+	/// <summary>
+	/// Cancel starts as passed in. Setting it true in a handler asks the raiser to drop the change.
+	/// </summary>
+	public class CancelCharacterStyleOverrideEventArgs : CancelEventArgs
+	{
+		private CharacterStyleAttributes _charAttributes;
+		private CharacterStyleOverride _charStyle;
+
+		public CancelCharacterStyleOverrideEventArgs(CharacterStyleOverride charStyle, CharacterStyleAttributes charAttributes, bool cancel) : base(cancel)
+		{
+			_charStyle = charStyle;
+			_charAttributes = charAttributes;
+		}
+		public CharacterStyleAttributes CharacterStyleAttributes
+		{
+			get
+			{
+				return _charAttributes;
+			}
+		}
+		public CharacterStyleOverride CharacterStyleOverride
+		{
+			get
+			{
+				return _charStyle;
+			}
+		}
+	}
+
+	public class CancelTextParagraphStyleEventArgs : CancelCharacterStyleOverrideEventArgs
+	{
+		private TextParagraphStyleAttributes _textAttributes;
+		private TextParagraphStyle _textStyle;
+
+		public CancelTextParagraphStyleEventArgs(TextParagraphStyle textStyle, TextParagraphStyleAttributes textAttributes, CharacterStyleAttributes charAttributes, bool cancel) : base(textStyle.DefaultCharacterStyle, charAttributes, cancel)
+		{
+			_textStyle = textStyle;
+			_textAttributes = textAttributes;
+		}
+		public TextParagraphStyleAttributes TextStyleAttributes
+		{
+			get
+			{
+				return _textAttributes;
+			}
+		}
+		public TextParagraphStyle TextStyle
+		{
+			get
+			{
+				return _textStyle;
+			}
+		}
+	}
+
 	public class TextParagraphStyleEventArgs : CharacterStyleOverrideEventArgs
 	{
 		private TextParagraphStyleAttributes _textAttributes;

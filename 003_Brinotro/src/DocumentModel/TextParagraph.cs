@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Text;
 using System.Text.RegularExpressions;
-using TelsaRex; 
 
 namespace Brinotro.DocumentModel
 {
@@ -120,10 +119,9 @@ namespace Brinotro.DocumentModel
 				if (_text.ToString() != value && OnChanging())
 				{
 					_text = new StringBuilder(value);
-					// Clips ranges to end at Length - 1. For new text "abc", a range (1, 5)
-					// becomes (1, 1) and one starting at 2 is dropped. Empty text gives -1, which
-					// drops every range.
-					TruncateStyleRanges(_text.Length - 1);
+					// Clips ranges to end at Length. For new text "abc", a range (1, 5) becomes
+					// (1, 2) and one starting at 3 is dropped. Empty text drops every range.
+					TruncateStyleRanges(_text.Length);
 					// A line break anywhere in the new text splits this paragraph there.
 					CheckForParagraphBreaks();
 					OnChanged();

@@ -208,7 +208,7 @@ namespace Brinotro.DocumentModel
 			XmlElement el;
 
 			//write the attributes
-			if (content == WordProcessorDocumentContent.All)
+			if (content == WordProcessorDocumentContent.Document)
 			{
 				el = GetDocumentAttributesElement(document.Attributes);
 				if (!ElementIsEmpty(el)) el.WriteTo(XmlWriter);
@@ -266,7 +266,8 @@ namespace Brinotro.DocumentModel
 			if (!ElementIsEmpty(pageMarginsElement)) docElement.AppendChild(pageMarginsElement);
 
 			XmlElement numberingElement = XmlDocument.CreateElement("Numbering");
-			if (document.UniformNumberSpacing || Verbose) numberingElement.SetAttribute("UniformSpacing", document.UniformNumberSpacing.ToString());
+			// Written when false, since the reader's default is true.
+			if (!document.UniformNumberSpacing || Verbose) numberingElement.SetAttribute("UniformSpacing", document.UniformNumberSpacing.ToString());
 			// 0.25 matches the default the reader falls back to for SpacingInterval.
 			if (document.NumberingSpacing != 0.25f || Verbose) numberingElement.SetAttribute("SpacingInterval", document.NumberingSpacing.ToString());
 			if (!ElementIsEmpty(numberingElement)) docElement.AppendChild(numberingElement);
@@ -513,15 +514,8 @@ namespace Brinotro.DocumentModel
 		//Normalizes lone CR or LF characters into CR LF line endings.
 		private string FixBrokenLineEndings(string s)
 		{
-			Regex regex = new Regex("((?!\\r)\\n|\\r(?!\\n))");
-			MatchCollection matches = regex.Matches(s);
-			foreach(Match match in matches)
-			{
-				s = s.Remove(match.Index, match.Length);
-				s = s.Insert(match.Index, "\r\n"); //escaped CR LF
-			}
-
-			return s;
+			Regex regex = new Regex("((?<!\\r)\\n|\\r(?!\\n))");
+			return regex.Replace(s, "\r\n");
 		}
 
 		/// <summary>

@@ -214,7 +214,7 @@ namespace Brinotro.Windows.Forms
 					if ( line.ParagraphDisplay.Paragraph is TextParagraph )
 					{
 						TextParagraph textParagraph = ( (TextParagraph)line.ParagraphDisplay.Paragraph );
-						if ( textParagraph.Style.Border.Top.Style != DocumentModel.BorderStyle.None )
+						if ( textParagraph.Style.Border.Top.Style != DocumentModel.BorderEdgeStyle.None )
 						{
 							additionalHeight += line.ParagraphDisplay.InnerPadding.Top;
 						}
@@ -265,7 +265,7 @@ namespace Brinotro.Windows.Forms
 					if ( line.ParagraphDisplay.Paragraph is TextParagraph )
 					{
 						TextParagraph textParagraph = ( (TextParagraph)line.ParagraphDisplay.Paragraph );
-						if ( textParagraph.Style.Border.Top.Style != DocumentModel.BorderStyle.None )
+						if ( textParagraph.Style.Border.Top.Style != DocumentModel.BorderEdgeStyle.None )
 						{
 							additionalHeight += line.ParagraphDisplay.InnerPadding.Top;
 						}

@@ -84,13 +84,13 @@ namespace Brinotro.Windows.Forms
                     // do the regex test as often as possible)
                     if ((WordBreakCharacters[i].AllowedPosition & position) == position)
                     {
-                        // IsValidAfter checks the preceding character and IsValidBefore the
+                        // IsValidBefore checks the preceding character and IsValidAfter the
                         // following one; at either end of the text the check is skipped.
-                        if (charIndex > 0 && !WordBreakCharacters[i].IsValidAfter(text[charIndex-1]))
+                        if (charIndex > 0 && !WordBreakCharacters[i].IsValidBefore(text[charIndex-1]))
                         {
                             continue;
                         }
-                        if (charIndex < text.Length - 1 && !WordBreakCharacters[i].IsValidBefore(text[charIndex+1]))
+                        if (charIndex < text.Length - 1 && !WordBreakCharacters[i].IsValidAfter(text[charIndex+1]))
                         {
                             continue;
                         }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Brinotro.DocumentModel;
-using Brinotro.Windows.Forms.Win32;
 
 namespace Brinotro.Windows.Forms
 {
@@ -377,12 +376,12 @@ namespace Brinotro.Windows.Forms
 							if ( p == normalizedSel.End.Paragraph )
 							{
 								// When the selection is empty the range length is 0, so the change
-								// lands at the caret position only. Otherwise the length is End -
-								// Start + 1, which counts both end characters.
+								// lands at the caret position only. Otherwise the range runs from
+								// Start up to, not including, End.
 								tp.ApplyCharacterStyle(
 									new CharacterRange(
 										normalizedSel.Start.Index,
-										(isEmpty ? 0 : normalizedSel.End.Index - normalizedSel.Start.Index + 1) ),
+										(isEmpty ? 0 : normalizedSel.End.Index - normalizedSel.Start.Index) ),
 									this._textStyle.GetOverride( e.Attributes ) );
 								break;
 							}
@@ -396,7 +395,7 @@ namespace Brinotro.Windows.Forms
 							if ( p == normalizedSel.End.Paragraph )
 							{
 								tp.ApplyCharacterStyle(
-									new CharacterRange( 0, normalizedSel.End.Index + 1 ),
+									new CharacterRange( 0, normalizedSel.End.Index ),
 									_textStyle.GetOverride( e.Attributes ) );
 								break;
 							}
@@ -589,9 +588,8 @@ namespace Brinotro.Windows.Forms
 		{
 			get
 			{
-				// The format name tested here differs from the "BrinotroWPXMLData" format that
-				// DoCopyToClipboard writes.
-				return Clipboard.ContainsData( "BrinotroDOMXML" ) || Clipboard.ContainsText();
+				// The same format name that DoCopyToClipboard writes.
+				return Clipboard.ContainsData( "BrinotroWPXMLData" ) || Clipboard.ContainsText();
 			}
 		}
 		#endregion
@@ -655,6 +653,7 @@ namespace Brinotro.Windows.Forms
 			{
 				if ( !this.Clear() )
 					return false;
+				int index = this.EndIndex;
 				if ( _end.Paragraph is TextParagraph )
 				{
 					// A false return from Insert leaves the selection collapsed where Clear put
@@ -664,8 +663,9 @@ namespace Brinotro.Windows.Forms
 				}
 				else if ( !(_end.Paragraph is PageBreak) )
 					throw new NotImplementedException( "paragraph type not implemented" );
-				// The caret moves one index forward regardless of s.Length.
-				this.SetSelection( new DocumentPosition( _end.Paragraph, _end.Index + 1, _end.IsAfterCharacter ) );
+				// The caret moves past the inserted text, counted as flat offsets, so that a line
+				// break in s takes it into the paragraph split off.
+				this.SetSelection( index + s.Length, _end.IsAfterCharacter );
 				return true;
 			}
 			finally

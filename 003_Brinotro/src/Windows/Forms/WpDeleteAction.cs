@@ -33,16 +33,21 @@ namespace Brinotro.Windows.Forms
         #region protected
         protected override void UnperformAction(WordProcessor wordProcessor)
         {
-            // Undo puts the saved text back in place of the current selection. The marker strings
-            // from PerformAction are inserted as they are.
-            wordProcessor.Selection.Replace(_text);
+            // Undo puts the saved text back in place of the current selection; the page break
+            // marker puts a page break back.
+            if (_text == "__PAGEBREAK__")
+                wordProcessor.Selection.Replace(new PageBreak());
+            else
+                wordProcessor.Selection.Replace(_text);
         }
 
         public static WpTransaction Perform(WordProcessor wordProcessor)
         {
             WpTransaction transaction = new WpTransaction();
-            // Only a selection marker is recorded here; the delete action itself is not appended.
+            // The selection marker comes first, so undo puts the selection back after the deleted
+            // text is restored.
             transaction.AppendTransaction(new WpSelectionMarkerAction(wordProcessor.Selection.GetSelectionInfo()));
+            transaction.AppendTransaction(new WpDeleteAction());
             return transaction;
         }
 

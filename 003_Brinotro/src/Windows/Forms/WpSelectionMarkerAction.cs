@@ -1,7 +1,8 @@
 namespace Brinotro.Windows.Forms
 {
     /// <summary>
-    /// Action that only holds the selection it was created with; no behaviour is defined here.
+    /// Action that holds the selection it was created with and puts it back, both when it is
+    /// performed and when it is undone.
     /// </summary>
     public class WpSelectionMarkerAction : WpAction
     {
@@ -10,6 +11,19 @@ namespace Brinotro.Windows.Forms
         public WpSelectionMarkerAction(SelectionInfo selectionInfo)
         {
             _selectionInfo = selectionInfo;
+        }
+        protected override void PerformAction(WordProcessor wordProcessor)
+        {
+            RestoreSelection(wordProcessor);
+        }
+        protected override void UnperformAction(WordProcessor wordProcessor)
+        {
+            RestoreSelection(wordProcessor);
+        }
+        private void RestoreSelection(WordProcessor wordProcessor)
+        {
+            wordProcessor.Selection.SetSelection(_selectionInfo.StartIndex, _selectionInfo.StartIsAfterChar,
+                _selectionInfo.EndIndex, _selectionInfo.EndIsAfterChar);
         }
     }
 }

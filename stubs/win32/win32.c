@@ -11,6 +11,14 @@
  *   volume without short names.
  * user32: ExitWindowsEx records the request ("flags<TAB>reason") in restart-requests.txt beside
  *   this library and never restarts or logs off anything.
+ * gdi32 and user32 drawing: under Mono an HDC from Graphics.GetHdc() is libgdiplus's GpGraphics*
+ *   and an HFONT from Font.ToHfont() is its GpFont*, so text measuring and drawing, fills and
+ *   lines are handed on to libgdiplus's flat API (loaded with dlopen). Each HDC keeps the state
+ *   that GDI keeps for it: the selected font, pen and brush, text and background colours and
+ *   mode, the current position, and the mapping mode with its window and viewport extents, which
+ *   scale what is drawn. GetDC(0) gives a screen-sized context at 96 dpi.
+ * Caret: there is no system caret here; the caret calls keep its state (size, position, shown,
+ *   blink time) and nothing more.
  * oleaut32: there is no COM running-object table, so RegisterActiveObject answers as Windows does
  *   when the service is unavailable (MK_E_UNAVAILABLE, cookie 0).
  * CBLicMgr.dll: the vendor's licence manager is outside code. This stand-in lists the licences in
@@ -304,3 +312,502 @@ BOOL GetLicenseInfo(const char *productCode, const char *licenseId, LicenseData 
 	lic_error = LIC_SUCCESS;
 	return 1;
 }
+
+/* ---------- gdi32 / user32 drawing on libgdiplus ---------- */
+
+typedef struct { float X, Y, Width, Height; } RectF;
+typedef struct { int32_t Left, Top, Right, Bottom; } RECT;
+typedef struct { int32_t x, y; } POINT;
+typedef struct { int32_t cx, cy; } SIZE;
+typedef uint16_t WCHAR;
+
+#define LOGPIXELSX 88
+#define LOGPIXELSY 90
+#define MM_TEXT 1
+#define MM_ANISOTROPIC 8
+#define TRANSPARENT 1
+#define DT_CENTER 0x1
+#define DT_RIGHT 0x2
+#define DT_VCENTER 0x4
+#define DT_BOTTOM 0x8
+#define DT_CALCRECT 0x400
+#define PS_DASH 1
+#define PS_DOT 2
+#define PS_NULL 5
+#define STRING_FORMAT_MEASURE_TRAILING_SPACES 0x800
+#define STRING_FORMAT_NO_WRAP 0x1000
+
+/* The libgdiplus flat API, looked up once. */
+static struct {
+	int loaded;
+	int (*MeasureString)(void *, const WCHAR *, int, void *, const RectF *, void *, RectF *, int *, int *);
+	int (*DrawString)(void *, const WCHAR *, int, void *, const RectF *, void *, void *);
+	int (*CreateSolidFill)(uint32_t, void **);
+	int (*DeleteBrush)(void *);
+	int (*CreatePen1)(uint32_t, float, int, void **);
+	int (*SetPenDashStyle)(void *, int);
+	int (*DeletePen)(void *);
+	int (*DrawLineI)(void *, void *, int, int, int, int);
+	int (*FillRectangleI)(void *, void *, int, int, int, int);
+	int (*GetFontHeight)(void *, void *, float *);
+	int (*GetFamily)(void *, void **);
+	int (*GetFontStyle)(void *, int *);
+	int (*GetCellAscent)(void *, int, uint16_t *);
+	int (*GetCellDescent)(void *, int, uint16_t *);
+	int (*GetEmHeight)(void *, int, uint16_t *);
+	int (*GetLineSpacing)(void *, int, uint16_t *);
+	int (*DeleteFontFamily)(void *);
+	int (*StringFormatGetGenericTypographic)(void **);
+	int (*CloneStringFormat)(void *, void **);
+	int (*SetStringFormatFlags)(void *, int);
+	int (*GetDpiX)(void *, float *);
+	int (*GetDpiY)(void *, float *);
+	int (*CreateBitmapFromScan0)(int, int, int, int, void *, void **);
+	int (*GetImageGraphicsContext)(void *, void **);
+	int (*DeleteGraphics)(void *);
+	int (*DisposeImage)(void *);
+	int (*GetWorldTransform)(void *, void *);
+	int (*SetWorldTransform)(void *, void *);
+	int (*ScaleWorldTransform)(void *, float, float, int);
+	int (*CreateMatrix)(void **);
+	int (*DeleteMatrix)(void *);
+	void *format;
+} gp;
+
+static int gdiplus(void)
+{
+	if (gp.loaded)
+		return gp.loaded > 0;
+	void *lib = dlopen("libgdiplus.so.0", RTLD_NOW);
+	if (!lib)
+		lib = dlopen("libgdiplus.so", RTLD_NOW);
+	gp.loaded = -1;
+	if (!lib)
+		return 0;
+#define GP(name) if (!(*(void **)&gp.name = dlsym(lib, "Gdip" #name))) return 0
+	GP(MeasureString); GP(DrawString); GP(CreateSolidFill); GP(DeleteBrush); GP(CreatePen1);
+	GP(SetPenDashStyle); GP(DeletePen); GP(DrawLineI); GP(FillRectangleI); GP(GetFontHeight);
+	GP(GetFamily); GP(GetFontStyle); GP(GetCellAscent); GP(GetCellDescent); GP(GetEmHeight);
+	GP(GetLineSpacing); GP(DeleteFontFamily); GP(StringFormatGetGenericTypographic);
+	GP(CloneStringFormat); GP(SetStringFormatFlags); GP(GetDpiX); GP(GetDpiY);
+	GP(CreateBitmapFromScan0); GP(GetImageGraphicsContext); GP(DeleteGraphics); GP(DisposeImage);
+	GP(GetWorldTransform); GP(SetWorldTransform); GP(ScaleWorldTransform); GP(CreateMatrix);
+	GP(DeleteMatrix);
+#undef GP
+	void *typographic;
+	gp.StringFormatGetGenericTypographic(&typographic);
+	gp.CloneStringFormat(typographic, &gp.format);
+	gp.SetStringFormatFlags(gp.format, STRING_FORMAT_MEASURE_TRAILING_SPACES | STRING_FORMAT_NO_WRAP);
+	gp.loaded = 1;
+	return 1;
+}
+
+/* GDI objects made here: pens and brushes. Anything else selected into an HDC is a font. */
+#define OBJ_MAGIC 0x42524e4f
+enum { OBJ_PEN = 1, OBJ_BRUSH = 2 };
+typedef struct { uint32_t magic; int kind; uint32_t color; int width; int style; } GdiObject;
+
+static GdiObject *as_object(void *h)
+{
+	GdiObject *o = (GdiObject *)h;
+	return (o && o->magic == OBJ_MAGIC) ? o : NULL;
+}
+
+static void *new_object(int kind, uint32_t color, int width, int style)
+{
+	GdiObject *o = calloc(1, sizeof *o);
+	o->magic = OBJ_MAGIC;
+	o->kind = kind;
+	o->color = color;
+	o->width = width;
+	o->style = style;
+	return o;
+}
+
+void *CreateSolidBrush(uint32_t color) { return new_object(OBJ_BRUSH, color, 0, 0); }
+void *CreatePen(DWORD style, int width, uint32_t color) { return new_object(OBJ_PEN, color, width, style & 0xff); }
+
+typedef struct { DWORD lbStyle; uint32_t lbColor; intptr_t lbHatch; } LOGBRUSH;
+void *ExtCreatePen(DWORD style, DWORD width, const LOGBRUSH *brush, DWORD count, const DWORD *styles)
+{
+	return new_object(OBJ_PEN, brush->lbColor, (int)width, style & 0xff);
+}
+
+/* The state GDI keeps for one device context. */
+typedef struct Dc {
+	void *hdc;
+	void *font, *pen, *brush;
+	uint32_t textColor, bkColor;
+	int bkMode, mapMode;
+	SIZE windowExt, viewportExt;
+	POINT pos;
+	void *savedTransform;
+	void *bitmap; /* for GetDC(0) */
+	int screen;
+	struct Dc *next;
+} Dc;
+
+static Dc *dcs;
+
+static Dc *dc_of(void *hdc)
+{
+	Dc *d;
+	for (d = dcs; d; d = d->next)
+		if (d->hdc == hdc)
+			return d;
+	d = calloc(1, sizeof *d);
+	d->hdc = hdc;
+	d->bkColor = 0xffffff;
+	d->bkMode = 2;
+	d->mapMode = MM_TEXT;
+	d->windowExt.cx = d->windowExt.cy = d->viewportExt.cx = d->viewportExt.cy = 1;
+	d->next = dcs;
+	dcs = d;
+	return d;
+}
+
+static void forget_dc(void *hdc)
+{
+	for (Dc **p = &dcs; *p; p = &(*p)->next)
+		if ((*p)->hdc == hdc) {
+			Dc *d = *p;
+			*p = d->next;
+			if (d->savedTransform && gdiplus())
+				gp.DeleteMatrix(d->savedTransform);
+			free(d);
+			return;
+		}
+}
+
+static uint32_t argb(uint32_t colorref)
+{
+	return 0xff000000u | ((colorref & 0xff) << 16) | (colorref & 0xff00) | ((colorref >> 16) & 0xff);
+}
+
+BOOL DeleteObject(void *h)
+{
+	GdiObject *o = as_object(h);
+	if (o) {
+		for (Dc *d = dcs; d; d = d->next) {
+			if (d->pen == h) d->pen = NULL;
+			if (d->brush == h) d->brush = NULL;
+		}
+		o->magic = 0;
+		free(o);
+	}
+	/* A font is libgdiplus's own object, freed with the managed Font. */
+	return 1;
+}
+
+void *SelectObject(void *hdc, void *h)
+{
+	Dc *d = dc_of(hdc);
+	GdiObject *o = as_object(h);
+	void *old;
+	if (o && o->kind == OBJ_PEN) { old = d->pen; d->pen = h; }
+	else if (o) { old = d->brush; d->brush = h; }
+	else { old = d->font; d->font = h; }
+	return old;
+}
+
+uint32_t SetTextColor(void *hdc, uint32_t color) { Dc *d = dc_of(hdc); uint32_t old = d->textColor; d->textColor = color; return old; }
+uint32_t SetBkColor(void *hdc, uint32_t color) { Dc *d = dc_of(hdc); uint32_t old = d->bkColor; d->bkColor = color; return old; }
+int SetBkMode(void *hdc, int mode) { Dc *d = dc_of(hdc); int old = d->bkMode; d->bkMode = mode; return old; }
+
+/* UTF-8, as Mono hands strings over, to at most count UTF-16 units. */
+static WCHAR *utf16(const char *s, int count, int *length)
+{
+	WCHAR *out = malloc(sizeof(WCHAR) * (strlen(s) + 1) * 2);
+	int n = 0;
+	const unsigned char *p = (const unsigned char *)s;
+	while (*p && (count < 0 || n < count)) {
+		uint32_t c = *p++;
+		int extra = c >= 0xf0 ? 3 : c >= 0xe0 ? 2 : c >= 0xc0 ? 1 : 0;
+		if (extra)
+			c &= 0x3f >> extra;
+		while (extra-- && (*p & 0xc0) == 0x80)
+			c = (c << 6) | (*p++ & 0x3f);
+		if (c >= 0x10000) {
+			c -= 0x10000;
+			out[n++] = (WCHAR)(0xd800 + (c >> 10));
+			if (count >= 0 && n >= count)
+				break;
+			out[n++] = (WCHAR)(0xdc00 + (c & 0x3ff));
+		} else
+			out[n++] = (WCHAR)c;
+	}
+	out[n] = 0;
+	*length = n;
+	return out;
+}
+
+static float measure(void *hdc, void *font, const WCHAR *text, int length)
+{
+	RectF layout = { 0, 0, 1e7f, 1e7f }, box = { 0, 0, 0, 0 };
+	if (length <= 0)
+		return 0;
+	gp.MeasureString(hdc, text, length, font, &layout, gp.format, &box, NULL, NULL);
+	return box.Width;
+}
+
+typedef struct {
+	int32_t tmHeight, tmAscent, tmDescent, tmInternalLeading, tmExternalLeading, tmAveCharWidth,
+		tmMaxCharWidth, tmWeight, tmOverhang, tmDigitizedAspectX, tmDigitizedAspectY;
+} TEXTMETRIC_INTS;
+
+BOOL GetTextMetrics(void *hdc, TEXTMETRIC_INTS *tm)
+{
+	Dc *d = dc_of(hdc);
+	void *family;
+	int style;
+	uint16_t ascent, descent, em, spacing;
+	float height, dpi;
+	if (!d->font || !gdiplus() || gp.GetFontHeight(d->font, hdc, &height) != 0)
+		return 0;
+	gp.GetFamily(d->font, &family);
+	gp.GetFontStyle(d->font, &style);
+	gp.GetCellAscent(family, style, &ascent);
+	gp.GetCellDescent(family, style, &descent);
+	gp.GetEmHeight(family, style, &em);
+	gp.GetLineSpacing(family, style, &spacing);
+	gp.DeleteFontFamily(family);
+	if (!spacing)
+		spacing = 1;
+	tm->tmAscent = (int32_t)(height * ascent / spacing + 0.5f);
+	tm->tmDescent = (int32_t)(height * descent / spacing + 0.5f);
+	tm->tmHeight = tm->tmAscent + tm->tmDescent;
+	tm->tmInternalLeading = tm->tmHeight - (int32_t)(height * em / spacing + 0.5f);
+	tm->tmExternalLeading = (int32_t)(height + 0.5f) - tm->tmHeight;
+	static const WCHAR x[] = { 'x' }, w[] = { 'W' };
+	tm->tmAveCharWidth = (int32_t)(measure(hdc, d->font, x, 1) + 0.5f);
+	tm->tmMaxCharWidth = (int32_t)(measure(hdc, d->font, w, 1) + 0.5f);
+	tm->tmWeight = (style & 1) ? 700 : 400;
+	tm->tmOverhang = 0;
+	gp.GetDpiX(hdc, &dpi);
+	tm->tmDigitizedAspectX = tm->tmDigitizedAspectY = (int32_t)dpi;
+	return 1;
+}
+
+BOOL GetTextExtentExPoint(void *hdc, const char *str, int count, int maxExtent, int *fit, int *dx, SIZE *size)
+{
+	Dc *d = dc_of(hdc);
+	TEXTMETRIC_INTS tm;
+	int length;
+	if (!d->font || !gdiplus() || !GetTextMetrics(hdc, &tm))
+		return 0;
+	WCHAR *text = utf16(str, count, &length);
+	int fitted = 0;
+	float width = 0;
+	for (int i = 1; i <= length; i++) {
+		width = measure(hdc, d->font, text, i);
+		int extent = (int)(width + 0.5f);
+		if (maxExtent >= 0 && extent > maxExtent)
+			break;
+		if (dx)
+			dx[i - 1] = extent;
+		fitted = i;
+	}
+	if (fit)
+		*fit = fitted;
+	size->cx = (int)(measure(hdc, d->font, text, length) + 0.5f);
+	size->cy = tm.tmHeight;
+	free(text);
+	return 1;
+}
+
+int DrawText(void *hdc, const char *str, int count, RECT *rect, DWORD format)
+{
+	Dc *d = dc_of(hdc);
+	TEXTMETRIC_INTS tm;
+	int length;
+	if (!d->font || !gdiplus() || !GetTextMetrics(hdc, &tm))
+		return 0;
+	WCHAR *text = utf16(str, count, &length);
+	float width = measure(hdc, d->font, text, length);
+	if (format & DT_CALCRECT) {
+		rect->Right = rect->Left + (int)(width + 0.5f);
+		rect->Bottom = rect->Top + tm.tmHeight;
+		free(text);
+		return tm.tmHeight;
+	}
+	float x = (float)rect->Left, y = (float)rect->Top;
+	if (format & DT_CENTER) x = (rect->Left + rect->Right - width) / 2;
+	else if (format & DT_RIGHT) x = rect->Right - width;
+	if (format & DT_VCENTER) y = (rect->Top + rect->Bottom - tm.tmHeight) / 2.0f;
+	else if (format & DT_BOTTOM) y = (float)(rect->Bottom - tm.tmHeight);
+	void *brush;
+	if (d->bkMode != TRANSPARENT) {
+		gp.CreateSolidFill(argb(d->bkColor), &brush);
+		gp.FillRectangleI(hdc, brush, (int)x, (int)y, (int)(width + 0.5f), tm.tmHeight);
+		gp.DeleteBrush(brush);
+	}
+	RectF layout = { x, y, width + 1, (float)tm.tmHeight };
+	gp.CreateSolidFill(argb(d->textColor), &brush);
+	gp.DrawString(hdc, text, length, d->font, &layout, gp.format, brush);
+	gp.DeleteBrush(brush);
+	free(text);
+	return tm.tmHeight;
+}
+
+int FillRect(void *hdc, const RECT *rect, void *hbr)
+{
+	GdiObject *o = as_object(hbr);
+	void *brush;
+	if (!o || !gdiplus())
+		return 0;
+	gp.CreateSolidFill(argb(o->color), &brush);
+	gp.FillRectangleI(hdc, brush, rect->Left, rect->Top, rect->Right - rect->Left, rect->Bottom - rect->Top);
+	gp.DeleteBrush(brush);
+	return 1;
+}
+
+BOOL MoveToEx(void *hdc, int x, int y, POINT *old)
+{
+	Dc *d = dc_of(hdc);
+	if (old)
+		*old = d->pos;
+	d->pos.x = x;
+	d->pos.y = y;
+	return 1;
+}
+
+BOOL LineTo(void *hdc, int x, int y)
+{
+	Dc *d = dc_of(hdc);
+	GdiObject *o = as_object(d->pen);
+	/* With no pen selected GDI draws with its stock black pen. */
+	uint32_t color = o ? o->color : 0;
+	int style = o ? o->style : 0;
+	if (style != PS_NULL && gdiplus()) {
+		void *pen;
+		gp.CreatePen1(argb(color), (float)(o && o->width > 0 ? o->width : 1), 2 /* UnitPixel */, &pen);
+		if (style == PS_DASH || style == PS_DOT)
+			gp.SetPenDashStyle(pen, style);
+		gp.DrawLineI(hdc, pen, d->pos.x, d->pos.y, x, y);
+		gp.DeletePen(pen);
+	}
+	d->pos.x = x;
+	d->pos.y = y;
+	return 1;
+}
+
+void *GetDC(void *hwnd)
+{
+	void *bitmap, *graphics;
+	/* Every window shares the screen here: a screen-sized context. */
+	if (!gdiplus() || gp.CreateBitmapFromScan0(1920, 1080, 0, 0x26200A /* 32bpp ARGB */, NULL, &bitmap) != 0)
+		return NULL;
+	gp.GetImageGraphicsContext(bitmap, &graphics);
+	Dc *d = dc_of(graphics);
+	d->bitmap = bitmap;
+	d->screen = 1;
+	return graphics;
+}
+
+int ReleaseDC(void *hwnd, void *hdc)
+{
+	Dc *d = dc_of(hdc);
+	void *bitmap = d->bitmap;
+	if (!d->screen) {
+		forget_dc(hdc);
+		return 0;
+	}
+	forget_dc(hdc);
+	gp.DeleteGraphics(hdc);
+	gp.DisposeImage(bitmap);
+	return 1;
+}
+
+int GetDeviceCaps(void *hdc, int index)
+{
+	Dc *d = dc_of(hdc);
+	float dpi = 96;
+	if (index != LOGPIXELSX && index != LOGPIXELSY)
+		return 0;
+	if (!d->screen && gdiplus())
+		(index == LOGPIXELSX ? gp.GetDpiX : gp.GetDpiY)(hdc, &dpi);
+	return (int)(dpi + 0.5f);
+}
+
+/* Applies the mapping mode: under MM_ANISOTROPIC, logical units scale by viewport / window. */
+static void apply_mapping(Dc *d)
+{
+	if (!gdiplus() || !d->savedTransform)
+		return;
+	gp.SetWorldTransform(d->hdc, d->savedTransform);
+	if (d->mapMode == MM_ANISOTROPIC && d->windowExt.cx && d->windowExt.cy)
+		gp.ScaleWorldTransform(d->hdc, (float)d->viewportExt.cx / d->windowExt.cx, (float)d->viewportExt.cy / d->windowExt.cy, 0);
+}
+
+int SetMapMode(void *hdc, int mode)
+{
+	Dc *d = dc_of(hdc);
+	int old = d->mapMode;
+	/* Leaving MM_TEXT keeps the transform the context had, to scale from and to go back to. */
+	if (old == MM_TEXT && mode != MM_TEXT && gdiplus()) {
+		if (!d->savedTransform)
+			gp.CreateMatrix(&d->savedTransform);
+		gp.GetWorldTransform(hdc, d->savedTransform);
+		d->windowExt.cx = d->windowExt.cy = d->viewportExt.cx = d->viewportExt.cy = 1;
+	}
+	d->mapMode = mode;
+	apply_mapping(d);
+	return old;
+}
+
+BOOL SetWindowExtEx(void *hdc, int x, int y, SIZE *old)
+{
+	Dc *d = dc_of(hdc);
+	if (old)
+		*old = d->windowExt;
+	if (d->mapMode == MM_ANISOTROPIC) {
+		d->windowExt.cx = x;
+		d->windowExt.cy = y;
+		apply_mapping(d);
+	}
+	return 1;
+}
+
+BOOL SetViewportExtEx(void *hdc, int x, int y, SIZE *old)
+{
+	Dc *d = dc_of(hdc);
+	if (old)
+		*old = d->viewportExt;
+	if (d->mapMode == MM_ANISOTROPIC) {
+		d->viewportExt.cx = x;
+		d->viewportExt.cy = y;
+		apply_mapping(d);
+	}
+	return 1;
+}
+
+BOOL DPtoLP(void *hdc, POINT *points, int count)
+{
+	Dc *d = dc_of(hdc);
+	if (d->mapMode != MM_ANISOTROPIC || !d->viewportExt.cx || !d->viewportExt.cy)
+		return 1;
+	for (int i = 0; i < count; i++) {
+		points[i].x = (int)((int64_t)points[i].x * d->windowExt.cx / d->viewportExt.cx);
+		points[i].y = (int)((int64_t)points[i].y * d->windowExt.cy / d->viewportExt.cy);
+	}
+	return 1;
+}
+
+/* ---------- user32 caret ---------- */
+
+static struct { void *hwnd; int width, height, x, y, shown; DWORD blink; } caret = { NULL, 0, 0, 0, 0, 0, 500 };
+
+BOOL CreateCaret(void *hwnd, void *bitmap, int width, int height)
+{
+	caret.hwnd = hwnd;
+	caret.width = width;
+	caret.height = height;
+	caret.shown = 0;
+	return 1;
+}
+
+BOOL DestroyCaret(void) { caret.hwnd = NULL; caret.shown = 0; return 1; }
+BOOL SetCaretPos(int x, int y) { caret.x = x; caret.y = y; return caret.hwnd != NULL; }
+BOOL ShowCaret(void *hwnd) { if (caret.hwnd != hwnd) return 0; caret.shown = 1; return 1; }
+BOOL HideCaret(void *hwnd) { if (caret.hwnd != hwnd) return 0; caret.shown = 0; return 1; }
+BOOL SetCaretBlinkTime(DWORD ms) { caret.blink = ms; return 1; }

@@ -10,6 +10,7 @@ namespace Brinotro.Windows.Forms
     {
         string _text = "";
         int _startAt;
+        int _length;
 
         public TextFindItem(string text)
         {
@@ -36,11 +37,14 @@ namespace Brinotro.Windows.Forms
             }
         }
 
+        /// <summary>
+        /// The last match found, or the place after the last replacement: where the search goes on.
+        /// </summary>
         public int SelectionStart
         {
             get
             {
-                return 0;
+                return _startAt;
             }
         }
 
@@ -48,7 +52,7 @@ namespace Brinotro.Windows.Forms
         {
             get
             {
-                return 0;
+                return _length;
             }
         }
 
@@ -74,14 +78,18 @@ namespace Brinotro.Windows.Forms
             // Remove throws.
             _text = _text.Remove(startAt, length);
             _text = _text.Insert(startAt, replaceWith);
+            _startAt = startAt + replaceWith.Length;
+            _length = 0;
             return true;
         }
 
         /// <summary>
-        /// There is nothing to select in a plain string, so a match is not recorded anywhere.
+        /// A plain string has no selection, so the match is kept as this item's selection.
         /// </summary>
         public void FoundAt(int startAt, int length)
         {
+            _startAt = startAt;
+            _length = length;
         }
     }
 }

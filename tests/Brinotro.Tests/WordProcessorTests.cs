@@ -1,0 +1,125 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using Brinotro.DocumentModel;
+using Brinotro.Windows.Forms;
+using Xunit;
+
+namespace Brinotro.Tests
+{
+	/// <summary>
+	/// The WordProcessor control (003) in a form, driven with keys as a user types them, laying out
+	/// and painting through the GDI stand-in.
+	/// </summary>
+	public class WordProcessorTests : IDisposable
+	{
+		readonly Form _form = new Form { Width = 500, Height = 400 };
+		readonly WordProcessor _wp = new WordProcessor { Dock = DockStyle.Fill };
+
+		public WordProcessorTests()
+		{
+			_form.Controls.Add(_wp);
+			_form.Show();
+			_wp.Focus();
+			Application.DoEvents();
+		}
+
+		public void Dispose()
+		{
+			_form.Dispose();
+		}
+
+		void Type(string text)
+		{
+			foreach (char c in text)
+				Invoke("OnKeyPress", new KeyPressEventArgs(c));
+		}
+
+		void Key(Keys key)
+		{
+			Invoke("OnKeyDown", new KeyEventArgs(key));
+		}
+
+		void Invoke(string method, EventArgs e)
+		{
+			typeof(WordProcessor).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_wp, new object[] { e });
+			Application.DoEvents();
+		}
+
+		[Fact]
+		public void TypedKeysReachTheDocumentAndEnterSplitsAParagraph()
+		{
+			Type("Hello world");
+			Assert.Equal("Hello world", _wp.Text);
+			Key(Keys.Left);
+			Key(Keys.Left);
+			Key(Keys.Enter);
+			Type("!");
+			Assert.Equal("Hello wor\r\n!ld", _wp.Text);
+			Assert.Equal(2, _wp.Document.Paragraphs.Count);
+		}
+
+		[Fact]
+		public void DeleteAndBackspaceRemoveCharactersAndBreaksAndUndoPutsThemBack()
+		{
+			Type("ab");
+			Key(Keys.Enter);
+			Type("cd");
+			Key(Keys.Home);
+			Key(Keys.Back);
+			Assert.Equal("abcd", _wp.Text);
+			Key(Keys.Delete);
+			Assert.Equal("abd", _wp.Text);
+			Key(Keys.Control | Keys.Z);
+			Assert.Equal("abcd", _wp.Text);
+			Key(Keys.Control | Keys.Z);
+			Assert.Equal("ab\r\ncd", _wp.Text);
+			Key(Keys.Control | Keys.Y);
+			Assert.Equal("abcd", _wp.Text);
+		}
+
+		[Fact]
+		public void CopyAndPasteASelection()
+		{
+			Type("one two");
+			Key(Keys.Home);
+			Key(Keys.Shift | Keys.Right);
+			Key(Keys.Shift | Keys.Right);
+			Key(Keys.Shift | Keys.Right);
+			Assert.Equal("one", _wp.Selection.Text);
+			Key(Keys.Control | Keys.C);
+			Key(Keys.End);
+			Assert.True(_wp.Selection.CanPaste);
+			Key(Keys.Control | Keys.V);
+			Assert.Equal("one twoone", _wp.Text);
+		}
+
+		[Fact]
+		public void FindAndReplaceInTheControl()
+		{
+			Type("cat hat cat");
+			TextFindReplace find = new TextFindReplace { FindItem = new WordProcessorFindItem(_wp) };
+			Key(Keys.Control | Keys.Home);
+			Assert.True(find.FindNext("hat") >= 0);
+			Assert.Equal("hat", _wp.Selection.Text);
+			Key(Keys.Home);
+			Assert.Equal(2, find.ReplaceAll("cat", "dog"));
+			Assert.Equal("dog hat dog", _wp.Text);
+		}
+
+		[Fact]
+		public void DocumentSizeAndCaretGrowWithTheText()
+		{
+			Type("x");
+			Size small = _wp.Renderer.Size;
+			Point caret = _wp.Renderer.GetDocumentPositionInformation(_wp.Selection.End).DocumentPoint;
+			Type("xxxxxxxx");
+			Assert.True(_wp.Renderer.GetDocumentPositionInformation(_wp.Selection.End).DocumentPoint.X > caret.X);
+			for (int i = 0; i < 5; i++)
+				Key(Keys.Enter);
+			Assert.True(_wp.Renderer.Size.Height > small.Height);
+			Assert.True(_wp.Renderer.GetDocumentPositionInformation(_wp.Selection.End).DocumentPoint.Y > caret.Y);
+		}
+	}
+}

@@ -280,6 +280,14 @@ namespace Brinotro.Windows.Forms
 			return base.IsInputKey(keyData);
 		}
 
+		/// <summary>
+		/// Every character is text to type, not a mnemonic of the form around.
+		/// </summary>
+		protected override bool IsInputChar(char charCode)
+		{
+			return true;
+		}
+
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
 			base.OnKeyPress(e);

@@ -185,14 +185,14 @@ namespace Brinotro.Tests
 
 			Unblock();
 			File.Delete(Path.Combine(CsuUtilities.DataDirectory, "Logs/Session.log"));
-			using (MainUpdateInstallerForm form = Open(plan, true))
+			using (Process installer = CsuEnvironment.Start("CsuInst.exe", "/d /p=\"" + plan + "\""))
 			{
-				CsuEnvironment.Pump(() => !Busy(form) && ((Button)CsuEnvironment.Get(form, "btnCancel")).Text == "Close");
-				Assert.True(File.Exists(Path.Combine(_env.AppDir, "readme.txt")), Status(form) + "\n" + CsuEnvironment.SessionLog);
+				CsuEnvironment.Pump(() => CsuEnvironment.SessionLog.Contains("Registry Set"));
+				CsuEnvironment.Pump(() => { PressKey("Return"); return installer.WaitForExit(500); });
 			}
 			Assert.DoesNotContain("Download file:", CsuEnvironment.SessionLog);
 			AssertInstalled();
-			File.Delete(plan);
+			Assert.False(File.Exists(plan));
 		}
 
 		[Fact]

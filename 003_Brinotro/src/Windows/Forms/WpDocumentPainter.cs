@@ -345,16 +345,21 @@ namespace Brinotro.Windows.Forms
 			PaintLines(hDC, page.FooterLines, clippingRectangle, ptOffset, normalSel);
 
 			ptOffset = ptStartingOffset;
-			// The body is shifted up by the position of the page's first line within the document,
-			// then down by the header height. This puts the first line directly under the header.
-			ptOffset.Offset(0, -page.FirstLine.ParagraphDisplay.Location.Y + -page.FirstLine.Location.Y + page.GetHeaderHeight());
+			// An empty page, such as one between two page breaks, has no body lines to paint.
+			if (page.FirstLine != null)
+			{
+				// The body is shifted up by the position of the page's first line within the
+				// document, then down by the header height. This puts the first line directly
+				// under the header.
+				ptOffset.Offset(0, -page.FirstLine.ParagraphDisplay.Location.Y + -page.FirstLine.Location.Y + page.GetHeaderHeight());
 
-			// When there is no header and the page begins a paragraph with a top border, the text
-			// is pushed down by that paragraph's inner top padding so it clears the border.
-			if ((page.HeaderLines.LineCount == 0) && (page.FirstLine == page.FirstLine.ParagraphDisplay.FirstLine) && (page.FirstLine.ParagraphDisplay.Paragraph is TextParagraph) && (((TextParagraph)page.FirstLine.ParagraphDisplay.Paragraph).Style.Border.Top.Style != BorderEdgeStyle.None))
-				ptOffset.Offset(0, page.FirstLine.ParagraphDisplay.InnerPadding.Top);
+				// When there is no header and the page begins a paragraph with a top border, the
+				// text is pushed down by that paragraph's inner top padding so it clears the border.
+				if ((page.HeaderLines.LineCount == 0) && (page.FirstLine == page.FirstLine.ParagraphDisplay.FirstLine) && (page.FirstLine.ParagraphDisplay.Paragraph is TextParagraph) && (((TextParagraph)page.FirstLine.ParagraphDisplay.Paragraph).Style.Border.Top.Style != BorderEdgeStyle.None))
+					ptOffset.Offset(0, page.FirstLine.ParagraphDisplay.InnerPadding.Top);
 
-			PaintLines(hDC, page, clippingRectangle, ptOffset, normalSel);
+				PaintLines(hDC, page, clippingRectangle, ptOffset, normalSel);
+			}
 			ptOffset = ptStartingOffset;
 			PaintLines(hDC, page.HeaderLines, clippingRectangle, ptOffset, normalSel);
 		}

@@ -1,0 +1,127 @@
+using System;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Brinotro.Core.Applications;
+using Brinotro.DocumentModel;
+using Brinotro.Windows.Forms;
+using Xunit;
+
+namespace Brinotro.Tests
+{
+	/// <summary>
+	/// 003's other jobs: pagination and printing, find and replace, the message dialog and the
+	/// exception report dialog.
+	/// </summary>
+	public class WindowsFormsTests
+	{
+		[Fact]
+		public void TwoPageBreaksMakeThreePagesThatPrintToAPreview()
+		{
+			WordProcessorDocument document = new WordProcessorDocument();
+			document.Paragraphs.AddLast(new TextParagraph("first"));
+			document.Paragraphs.AddLast(new PageBreak());
+			document.Paragraphs.AddLast(new PageBreak());
+			document.Paragraphs.AddLast(new TextParagraph("third"));
+			document.PageFooter.Paragraphs.AddLast(new TextParagraph("Page {$PageNumber$}"));
+
+			PrintDocument print = new WpDocumentPrintRenderer(document).PrintDocument;
+			PreviewPrintController preview = new PreviewPrintController();
+			print.PrintController = preview;
+			print.Print();
+			Assert.Equal(3, preview.GetPreviewPageInfo().Length);
+		}
+
+		[Fact]
+		public void ReplaceAllReplacesEveryMatchAndStops()
+		{
+			TextFindItem text = new TextFindItem("a cat, a cat, a catalogue");
+			TextFindReplace find = new TextFindReplace { FindItem = text, IsMatchWholeWord = true };
+			Assert.Equal(2, find.ReplaceAll("cat", "dog"));
+			Assert.Equal("a dog, a dog, a catalogue", text.Text);
+
+			using (TextBox box = new TextBox { Text = "Up up UP" })
+			{
+				find = new TextFindReplace { FindItem = new TextBoxFindItem(box), IsMatchCase = true };
+				Assert.Equal(1, find.ReplaceAll("up", "down"));
+				Assert.Equal("Up down UP", box.Text);
+			}
+		}
+
+		[Fact]
+		public void MessageDialogReturnsTheButtonClicked()
+		{
+			System.Windows.Forms.Timer click = new System.Windows.Forms.Timer { Interval = 50 };
+			click.Tick += delegate
+			{
+				Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageDialogForm" && f.Visible);
+				if (dialog == null)
+					return;
+				click.Dispose();
+				((Button)CsuEnvironment.Get(dialog, "buttonTwo")).PerformClick();
+			};
+			click.Start();
+			bool dontAsk = false;
+			MessageDialogButtons answer = MessageDialog.ShowMessage(null, "Save", "Save the changes?", MessageDialogButtons.Yes, MessageDialogButtons.No, MessageDialogButtons.Cancel, MessageDialogIcon.Question, true, "Don't ask again", ref dontAsk);
+			Assert.Equal(MessageDialogButtons.No, answer);
+		}
+
+		static ExceptionReportDialog ReportDialog()
+		{
+			try { throw new InvalidOperationException("broken"); }
+			catch (Exception e) { return new ExceptionReportDialog(e); }
+		}
+
+		[Fact]
+		public void ExceptionReportDialogSavesTheReportAndPostsIt()
+		{
+			string file = Path.GetTempFileName();
+			using (ExceptionReportDialog dialog = ReportDialog())
+			{
+				dialog.ReportMethod = ExceptionReportDialog.SendMethod.File;
+				dialog.ReportFile = file;
+				bool sent = false;
+				dialog.ReportSent += delegate { sent = true; };
+				dialog.Show();
+				CsuEnvironment.Call(dialog, "btnReportError_Click", dialog, EventArgs.Empty);
+				Assert.True(sent);
+			}
+			ExceptionReport report = new ExceptionReport();
+			report.Load(file);
+			File.Delete(file);
+			Assert.Equal("broken", report.Exception.Message);
+
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/report/");
+			listener.Start();
+			string posted = null;
+			Thread server = new Thread(() =>
+			{
+				HttpListenerContext context = listener.GetContext();
+				posted = new StreamReader(context.Request.InputStream).ReadToEnd();
+				context.Response.Close();
+			});
+			server.Start();
+			using (ExceptionReportDialog dialog = ReportDialog())
+			{
+				dialog.ReportMethod = ExceptionReportDialog.SendMethod.Http;
+				dialog.HttpUri = new Uri("http://127.0.0.1:" + port + "/report/");
+				dialog.Show();
+				CsuEnvironment.Call(dialog, "btnReportError_Click", dialog, EventArgs.Empty);
+			}
+			server.Join(10000);
+			listener.Stop();
+			Assert.Contains("EXCEPTIONREPORT", posted);
+			Assert.Contains("broken", posted);
+		}
+	}
+}

@@ -366,11 +366,7 @@ static struct {
 	int (*GetImageGraphicsContext)(void *, void **);
 	int (*DeleteGraphics)(void *);
 	int (*DisposeImage)(void *);
-	int (*GetWorldTransform)(void *, void *);
-	int (*SetWorldTransform)(void *, void *);
 	int (*ScaleWorldTransform)(void *, float, float, int);
-	int (*CreateMatrix)(void **);
-	int (*DeleteMatrix)(void *);
 	void *format;
 } gp;
 
@@ -391,8 +387,7 @@ static int gdiplus(void)
 	GP(GetLineSpacing); GP(DeleteFontFamily); GP(StringFormatGetGenericTypographic);
 	GP(CloneStringFormat); GP(SetStringFormatFlags); GP(GetDpiX); GP(GetDpiY);
 	GP(CreateBitmapFromScan0); GP(GetImageGraphicsContext); GP(DeleteGraphics); GP(DisposeImage);
-	GP(GetWorldTransform); GP(SetWorldTransform); GP(ScaleWorldTransform); GP(CreateMatrix);
-	GP(DeleteMatrix);
+	GP(ScaleWorldTransform);
 #undef GP
 	void *typographic;
 	gp.StringFormatGetGenericTypographic(&typographic);
@@ -441,7 +436,7 @@ typedef struct Dc {
 	int bkMode, mapMode;
 	SIZE windowExt, viewportExt;
 	POINT pos;
-	void *savedTransform;
+	float scaleX, scaleY; /* the mapping's scale applied to the world transform */
 	void *bitmap; /* for GetDC(0) */
 	int screen;
 	struct Dc *next;
@@ -461,6 +456,7 @@ static Dc *dc_of(void *hdc)
 	d->bkMode = 2;
 	d->mapMode = MM_TEXT;
 	d->windowExt.cx = d->windowExt.cy = d->viewportExt.cx = d->viewportExt.cy = 1;
+	d->scaleX = d->scaleY = 1;
 	d->next = dcs;
 	dcs = d;
 	return d;
@@ -472,8 +468,6 @@ static void forget_dc(void *hdc)
 		if ((*p)->hdc == hdc) {
 			Dc *d = *p;
 			*p = d->next;
-			if (d->savedTransform && gdiplus())
-				gp.DeleteMatrix(d->savedTransform);
 			free(d);
 			return;
 		}
@@ -729,26 +723,34 @@ int GetDeviceCaps(void *hdc, int index)
 	return (int)(dpi + 0.5f);
 }
 
-/* Applies the mapping mode: under MM_ANISOTROPIC, logical units scale by viewport / window. */
+/*
+ * Applies the mapping mode: under MM_ANISOTROPIC, logical units scale by viewport / window. The
+ * world transform cannot be read or set while the HDC is out, but it can be scaled, so the
+ * change from the scale applied before is scaled in.
+ */
 static void apply_mapping(Dc *d)
 {
-	if (!gdiplus() || !d->savedTransform)
+	float sx = 1, sy = 1;
+	if (!gdiplus())
 		return;
-	gp.SetWorldTransform(d->hdc, d->savedTransform);
-	if (d->mapMode == MM_ANISOTROPIC && d->windowExt.cx && d->windowExt.cy)
-		gp.ScaleWorldTransform(d->hdc, (float)d->viewportExt.cx / d->windowExt.cx, (float)d->viewportExt.cy / d->windowExt.cy, 0);
+	if (d->mapMode == MM_ANISOTROPIC && d->windowExt.cx && d->windowExt.cy && d->viewportExt.cx && d->viewportExt.cy) {
+		sx = (float)d->viewportExt.cx / d->windowExt.cx;
+		sy = (float)d->viewportExt.cy / d->windowExt.cy;
+	}
+	if (sx != d->scaleX || sy != d->scaleY)
+		gp.ScaleWorldTransform(d->hdc, sx / d->scaleX, sy / d->scaleY, 0);
+	d->scaleX = sx;
+	d->scaleY = sy;
 }
 
 int SetMapMode(void *hdc, int mode)
 {
 	Dc *d = dc_of(hdc);
 	int old = d->mapMode;
-	/* Leaving MM_TEXT keeps the transform the context had, to scale from and to go back to. */
-	if (old == MM_TEXT && mode != MM_TEXT && gdiplus()) {
-		if (!d->savedTransform)
-			gp.CreateMatrix(&d->savedTransform);
-		gp.GetWorldTransform(hdc, d->savedTransform);
+	/* Entering a mapping mode starts from extents of 1, as the context had no scale. */
+	if (old == MM_TEXT && mode != MM_TEXT) {
 		d->windowExt.cx = d->windowExt.cy = d->viewportExt.cx = d->viewportExt.cy = 1;
+		d->scaleX = d->scaleY = 1;
 	}
 	d->mapMode = mode;
 	apply_mapping(d);

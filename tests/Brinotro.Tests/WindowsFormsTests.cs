@@ -34,7 +34,11 @@ namespace Brinotro.Tests
 			PreviewPrintController preview = new PreviewPrintController();
 			print.PrintController = preview;
 			print.Print();
-			Assert.Equal(3, preview.GetPreviewPageInfo().Length);
+			PreviewPageInfo[] pages = preview.GetPreviewPageInfo();
+			Assert.Equal(3, pages.Length);
+			// The first page shows its text, drawn through the GDI calls.
+			using (System.Drawing.Bitmap first = new System.Drawing.Bitmap(pages[0].Image))
+				Assert.Contains(Enumerable.Range(0, first.Height / 4).SelectMany(y => Enumerable.Range(0, first.Width).Select(x => first.GetPixel(x, y))), c => c.R < 128);
 		}
 
 		[Fact]

@@ -757,30 +757,29 @@ int SetMapMode(void *hdc, int mode)
 	return old;
 }
 
-BOOL SetWindowExtEx(void *hdc, int x, int y, SIZE *old)
+/* Sets the window or viewport extent; only MM_ANISOTROPIC takes it, as in GDI. */
+static BOOL set_extent(Dc *d, SIZE *extent, int x, int y, SIZE *old)
 {
-	Dc *d = dc_of(hdc);
 	if (old)
-		*old = d->windowExt;
+		*old = *extent;
 	if (d->mapMode == MM_ANISOTROPIC) {
-		d->windowExt.cx = x;
-		d->windowExt.cy = y;
+		extent->cx = x;
+		extent->cy = y;
 		apply_mapping(d);
 	}
 	return 1;
 }
 
+BOOL SetWindowExtEx(void *hdc, int x, int y, SIZE *old)
+{
+	Dc *d = dc_of(hdc);
+	return set_extent(d, &d->windowExt, x, y, old);
+}
+
 BOOL SetViewportExtEx(void *hdc, int x, int y, SIZE *old)
 {
 	Dc *d = dc_of(hdc);
-	if (old)
-		*old = d->viewportExt;
-	if (d->mapMode == MM_ANISOTROPIC) {
-		d->viewportExt.cx = x;
-		d->viewportExt.cy = y;
-		apply_mapping(d);
-	}
-	return 1;
+	return set_extent(d, &d->viewportExt, x, y, old);
 }
 
 BOOL DPtoLP(void *hdc, POINT *points, int count)

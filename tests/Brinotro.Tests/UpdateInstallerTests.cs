@@ -53,6 +53,7 @@ namespace Brinotro.Tests
 			Assert.True(File.Exists(Path.Combine(_env.AppDir, "readme.txt")), CsuEnvironment.SessionLog);
 			Assert.Equal(UpdateServerFixture.Text, File.ReadAllText(Path.Combine(_env.AppDir, "editor.txt")));
 			Assert.Equal(UpdateServerFixture.Readme, File.ReadAllText(Path.Combine(_env.AppDir, "readme.txt")));
+			Assert.True(File.Exists(Path.Combine(_env.AppDir, "setup-ran.txt")));
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\BrinotroTests\" + _env.Server.Edition.Guid))
 				Assert.Equal("2025", key.GetValue("Installed"));
 			Registry.CurrentUser.DeleteSubKeyTree(@"Software\BrinotroTests");

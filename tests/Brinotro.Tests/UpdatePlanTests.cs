@@ -71,9 +71,9 @@ namespace Brinotro.Tests
 			{
 				Assert.Equal(UpdatePlanResult.Success, plan.PerformInitialize(new ConnectionProvider(), null));
 				Assert.Equal(UpdatePlanPhase.Initialize, plan.LastCompletedPhase);
-				Assert.Equal(new[] { "editor.txt", "readme.txt" }, Files(plan));
+				Assert.Equal(new[] { "editor.txt", "readme.txt", "setup.sh" }, Files(plan));
 				Assert.Equal(UpdatePlanResult.Success, plan.PerformInitialize(new ConnectionProvider(), null));
-				Assert.Equal(2, Files(plan).Length);
+				Assert.Equal(3, Files(plan).Length);
 			}
 			finally
 			{

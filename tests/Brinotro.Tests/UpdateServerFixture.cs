@@ -34,6 +34,12 @@ namespace Brinotro.Tests
 			Edition.Date = EditionDate;
 			Edition.Files.Add(MakeFile(project, "editor.txt", Text, true));
 			Edition.Files.Add(MakeFile(project, "readme.txt", Readme, false));
+			// The edition runs a setup script once it is installed.
+			UpdateEditionFile setup = MakeFile(project, "setup.sh", "echo ran > \"$(dirname \"$0\")/setup-ran.txt\"\n", false);
+			setup.ExecuteAfterDownload = true;
+			setup.ExecuteFileName = "/bin/sh";
+			setup.ExecuteCommandLineArgs = "setup.sh";
+			Edition.Files.Add(setup);
 			Edition.Registry.Add(new RegistryValueSettings { Hive = Brinotro.SoftwareUpdate.Model.RegistryHive.CurrentUser, Action = RegistryAction.Set, KeyPath = @"Software\BrinotroTests\" + Edition.Guid, Name = "Installed", ValueType = RegistryValueType.String, Value = "2025" });
 			UpdateEditionSerializer.SaveToFile(Edition, Path.Combine(project, "edition1.xml"));
 

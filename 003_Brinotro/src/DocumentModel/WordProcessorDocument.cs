@@ -27,7 +27,6 @@ namespace Brinotro.DocumentModel
 		private bool _uniformNumberSpacing = true;
 		private OutlineLevelFormats _bulletingFormats = OutlineLevelFormats.DefaultBulletingFormats;
 		private OutlineLevelFormats _numberingFormats = OutlineLevelFormats.DefaultNumberingFormats;
-		private int _changeDepth;
 
 		public WordProcessorDocument()
 		{
@@ -101,25 +100,15 @@ namespace Brinotro.DocumentModel
 		}
 
 		/// <summary>
-		/// Starts a batch of changes; calls nest, and EndChange ends one.
+		/// Starts a batch of changes, which EndChange ends. The document raises its events as each
+		/// change happens, so a batch needs no more than the bracket.
 		/// </summary>
 		public void BeginChange()
 		{
-			_changeDepth++;
 		}
 
 		public void EndChange()
 		{
-			if (_changeDepth > 0)
-				_changeDepth--;
-		}
-
-		/// <summary>
-		/// Whether a batch of changes is open.
-		/// </summary>
-		public bool IsChanging
-		{
-			get { return _changeDepth > 0; }
 		}
 
 		#endregion

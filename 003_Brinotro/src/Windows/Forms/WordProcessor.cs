@@ -138,16 +138,6 @@ namespace Brinotro.Windows.Forms
 			_redo.Clear();
 		}
 
-		public bool CanUndo
-		{
-			get { return _undo.Count > 0; }
-		}
-
-		public bool CanRedo
-		{
-			get { return _redo.Count > 0; }
-		}
-
 		public void Undo()
 		{
 			if (_undo.Count == 0)

@@ -85,8 +85,15 @@ namespace WordPad
 
 		void PrintPreview()
 		{
-			using (PrintPreviewDialog dialog = new PrintPreviewDialog { Document = new WpDocumentPrintRenderer(_wp.Document).PrintDocument })
-				dialog.ShowDialog(this);
+			try
+			{
+				using (PrintPreviewDialog dialog = new PrintPreviewDialog { Document = new WpDocumentPrintRenderer(_wp.Document).PrintDocument })
+					dialog.ShowDialog(this);
+			}
+			catch (System.Drawing.Printing.InvalidPrinterException ex)
+			{
+				MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+			}
 		}
 
 		[STAThread]

@@ -106,15 +106,29 @@ namespace Brinotro.Tests
 		/// </summary>
 		public static void WhenShown<T>(Action<T> action) where T : Form
 		{
+			WhenShown(f => f is T, f => action((T)f));
+		}
+
+		/// <summary>
+		/// The same for a form of a type the tests cannot name, such as Windows Forms' own message
+		/// box, matched by its type name.
+		/// </summary>
+		public static void WhenShown(string typeName, Action<Form> action)
+		{
+			WhenShown(f => f.GetType().Name == typeName, action);
+		}
+
+		private static void WhenShown(Func<Form, bool> match, Action<Form> action)
+		{
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
 			timer.Tick += delegate
 			{
 				foreach (Form f in Application.OpenForms)
 				{
-					if (f is T && f.Visible)
+					if (match(f) && f.Visible)
 					{
-						timer.Stop();
-						action((T)f);
+						timer.Dispose();
+						action(f);
 						return;
 					}
 				}

@@ -65,17 +65,11 @@ namespace Brinotro.Tests
 		static Func<string> CloseMessageBox()
 		{
 			string text = null;
-			Timer timer = new Timer { Interval = 50 };
-			timer.Tick += delegate
+			CsuEnvironment.WhenShown("MessageBoxForm", box =>
 			{
-				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
-				if (box == null)
-					return;
-				timer.Dispose();
 				text = (string)CsuEnvironment.Get(box, "msgbox_text");
 				box.Close();
-			};
-			timer.Start();
+			});
 			return () => text;
 		}
 

@@ -60,16 +60,7 @@ namespace Brinotro.Tests
 		[Fact]
 		public void MessageDialogReturnsTheButtonClicked()
 		{
-			System.Windows.Forms.Timer click = new System.Windows.Forms.Timer { Interval = 50 };
-			click.Tick += delegate
-			{
-				Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageDialogForm" && f.Visible);
-				if (dialog == null)
-					return;
-				click.Dispose();
-				((Button)CsuEnvironment.Get(dialog, "buttonTwo")).PerformClick();
-			};
-			click.Start();
+			CsuEnvironment.WhenShown("MessageDialogForm", dialog => ((Button)CsuEnvironment.Get(dialog, "buttonTwo")).PerformClick());
 			bool dontAsk = false;
 			MessageDialogButtons answer = MessageDialog.ShowMessage(null, "Save", "Save the changes?", MessageDialogButtons.Yes, MessageDialogButtons.No, MessageDialogButtons.Cancel, MessageDialogIcon.Question, true, "Don't ask again", ref dontAsk);
 			Assert.Equal(MessageDialogButtons.No, answer);

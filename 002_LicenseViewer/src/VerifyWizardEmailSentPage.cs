@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Brinotro.Core.Applications;
 
 namespace LicenseViewer
 {

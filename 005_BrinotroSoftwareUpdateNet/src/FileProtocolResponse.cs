@@ -146,6 +146,13 @@ namespace Brinotro.SoftwareUpdate.Net
 					bytesToRead = (int)(receivedFileSize - bytesProcessed);
 				}
 				bytesRead = reader.Read(buffer, 0, bytesToRead);
+				// A zero read only means no data yet, unless the connection has been closed.
+				if (bytesRead == 0 && !reader.IsConnected)
+				{
+					Error = ProtocolError.ProtocolError;
+					ErrorMessage = "Unexpected end of response data";
+					break;
+				}
 				bytesProcessed += bytesRead;
 				if (bytesRead > 0)
 				{

@@ -25,6 +25,14 @@ namespace Brinotro.SoftwareUpdate.Net
 		}
 
 		/// <summary>
+		/// False once the connection has been closed on this side.
+		/// </summary>
+		public bool IsConnected
+		{
+			get { return _socket.Connected; }
+		}
+
+		/// <summary>
 		/// Wait until there is data in the input stream
 		/// </summary>
 		private void WaitForAvailableData()

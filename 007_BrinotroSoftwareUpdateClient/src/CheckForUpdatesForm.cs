@@ -326,8 +326,8 @@ namespace Brinotro.SoftwareUpdate.Client {
                     lvUpdateItems.Items.Add(li);
                 }
                 
-                // Show unavailable updates last
-                if (_updateChecker.UpdatesAreUnavailable) {
+                // Show unavailable updates last, when the options ask for them
+                if (_updateChecker.UpdatesAreUnavailable && UpdateCheckApplication.Settings.ShowUnavailableUpdates) {
                     // The warning panel appears only if at least one unavailable item survives the
                     // ignored-list filter.
                     int numUnavailUpdates = 0;
@@ -407,7 +407,8 @@ namespace Brinotro.SoftwareUpdate.Client {
 
         /// <summary>
         /// ItemCheck fires before the check state changes, so forcing NewValue back to Unchecked
-        /// keeps greyed (unavailable) items from ever being ticked. An item counts as disabled only
+        /// keeps greyed (unavailable) items from being ticked; a click that Mono's ListView ticks
+        /// anyway is undone in ItemChecked. An item counts as disabled only
         /// by its ForeColor matching __DISABLED_ITEM_COLOR, so that colour must stay unique to
         /// unavailable rows.
         /// </summary>
@@ -474,6 +475,10 @@ namespace Brinotro.SoftwareUpdate.Client {
         /// the install button disabled.
         /// </summary>
         private void lvUpdateItems_ItemChecked(object sender, ItemCheckedEventArgs e) {
+            if (e.Item.Checked && e.Item.ForeColor == __DISABLED_ITEM_COLOR) {
+                e.Item.Checked = false;
+                return;
+            }
             try {
                 btnInstallUpdates.Enabled = lvUpdateItems.CheckedItems.Count > 0;
                 

@@ -6,20 +6,9 @@ namespace Brinotro.SoftwareUpdate.Client
 	public delegate void UpdateStatusEventHandler(object sender, UpdateStatusEventArgs e);
 
 	/// <summary>
-	/// Carries the update checker's new status.
+	/// Event data for UpdateStatusEventHandler; it carries nothing more than EventArgs.
 	/// </summary>
 	public class UpdateStatusEventArgs : System.EventArgs
 	{
-		private CheckForUpdatesForm.UpdateStatus _status;
-
-		public UpdateStatusEventArgs(CheckForUpdatesForm.UpdateStatus status)
-		{
-			_status = status;
-		}
-
-		public CheckForUpdatesForm.UpdateStatus Status
-		{
-			get { return _status; }
-		}
 	}
 }

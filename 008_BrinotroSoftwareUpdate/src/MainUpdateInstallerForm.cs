@@ -99,8 +99,10 @@ namespace Brinotro.SoftwareUpdate {
             lblStatusHeader.Text = "Updates Completed";
             progbarStatus.Visible = false;
             btnHide.Visible = false;
-            // When a reboot is needed, Cancel is hidden so only the restart choices remain.
+            // When a reboot is needed, Cancel is hidden so only the restart choices remain, on its
+            // row: Mono does not move hidden anchored buttons when HideCommercial shrinks the form.
             if (_requiresReboot) {
+                btnRestartNow.Top = btnRestartLater.Top = btnCancel.Top;
                 btnCancel.Visible = false;
                 btnRestartLater.Visible = true;
                 btnRestartNow.Visible = true;

@@ -17,9 +17,10 @@
  *                           file, stored as sent (gzip where the edition says so)
  *
  * An edition is offered when it is enabled, newer than the version or date the client reports
- * and available to it (UpdateProjectEdition.IsAvailableTo). It is offered as unavailable when it
- * requires licence codes and the client's licence summary holds none of them. NOTIFYLICENSE is
- * answered as a licensing server that refuses (LicenseRejected): no code is ever handed out.
+ * and available to it (UpdateProjectEdition.IsAvailableTo). As the stand-in of a licensing
+ * server it always refuses: an edition that requires licence codes is always offered as
+ * unavailable, whatever licences the client's summary lists, and NOTIFYLICENSE is answered with
+ * LicenseRejected, so no code is ever handed out.
  */
 using System;
 using System.Collections.Generic;
@@ -42,7 +43,6 @@ namespace CsuServer
 		static readonly Version TcpProtocol = new Version(1, 2);
 
 		readonly string _root;
-		readonly Dictionary<string, string> _licenseSummaries = new Dictionary<string, string>();
 
 		public Program(string root)
 		{
@@ -114,18 +114,10 @@ namespace CsuServer
 
 		/// <summary>
 		/// The editions newer than the reported values (a Version or a DateTime each); with no
-		/// value reported, every enabled edition.
+		/// value reported, every enabled edition. Those that require licence codes are unavailable.
 		/// </summary>
-		List<UpdateEditionInfo> AvailableEditions(Project project, List<object> reported, string licenseSummary)
+		List<UpdateEditionInfo> AvailableEditions(Project project, List<object> reported)
 		{
-			List<string> ownedCodes = new List<string>();
-			foreach (string line in (licenseSummary ?? "").Split('\n'))
-			{
-				string[] parts = line.Split('|');
-				if (parts.Length > 1)
-					ownedCodes.Add(parts[1].Trim());
-			}
-
 			List<UpdateEditionInfo> result = new List<UpdateEditionInfo>();
 			foreach (UpdateProjectEdition edition in Editions(project))
 			{
@@ -133,8 +125,7 @@ namespace CsuServer
 				bool newer = current == null || (current is DateTime ? (DateTime)current < edition.Date : (Version)current < edition.Version);
 				if (!edition.IsEnabled || !newer || (current != null && !edition.IsAvailableTo(current)))
 					continue;
-				string[] required = (edition.RequiredLicenseCodes ?? "").Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
-				result.Add(UpdateEditionInfo.FromUpdateProjectEdition(edition, required.Length > 0 && !Array.Exists(required, ownedCodes.Contains)));
+				result.Add(UpdateEditionInfo.FromUpdateProjectEdition(edition, (edition.RequiredLicenseCodes ?? "").Trim(' ', ',', ';').Length > 0));
 			}
 			return result;
 		}
@@ -167,7 +158,6 @@ namespace CsuServer
 				using (StreamReader reader = new StreamReader(context.Request.InputStream))
 					body = reader.ReadToEnd();
 				NameValueCollection form = HttpUtility.ParseQueryString(body);
-				Cookie cookie = context.Request.Cookies["CsuSession"];
 				string command = context.Request.Url.AbsolutePath.TrimEnd('/');
 				command = command.Substring(command.LastIndexOf('/') + 1);
 				Project project = LoadProject(form["ProjectName"]);
@@ -175,10 +165,7 @@ namespace CsuServer
 				switch (command)
 				{
 					case "startsession":
-						string session = Guid.NewGuid().ToString("N");
-						lock (_licenseSummaries)
-							_licenseSummaries[session] = form["LicenseSummary"];
-						response.Cookies.Add(new Cookie("CsuSession", session, "/"));
+						response.Cookies.Add(new Cookie("CsuSession", Guid.NewGuid().ToString("N"), "/"));
 						WriteHttp(response, ProtocolError.NoError, null, new List<string> { HttpProtocol.ToString(), ServerVersion.ToString(), form["SessionMode"] == "Test" ? "Test" : "Standard" });
 						break;
 					case "projectdetails":
@@ -212,12 +199,8 @@ namespace CsuServer
 						if (form["CurrentDateTime"] != null)
 							reported.Add(DateTime.Parse(form["CurrentDateTime"]));
 						reported.RemoveAll(v => v == null);
-						string summary = null;
-						if (cookie != null)
-							lock (_licenseSummaries)
-								_licenseSummaries.TryGetValue(cookie.Value, out summary);
 						AvailableEditionsResponse editions = new AvailableEditionsResponse();
-						editions.AvailableEditions.AddRange(AvailableEditions(project, reported, summary));
+						editions.AvailableEditions.AddRange(AvailableEditions(project, reported));
 						string rendered = RenderOverTcp(editions, HttpProtocol);
 						WriteHttpBody(response, rendered.Substring(rendered.StartsWith("OK ") ? 3 : 2));
 						break;
@@ -244,9 +227,6 @@ namespace CsuServer
 						data.WriteTo(response.OutputStream);
 						break;
 					case "endsession":
-						if (cookie != null)
-							lock (_licenseSummaries)
-								_licenseSummaries.Remove(cookie.Value);
 						break;
 					default:
 						response.StatusCode = 404;
@@ -363,7 +343,6 @@ namespace CsuServer
 				NetworkStream stream = client.GetStream();
 				NetworkReader reader = new NetworkReader(client.Client);
 				Project project = null;
-				string summary = null;
 				try
 				{
 					while (true)
@@ -373,10 +352,7 @@ namespace CsuServer
 						if (command is GoodbyeCommand)
 							return;
 						else if (command is ClientGreetingCommand)
-						{
-							summary = ((ClientGreetingCommand)command).LicenseSummary;
 							response = new ClientGreetingResponse { ProtocolVersion = TcpProtocol, ServerVersion = ServerVersion, Mode = ((ClientGreetingCommand)command).Mode };
-						}
 						else if (command is SelectProjectCommand)
 						{
 							project = LoadProject(((SelectProjectCommand)command).ProjectName);
@@ -397,7 +373,7 @@ namespace CsuServer
 						{
 							AvailableEditionsCommand available = (AvailableEditionsCommand)command;
 							AvailableEditionsResponse editions = new AvailableEditionsResponse();
-							editions.AvailableEditions.AddRange(AvailableEditions(project, new List<object> { available.CurrentVersion, available.CurrentDate }, summary));
+							editions.AvailableEditions.AddRange(AvailableEditions(project, new List<object> { available.CurrentVersion, available.CurrentDate }));
 							response = editions;
 						}
 						else if (command is EditionDetailsCommand || command is EditionFileCommand)

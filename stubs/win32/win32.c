@@ -32,7 +32,6 @@
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <dlfcn.h>
-#include <errno.h>
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -43,10 +42,6 @@
 typedef int BOOL;
 typedef uint32_t DWORD;
 
-static __thread DWORD last_error;
-
-#define ERROR_FILE_NOT_FOUND 2
-#define ERROR_ALREADY_EXISTS 183
 #define MOVEFILE_REPLACE_EXISTING 1
 #define MOVEFILE_DELAY_UNTIL_REBOOT 4
 
@@ -54,9 +49,7 @@ static __thread DWORD last_error;
 
 void *LoadLibrary(const char *fileName)
 {
-	void *h = dlopen(fileName, RTLD_NOW);
-	last_error = h ? 0 : ERROR_FILE_NOT_FOUND;
-	return h;
+	return dlopen(fileName, RTLD_NOW);
 }
 
 BOOL FreeLibrary(void *module)
@@ -109,10 +102,8 @@ static BOOL record(const char *fileName, const char *format, ...)
 	own_folder(path, sizeof path - 64);
 	strcat(path, fileName);
 	FILE *f = fopen(path, "a");
-	if (!f) {
-		last_error = ERROR_FILE_NOT_FOUND;
+	if (!f)
 		return 0;
-	}
 	va_list args;
 	va_start(args, format);
 	vfprintf(f, format, args);
@@ -125,20 +116,9 @@ BOOL MoveFileEx(const char *existing, const char *newName, DWORD flags)
 {
 	if (flags & MOVEFILE_DELAY_UNTIL_REBOOT)
 		return record("pending-file-renames.txt", "%s\t%s\n", existing, newName ? newName : "");
-	if (!(flags & MOVEFILE_REPLACE_EXISTING) && newName && access(newName, F_OK) == 0) {
-		last_error = ERROR_ALREADY_EXISTS;
+	if (!(flags & MOVEFILE_REPLACE_EXISTING) && newName && access(newName, F_OK) == 0)
 		return 0;
-	}
-	if ((newName ? rename(existing, newName) : remove(existing)) != 0) {
-		last_error = errno == ENOENT ? ERROR_FILE_NOT_FOUND : (DWORD)errno;
-		return 0;
-	}
-	return 1;
-}
-
-long GetLastError(void)
-{
-	return last_error;
+	return (newName ? rename(existing, newName) : remove(existing)) == 0;
 }
 
 /* ---------- user32 ---------- */

@@ -111,14 +111,14 @@ namespace Brinotro.Tests
 
 		/// <summary>
 		/// The same for a form of a type the tests cannot name, such as Windows Forms' own message
-		/// box, matched by its type name.
+		/// box, matched by its type name. Disposing the timer returned stops the wait.
 		/// </summary>
-		public static void WhenShown(string typeName, Action<Form> action)
+		public static System.Windows.Forms.Timer WhenShown(string typeName, Action<Form> action)
 		{
-			WhenShown(f => f.GetType().Name == typeName, action);
+			return WhenShown(f => f.GetType().Name == typeName, action);
 		}
 
-		private static void WhenShown(Func<Form, bool> match, Action<Form> action)
+		private static System.Windows.Forms.Timer WhenShown(Func<Form, bool> match, Action<Form> action)
 		{
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
 			timer.Tick += delegate
@@ -134,6 +134,7 @@ namespace Brinotro.Tests
 				}
 			};
 			timer.Start();
+			return timer;
 		}
 
 		public static object Get(object target, string name)

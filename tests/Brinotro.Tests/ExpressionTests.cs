@@ -22,9 +22,11 @@ namespace Brinotro.Tests
 		[Fact]
 		public void FieldExpressionIsEvaluated()
 		{
-			Assert.Equal("42", new ExpressionEvaluator().Evaluate("%A% * 2", Fields("A", 21)).AsString());
-			Assert.Equal("ab", new ExpressionEvaluator().Evaluate("%A% & \"b\"", Fields("A", "a")).AsString());
-			Assert.True(new ExpressionEvaluator().Evaluate("%A% > 1 and %A% < 3", Fields("A", 2)).AsBoolean());
+			// One evaluator for all three: each Evaluate starts a new parse.
+			ExpressionEvaluator e = new ExpressionEvaluator();
+			Assert.Equal("42", e.Evaluate("%A% * 2", Fields("A", 21)).AsString());
+			Assert.Equal("ab", e.Evaluate("%A% & \"b\"", Fields("A", "a")).AsString());
+			Assert.True(e.Evaluate("%A% > 1 and %A% < 3", Fields("A", 2)).AsBoolean());
 		}
 
 		[Fact]

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
 using Brinotro.Core.Applications;
@@ -145,10 +144,7 @@ namespace Brinotro.Tests
 		public void EmailRequestArrivesWithTheProductCodeAndLicenceIdentifier()
 		{
 			string mail = Path.Combine(Path.GetTempPath(), "mail-" + Guid.NewGuid().ToString("N"));
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			int port = ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
+			int port = UpdateServerFixture.FreePort();
 			new SmtpSink.Program(mail).Start(port);
 
 			string bin = CsuEnvironment.BinDir;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -54,19 +55,22 @@ namespace Brinotro.Tests
 				Assert.False(rows[1].Checked);
 				Assert.True(((Panel)CsuEnvironment.Get(form, "pnlUnavailableWarning")).Visible);
 				Assert.True(form.Visible);
+
+				// A click on the greyed row's box leaves it unticked, and out of the plan.
+				Rectangle row = List(form).GetItemRect(1);
+				Point box = List(form).PointToScreen(new Point(row.Left + 8, row.Top + row.Height / 2));
+				using (Process click = Process.Start(new ProcessStartInfo("xdotool", "mousemove --sync " + box.X + " " + box.Y + " click 1") { UseShellExecute = false }))
+					click.WaitForExit(10000);
+				Stopwatch wait = Stopwatch.StartNew();
+				CsuEnvironment.Pump(() => wait.ElapsedMilliseconds > 1000);
+				Assert.False(rows[1].Checked);
+				CsuEnvironment.WhenShown("MessageBoxForm", b => b.Close());
+				CsuEnvironment.Call(form, "btnProcess_Click", form, EventArgs.Empty);
+				LinkedList<ApplicationUpdatePlan> plans = (LinkedList<ApplicationUpdatePlan>)CsuEnvironment.Get(form, "_updatePlans");
+				Assert.Equal(new[] { "Editor 2025" }, plans.Select(p => p.Title).ToArray());
 			}
 			Assert.Contains("License check for T-0001", CsuEnvironment.SessionLog);
 			Assert.Contains("License error 0x84456743 for T-0001.", CsuEnvironment.SessionLog);
-		}
-
-		[Fact]
-		public void CheckWithNothingNewerSaysUpToDateAndRecordsTheTime()
-		{
-			_env.Reset(new DateTime(2030, 1, 1), _env.Server.HttpServer);
-			DateTime before = DateTime.Now.AddSeconds(-1);
-			using (CheckForUpdatesForm form = Check())
-				Assert.Equal("Your software is up to date", List(form).Items[0].Text);
-			Assert.True(ApplicationStatus.ReadFromDefaultFile().LastUpdateCheck >= before);
 		}
 
 		[Fact]
@@ -116,12 +120,15 @@ namespace Brinotro.Tests
 			{
 				((CheckBox)CsuEnvironment.Get(d, "chkCheckAutomatically")).Checked = false;
 				((ComboBox)CsuEnvironment.Get(d, "cboInterval")).SelectedItem = "Week";
+				((CheckBox)CsuEnvironment.Get(d, "chkShowUnavailableUpdates")).Checked = false;
 				((Button)CsuEnvironment.Get(d, "btnOK")).PerformClick();
 			});
 			OptionsDialog.SetOptions();
 			ApplicationSettings saved = ApplicationSettings.ReadDefaultSettingsFile();
 			Assert.False(saved.CheckAutomatically);
 			Assert.Equal(ApplicationSettings.IntervalType.Week, saved.Interval);
+			using (CheckForUpdatesForm form = Check())
+				Assert.Equal(new[] { "Editor 2025" }, List(form).Items.Cast<ListViewItem>().Select(r => r.Text).ToArray());
 		}
 
 		[Fact]

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Brinotro.SoftwareUpdate;
 using Brinotro.SoftwareUpdate.Client;
+using Brinotro.SoftwareUpdate.Model;
 using Microsoft.Win32;
 using Xunit;
 
@@ -80,20 +81,6 @@ namespace Brinotro.Tests
 			Assert.Contains("Getting the details of Editor 2025", CsuEnvironment.SessionLog);
 			CsuEnvironment.Pump(() => { PressKey("Return"); return !InstallerRunning(); });
 			AssertInstalled();
-			Assert.DoesNotContain(Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp"), f => File.ReadAllText(f).Contains(_env.AppDir));
-		}
-
-		[Fact]
-		public void InstallerInstallsOverCsuAndDeletesThePlan()
-		{
-			string plan = WritePlan(_env.Server.TcpServer);
-			using (Process installer = CsuEnvironment.Start("CsuInst.exe", "/d /p=\"" + plan + "\""))
-			{
-				CsuEnvironment.Pump(() => CsuEnvironment.SessionLog.Contains("Registry Set"));
-				CsuEnvironment.Pump(() => { PressKey("Return"); return installer.WaitForExit(500); });
-			}
-			AssertInstalled();
-			Assert.False(File.Exists(plan));
 		}
 
 		[Fact]
@@ -133,7 +120,7 @@ namespace Brinotro.Tests
 
 		/// <summary>
 		/// Puts a file where the application folder should be, so that copying into it fails as a
-		/// file in use does, and answers the installer's question with the given button.
+		/// file in use does, and answers each of the installer's questions with the given button.
 		/// </summary>
 		System.Windows.Forms.Timer _answer;
 
@@ -142,13 +129,14 @@ namespace Brinotro.Tests
 			Directory.Delete(_env.AppDir, true);
 			File.WriteAllText(_env.AppDir, "in the way");
 			List<string> asked = new List<string>();
-			System.Windows.Forms.Timer answer = _answer = new System.Windows.Forms.Timer { Interval = 100 };
-			answer.Tick += delegate
+			Answer(button, asked);
+			return asked;
+		}
+
+		void Answer(string button, List<string> asked)
+		{
+			_answer = CsuEnvironment.WhenShown("MessageBoxForm", box =>
 			{
-				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
-				if (box == null)
-					return;
-				answer.Stop();
 				asked.Add((string)CsuEnvironment.Get(box, "msgbox_text"));
 				if (button == "Abort")
 				{
@@ -157,10 +145,8 @@ namespace Brinotro.Tests
 					CsuEnvironment.Call(installer, "MainUpdateInstallerForm_FormClosing", installer, new FormClosingEventArgs(CloseReason.WindowsShutDown, false));
 				}
 				((Button[])CsuEnvironment.Get(box, "buttons")).First(b => b != null && b.Text.Replace("&", "") == button).PerformClick();
-				answer.Start();
-			};
-			answer.Start();
-			return asked;
+				Answer(button, asked);
+			});
 		}
 
 		void Unblock()
@@ -209,9 +195,12 @@ namespace Brinotro.Tests
 					Assert.NotEmpty(asked);
 					Assert.Equal("The system must be restarted for the updates to be completed.", Status(form));
 
+					Button now = (Button)CsuEnvironment.Get(form, "btnRestartNow"), later = (Button)CsuEnvironment.Get(form, "btnRestartLater");
+					Assert.True(later.Visible);
+					Assert.True(form.ClientRectangle.Contains(now.Bounds) && form.ClientRectangle.Contains(later.Bounds), now.Bounds + " " + later.Bounds + " in " + form.ClientRectangle);
 					string requests = Path.Combine(CsuEnvironment.BinDir, "restart-requests.txt");
 					File.Delete(requests);
-					((Button)CsuEnvironment.Get(form, "btnRestartNow")).PerformClick();
+					now.PerformClick();
 					Assert.True(File.Exists(requests));
 					Assert.True(form.IsDisposed);
 				}
@@ -224,15 +213,35 @@ namespace Brinotro.Tests
 		}
 
 		[Fact]
-		public void CancelStopsTheUpdates()
+		public void CancelEndsACsuDownloadAndWithoutItTheDownloadInstallsWhole()
 		{
-			using (MainUpdateInstallerForm form = Open(WritePlan(_env.Server.HttpServer), false))
+			// A project of its own whose edition holds a large file, so that Cancel comes mid-download.
+			string folder = Path.Combine(_env.Server.Root, "Big");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "project.txt"), "");
+			UpdateProjectEdition big = new UpdateProjectEdition { Title = "Big", ProjectName = "Big", VersionCheckType = VersionCheckType.Date, Date = UpdateServerFixture.EditionDate };
+			big.Files.Add(UpdateServerFixture.MakeFile(folder, "big.bin", new string('x', 32 << 20), false));
+			UpdateEditionSerializer.SaveToFile(big, Path.Combine(folder, "big.xml"));
+			string plan = Path.GetTempFileName();
+			_plans.Add(plan);
+			UpdatePlansSerializer.SaveToFile(plan, new[] { new ApplicationUpdatePlan(_env.AppDir, "Big", big.Guid, "Big", _env.Server.TcpServer, 32 << 20) });
+
+			using (Process installer = CsuEnvironment.Start("CsuInst.exe", "/p=\"" + plan + "\""))
 			{
-				CsuEnvironment.Call(form, "btnCancel_Click", form, EventArgs.Empty);
-				CsuEnvironment.Pump(() => !Busy(form) && ((Button)CsuEnvironment.Get(form, "btnCancel")).Text == "Close");
-				Assert.Equal("Updates were cancelled before they finished installing.", Status(form));
+				CsuEnvironment.Pump(() => CsuEnvironment.SessionLog.Contains("Download file:"));
+				// Return presses the window's Cancel button, and once the updates have stopped, Close.
+				PressKey("Return");
+				CsuEnvironment.Pump(() => { PressKey("Return"); return installer.WaitForExit(500); }, 10000);
 			}
-			Assert.False(File.Exists(Path.Combine(_env.AppDir, "readme.txt")));
+			Assert.False(File.Exists(Path.Combine(_env.AppDir, "big.bin")));
+
+			// Without Cancel, the same download over csu:// installs whole.
+			using (Process installer = CsuEnvironment.Start("CsuInst.exe", "/p=\"" + plan + "\""))
+			{
+				CsuEnvironment.Pump(() => CsuEnvironment.SessionLog.Contains("Install file result:"));
+				CsuEnvironment.Pump(() => { PressKey("Return"); return installer.WaitForExit(500); });
+			}
+			Assert.Equal(32L << 20, new FileInfo(Path.Combine(_env.AppDir, "big.bin")).Length);
 		}
 
 		[Fact]

@@ -11,8 +11,8 @@ namespace Brinotro.Tests
 {
 	/// <summary>
 	/// A folder of update projects served by stubs/CsuServer on loopback: project "Editor" with one
-	/// edition (by date) holding a gzip file, a plain file and a registry setting, and a second
-	/// edition that requires a licence code.
+	/// edition (by date) that needs no licence code, holding a gzip file, a plain file and a
+	/// registry setting, and a second edition that requires the code of the licence the tests hold.
 	/// </summary>
 	public class UpdateServerFixture : IDisposable
 	{
@@ -47,7 +47,7 @@ namespace Brinotro.Tests
 			LicensedEdition.ProjectName = "Editor";
 			LicensedEdition.VersionCheckType = VersionCheckType.Date;
 			LicensedEdition.Date = EditionDate.AddDays(1);
-			LicensedEdition.RequiredLicenseCodes = "BRXPRO";
+			LicensedEdition.RequiredLicenseCodes = "BRX100";
 			UpdateEditionSerializer.SaveToFile(LicensedEdition, Path.Combine(project, "edition2.xml"));
 
 			int httpPort = FreePort(), tcpPort = FreePort();
@@ -58,7 +58,7 @@ namespace Brinotro.Tests
 			TcpServer = "csu://127.0.0.1:" + tcpPort;
 		}
 
-		static UpdateEditionFile MakeFile(string folder, string name, string text, bool gzip)
+		internal static UpdateEditionFile MakeFile(string folder, string name, string text, bool gzip)
 		{
 			byte[] data = Encoding.UTF8.GetBytes(text);
 			UpdateEditionFile file = new UpdateEditionFile();
@@ -83,7 +83,7 @@ namespace Brinotro.Tests
 			return BitConverter.ToString(bytes).Replace("-", "").ToLowerInvariant();
 		}
 
-		static int FreePort()
+		internal static int FreePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();

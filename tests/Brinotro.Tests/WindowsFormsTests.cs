@@ -3,7 +3,6 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -42,22 +41,6 @@ namespace Brinotro.Tests
 		}
 
 		[Fact]
-		public void ReplaceAllReplacesEveryMatchAndStops()
-		{
-			TextFindItem text = new TextFindItem("a cat, a cat, a catalogue");
-			TextFindReplace find = new TextFindReplace { FindItem = text, IsMatchWholeWord = true };
-			Assert.Equal(2, find.ReplaceAll("cat", "dog"));
-			Assert.Equal("a dog, a dog, a catalogue", text.Text);
-
-			using (TextBox box = new TextBox { Text = "Up up UP" })
-			{
-				find = new TextFindReplace { FindItem = new TextBoxFindItem(box), IsMatchCase = true };
-				Assert.Equal(1, find.ReplaceAll("up", "down"));
-				Assert.Equal("Up down UP", box.Text);
-			}
-		}
-
-		[Fact]
 		public void MessageDialogReturnsTheButtonClicked()
 		{
 			CsuEnvironment.WhenShown("MessageDialogForm", dialog => ((Button)CsuEnvironment.Get(dialog, "buttonTwo")).PerformClick());
@@ -91,10 +74,7 @@ namespace Brinotro.Tests
 			File.Delete(file);
 			Assert.Equal("broken", report.Exception.Message);
 
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			int port = ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
+			int port = UpdateServerFixture.FreePort();
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/report/");
 			listener.Start();

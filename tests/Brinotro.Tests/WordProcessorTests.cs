@@ -98,14 +98,14 @@ namespace Brinotro.Tests
 		[Fact]
 		public void FindAndReplaceInTheControl()
 		{
-			Type("cat hat cat");
-			TextFindReplace find = new TextFindReplace { FindItem = new WordProcessorFindItem(_wp) };
+			Type("cat hat cat catalogue");
+			TextFindReplace find = new TextFindReplace { FindItem = new WordProcessorFindItem(_wp), IsMatchWholeWord = true };
 			Key(Keys.Control | Keys.Home);
 			Assert.True(find.FindNext("hat") >= 0);
 			Assert.Equal("hat", _wp.Selection.Text);
 			Key(Keys.Home);
 			Assert.Equal(2, find.ReplaceAll("cat", "dog"));
-			Assert.Equal("dog hat dog", _wp.Text);
+			Assert.Equal("dog hat dog catalogue", _wp.Text);
 		}
 
 		[Fact]

@@ -722,6 +722,7 @@ namespace Brinotro.Core.Expressions
             // words end only at a space. Clearing the caches discards everything from an earlier
             // Parse.
             _expression = (expression + " ").ToCharArray();
+            _position = 0;
             _tokens.Clear();
             _parsers.Clear();
             _strings.Clear();

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Brinotro.Windows.Forms
 {
     /// <summary>
-    /// Searches a plain string with no UI; the selection is always empty, so every search starts at
-    /// index 0.
+    /// Searches a plain string with no UI; the last match, or the place after the last replacement,
+    /// stands as the selection, so each search goes on from there.
     /// </summary>
     public class TextFindItem : ITextFindItem
     {

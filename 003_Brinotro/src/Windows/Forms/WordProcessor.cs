@@ -251,23 +251,15 @@ namespace Brinotro.Windows.Forms
 
 		#region Keyboard
 
+		/// <summary>
+		/// The keys that move the caret, or with Shift extend the selection.
+		/// </summary>
+		private static readonly Keys[] NavigationKeys = { Keys.Left, Keys.Right, Keys.Up, Keys.Down, Keys.Home, Keys.End, Keys.PageUp, Keys.PageDown };
+
 		protected override bool IsInputKey(Keys keyData)
 		{
-			switch (keyData & Keys.KeyCode)
-			{
-				case Keys.Left:
-				case Keys.Right:
-				case Keys.Up:
-				case Keys.Down:
-				case Keys.Home:
-				case Keys.End:
-				case Keys.PageUp:
-				case Keys.PageDown:
-				case Keys.Enter:
-				case Keys.Tab:
-					return true;
-			}
-			return base.IsInputKey(keyData);
+			Keys key = keyData & Keys.KeyCode;
+			return key == Keys.Enter || key == Keys.Tab || Array.IndexOf(NavigationKeys, key) >= 0 || base.IsInputKey(keyData);
 		}
 
 		/// <summary>
@@ -323,22 +315,17 @@ namespace Brinotro.Windows.Forms
 					}
 					Run(WpDeleteAction.Perform(this));
 					return;
-				case Keys.Left:
-				case Keys.Right:
-				case Keys.Up:
-				case Keys.Down:
-				case Keys.Home:
-				case Keys.End:
-				case Keys.PageUp:
-				case Keys.PageDown:
-					DocumentPosition pos = Move(_selection.End, e.KeyCode);
-					if (e.Shift)
-						_selection.SetSelection(_selection.Start, pos);
-					else
-						_selection.SetSelection(pos);
-					return;
 			}
-			e.Handled = false;
+			if (Array.IndexOf(NavigationKeys, e.KeyCode) < 0)
+			{
+				e.Handled = false;
+				return;
+			}
+			DocumentPosition pos = Move(_selection.End, e.KeyCode);
+			if (e.Shift)
+				_selection.SetSelection(_selection.Start, pos);
+			else
+				_selection.SetSelection(pos);
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Brinotro.DocumentModel;
@@ -71,12 +72,69 @@ namespace Brinotro.Tests
 			Assert.Equal("abcd", _wp.Text);
 			Key(Keys.Delete);
 			Assert.Equal("abd", _wp.Text);
+			// Undo puts the text back where it was deleted, wherever the caret is now.
+			Key(Keys.End);
 			Key(Keys.Control | Keys.Z);
 			Assert.Equal("abcd", _wp.Text);
 			Key(Keys.Control | Keys.Z);
 			Assert.Equal("ab\r\ncd", _wp.Text);
 			Key(Keys.Control | Keys.Y);
 			Assert.Equal("abcd", _wp.Text);
+		}
+
+		void Click(int x, int y)
+		{
+			Invoke("OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+			Invoke("OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+		}
+
+		[Fact]
+		public void TypingRightOfALinesEndAppendsToTheLine()
+		{
+			Type("First line");
+			Key(Keys.Enter);
+			Type("Second line");
+			Point end = _wp.Renderer.GetDocumentPositionInformation(_wp.Selection.End).DocumentPoint;
+			Click(_wp.ClientSize.Width - 20, end.Y + 2);
+			Assert.True(_wp.Selection.End.IsAfterCharacter);
+			Type("XYZ");
+			Assert.Equal("First line\r\nSecond lineXYZ", _wp.Text);
+		}
+
+		[Fact]
+		public void ScrolledWindowPaintsTheTextItShows()
+		{
+			for (int i = 0; i < 40; i++)
+			{
+				Type("line " + i);
+				Key(Keys.Enter);
+			}
+			Assert.True(_wp.AutoScrollPosition.Y < 0);
+			using (Bitmap shown = new Bitmap(_wp.ClientSize.Width, _wp.ClientSize.Height))
+			{
+				using (Graphics g = Graphics.FromImage(shown))
+					Invoke("OnPaint", new PaintEventArgs(g, _wp.ClientRectangle));
+				Assert.Contains(Enumerable.Range(0, shown.Height).SelectMany(y => Enumerable.Range(0, shown.Width).Select(x => shown.GetPixel(x, y))), c => c.R < 128);
+			}
+		}
+
+		[Fact]
+		public void DownVisitsEachLine()
+		{
+			Type("Line a");
+			Key(Keys.Enter);
+			Type("Line b");
+			_wp.Document.Paragraphs.AddLast(new PageBreak());
+			_wp.Document.Paragraphs.AddLast(new TextParagraph("Line c"));
+			_wp.Document.Paragraphs.AddLast(new TextParagraph("Line d"));
+			_wp.Selection.SetSelection(new DocumentPosition(_wp.Document.Paragraphs.First, 0));
+			string visited = "";
+			for (int i = 0; i < 5; i++)
+			{
+				visited += (_wp.Selection.End.Paragraph is PageBreak ? "break" : ((TextParagraph)_wp.Selection.End.Paragraph).Text) + "|";
+				Key(Keys.Down);
+			}
+			Assert.Equal("Line a|Line b|break|Line c|Line d|", visited);
 		}
 
 		[Fact]

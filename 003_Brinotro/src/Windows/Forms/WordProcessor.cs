@@ -174,7 +174,10 @@ namespace Brinotro.Windows.Forms
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			e.Graphics.Clear(BackColor);
-			_renderer.Render(e.Graphics, e.ClipRectangle, AutoScrollPosition);
+			// The renderer takes the clip in document coordinates.
+			Rectangle clip = e.ClipRectangle;
+			clip.Offset(-AutoScrollPosition.X, -AutoScrollPosition.Y);
+			_renderer.Render(e.Graphics, clip, AutoScrollPosition);
 		}
 
 		protected override void OnGotFocus(EventArgs e)
@@ -240,8 +243,8 @@ namespace Brinotro.Windows.Forms
 			if (paragraph == null || paragraph.Length == 0)
 				return;
 			string text = paragraph.Text;
-			int start = WordBreakHelper.FindPreviousWordBreak(text, Math.Min(pos.Index + 1, text.Length), WordBreakPosition.Any) + 1;
-			int end = WordBreakHelper.FindNextWordBreak(text, start, WordBreakPosition.Any);
+			int start = Math.Max(0, WordBreakHelper.FindPreviousWordBreak(text, Math.Min(pos.Index + 1, text.Length), WordBreakPosition.Before));
+			int end = WordBreakHelper.FindNextWordBreak(text, start, WordBreakPosition.Before);
 			if (end < 0)
 				end = text.Length;
 			_selection.SetSelection(new DocumentPosition(paragraph, start), new DocumentPosition(paragraph, end));
@@ -275,6 +278,7 @@ namespace Brinotro.Windows.Forms
 			base.OnKeyPress(e);
 			if (e.Handled || e.KeyChar < ' ' && e.KeyChar != '\t')
 				return;
+			FlattenSelection();
 			_selection.Replace(e.KeyChar);
 			e.Handled = true;
 		}
@@ -285,6 +289,7 @@ namespace Brinotro.Windows.Forms
 			if (e.Handled)
 				return;
 			e.Handled = true;
+			FlattenSelection();
 			if (e.Control)
 			{
 				switch (e.KeyCode)
@@ -329,6 +334,20 @@ namespace Brinotro.Windows.Forms
 		}
 
 		/// <summary>
+		/// A click right of a line's end gives an after-character position; edits and moves act
+		/// at the same place taken as before the next character, as the End key gives it.
+		/// </summary>
+		private void FlattenSelection()
+		{
+			_selection.SetSelection(Flat(_selection.Start), Flat(_selection.End));
+		}
+
+		private static DocumentPosition Flat(DocumentPosition pos)
+		{
+			return pos.IsAfterCharacter ? new DocumentPosition(pos.Paragraph, pos.InsertIndex) : pos;
+		}
+
+		/// <summary>
 		/// The position one character before or after, across paragraph ends.
 		/// </summary>
 		private static DocumentPosition Step(DocumentPosition pos, int direction)
@@ -354,13 +373,16 @@ namespace Brinotro.Windows.Forms
 				case Keys.Home: return new DocumentPosition(pos.Paragraph, 0);
 				case Keys.End: return new DocumentPosition(pos.Paragraph, pos.Paragraph.Length);
 			}
+			// Up and Down go from the caret's display line to the one above or below it; a
+			// paragraph such as a page break can be taller than its line.
 			DocumentPositionInformation info = _renderer.GetDocumentPositionInformation(pos);
-			Point pt = info.DocumentPoint;
-			pt.Offset(-Padding.Left, -Padding.Top);
+			ParagraphDisplayLine line = info.LineSegment.Line;
+			ParagraphDisplay display = line.ParagraphDisplay;
+			Point pt = new Point(info.DocumentPoint.X, line.LineToParagraph(line.Location).Y);
 			switch (key)
 			{
 				case Keys.Up: pt.Y -= 1; break;
-				case Keys.Down: pt.Y += info.Height + 1; break;
+				case Keys.Down: pt.Y = (line.NextLine == null ? display.Location.Y + display.Size.Height : line.LineToParagraph(line.NextLine.Location).Y) + 1; break;
 				case Keys.PageUp: pt.Y -= ClientSize.Height; break;
 				case Keys.PageDown: pt.Y += ClientSize.Height; break;
 			}

@@ -19,6 +19,8 @@ namespace Brinotro.Windows.Forms
 
         #region Private Data
         private string _text;
+        // Where the text was deleted, as the selection's flat start index.
+        private int _index;
         #endregion
 
         #region Public Data
@@ -33,8 +35,9 @@ namespace Brinotro.Windows.Forms
         #region protected
         protected override void UnperformAction(WordProcessor wordProcessor)
         {
-            // Undo puts the saved text back in place of the current selection; the page break
-            // marker puts a page break back.
+            // Undo puts the saved text back where it was deleted, before the selection marker
+            // restores the selection; the page break marker puts a page break back.
+            wordProcessor.Selection.SetSelection(_index, false);
             if (_text == "__PAGEBREAK__")
                 wordProcessor.Selection.Replace(new PageBreak());
             else
@@ -53,6 +56,7 @@ namespace Brinotro.Windows.Forms
 
         protected override void PerformAction(WordProcessor wordProcessor)
         {
+            _index = wordProcessor.Selection.Normalize().StartIndex;
             if (wordProcessor.Selection.IsEmpty)
             {
                 if (wordProcessor.Selection.End.Paragraph is TextParagraph)

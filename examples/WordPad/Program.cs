@@ -38,11 +38,22 @@ namespace WordPad
 				Load(fileName);
 		}
 
+		/// <summary>
+		/// Opens the file, or says why it cannot be read and keeps the document shown.
+		/// </summary>
 		void Load(string fileName)
 		{
 			WordProcessorDocument document = new WordProcessorDocument();
-			using (FileStream stream = File.OpenRead(fileName))
-				WordProcessorDocumentSerializer.CreateSerializer(stream).ReadDocument(document);
+			try
+			{
+				using (FileStream stream = File.OpenRead(fileName))
+					WordProcessorDocumentSerializer.CreateSerializer(stream).ReadDocument(document);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return;
+			}
 			if (document.Paragraphs.First == null)
 				document.Paragraphs.AddLast(new TextParagraph());
 			_wp.Document = document;

@@ -13,7 +13,9 @@
  *   this library and never restarts or logs off anything.
  * gdi32 and user32 drawing: under Mono an HDC from Graphics.GetHdc() is libgdiplus's GpGraphics*
  *   and an HFONT from Font.ToHfont() is its GpFont*, so text measuring and drawing, fills and
- *   lines are handed on to libgdiplus's flat API (loaded with dlopen). Each HDC keeps the state
+ *   lines are handed on to libgdiplus's flat API (loaded with dlopen); fills and lines go as
+ *   regions, which it still fills while the HDC is out. GetDeviceCaps answers 72 dots an inch
+ *   for a print surface, which counts points, and 96 otherwise. Each HDC keeps the state
  *   that GDI keeps for it: the selected font, pen and brush, text and background colours and
  *   mode, the current position, and the mapping mode with its window and viewport extents, which
  *   scale what is drawn. GetDC(0) gives a screen-sized context at 96 dpi.
@@ -32,6 +34,7 @@
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <dlfcn.h>
+#include <math.h>
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -296,6 +299,8 @@ BOOL GetLicenseInfo(const char *productCode, const char *licenseId, LicenseData 
 /* ---------- gdi32 / user32 drawing on libgdiplus ---------- */
 
 typedef struct { float X, Y, Width, Height; } RectF;
+typedef struct { int32_t X, Y, Width, Height; } RectI;
+typedef struct { float X, Y; } PointF;
 typedef struct { int32_t Left, Top, Right, Bottom; } RECT;
 typedef struct { int32_t x, y; } POINT;
 typedef struct { int32_t cx, cy; } SIZE;
@@ -316,6 +321,8 @@ typedef uint16_t WCHAR;
 #define PS_NULL 5
 #define STRING_FORMAT_MEASURE_TRAILING_SPACES 0x800
 #define STRING_FORMAT_NO_WRAP 0x1000
+#define STRING_FORMAT_NO_CLIP 0x4000
+#define DT_NOCLIP 0x100
 
 /* The libgdiplus flat API, looked up once. */
 static struct {
@@ -324,11 +331,13 @@ static struct {
 	int (*DrawString)(void *, const WCHAR *, int, void *, const RectF *, void *, void *);
 	int (*CreateSolidFill)(uint32_t, void **);
 	int (*DeleteBrush)(void *);
-	int (*CreatePen1)(uint32_t, float, int, void **);
-	int (*SetPenDashStyle)(void *, int);
-	int (*DeletePen)(void *);
-	int (*DrawLineI)(void *, void *, int, int, int, int);
-	int (*FillRectangleI)(void *, void *, int, int, int, int);
+	int (*CreateRegionRectI)(const RectI *, void **);
+	int (*CreateRegionPath)(void *, void **);
+	int (*FillRegion)(void *, void *, void *);
+	int (*DeleteRegion)(void *);
+	int (*CreatePath)(int, void **);
+	int (*AddPathPolygon)(void *, const PointF *, int);
+	int (*DeletePath)(void *);
 	int (*GetFontHeight)(void *, void *, float *);
 	int (*GetFamily)(void *, void **);
 	int (*GetFontStyle)(void *, int *);
@@ -340,8 +349,6 @@ static struct {
 	int (*StringFormatGetGenericTypographic)(void **);
 	int (*CloneStringFormat)(void *, void **);
 	int (*SetStringFormatFlags)(void *, int);
-	int (*GetDpiX)(void *, float *);
-	int (*GetDpiY)(void *, float *);
 	int (*CreateBitmapFromScan0)(int, int, int, int, void *, void **);
 	int (*GetImageGraphicsContext)(void *, void **);
 	int (*DeleteGraphics)(void *);
@@ -361,11 +368,12 @@ static int gdiplus(void)
 	if (!lib)
 		return 0;
 #define GP(name) if (!(*(void **)&gp.name = dlsym(lib, "Gdip" #name))) return 0
-	GP(MeasureString); GP(DrawString); GP(CreateSolidFill); GP(DeleteBrush); GP(CreatePen1);
-	GP(SetPenDashStyle); GP(DeletePen); GP(DrawLineI); GP(FillRectangleI); GP(GetFontHeight);
+	GP(MeasureString); GP(DrawString); GP(CreateSolidFill); GP(DeleteBrush); GP(CreateRegionRectI);
+	GP(CreateRegionPath); GP(FillRegion); GP(DeleteRegion); GP(CreatePath); GP(AddPathPolygon);
+	GP(DeletePath); GP(GetFontHeight);
 	GP(GetFamily); GP(GetFontStyle); GP(GetCellAscent); GP(GetCellDescent); GP(GetEmHeight);
 	GP(GetLineSpacing); GP(DeleteFontFamily); GP(StringFormatGetGenericTypographic);
-	GP(CloneStringFormat); GP(SetStringFormatFlags); GP(GetDpiX); GP(GetDpiY);
+	GP(CloneStringFormat); GP(SetStringFormatFlags);
 	GP(CreateBitmapFromScan0); GP(GetImageGraphicsContext); GP(DeleteGraphics); GP(DisposeImage);
 	GP(ScaleWorldTransform);
 #undef GP
@@ -458,6 +466,28 @@ static uint32_t argb(uint32_t colorref)
 	return 0xff000000u | ((colorref & 0xff) << 16) | (colorref & 0xff00) | ((colorref >> 16) & 0xff);
 }
 
+/*
+ * While the HDC is out, libgdiplus refuses to fill rectangles or draw lines on its Graphics
+ * (ObjectBusy) but still fills regions, as it still draws strings: every fill and line here is
+ * filled as a region. The region is deleted.
+ */
+static void fill_region(void *hdc, uint32_t colorref, void *region)
+{
+	void *brush;
+	gp.CreateSolidFill(argb(colorref), &brush);
+	gp.FillRegion(hdc, brush, region);
+	gp.DeleteBrush(brush);
+	gp.DeleteRegion(region);
+}
+
+static void fill_rect(void *hdc, uint32_t colorref, int x, int y, int width, int height)
+{
+	RectI r = { x, y, width, height };
+	void *region;
+	if (gp.CreateRegionRectI(&r, &region) == 0)
+		fill_region(hdc, colorref, region);
+}
+
 BOOL DeleteObject(void *h)
 {
 	GdiObject *o = as_object(h);
@@ -524,6 +554,8 @@ static float measure(void *hdc, void *font, const WCHAR *text, int length)
 	return box.Width;
 }
 
+int GetDeviceCaps(void *hdc, int index);
+
 typedef struct {
 	int32_t tmHeight, tmAscent, tmDescent, tmInternalLeading, tmExternalLeading, tmAveCharWidth,
 		tmMaxCharWidth, tmWeight, tmOverhang, tmDigitizedAspectX, tmDigitizedAspectY;
@@ -535,7 +567,7 @@ BOOL GetTextMetrics(void *hdc, TEXTMETRIC_INTS *tm)
 	void *family;
 	int style;
 	uint16_t ascent, descent, em, spacing;
-	float height, dpi;
+	float height;
 	if (!d->font || !gdiplus() || gp.GetFontHeight(d->font, hdc, &height) != 0)
 		return 0;
 	gp.GetFamily(d->font, &family);
@@ -557,8 +589,7 @@ BOOL GetTextMetrics(void *hdc, TEXTMETRIC_INTS *tm)
 	tm->tmMaxCharWidth = (int32_t)(measure(hdc, d->font, w, 1) + 0.5f);
 	tm->tmWeight = (style & 1) ? 700 : 400;
 	tm->tmOverhang = 0;
-	gp.GetDpiX(hdc, &dpi);
-	tm->tmDigitizedAspectX = tm->tmDigitizedAspectY = (int32_t)dpi;
+	tm->tmDigitizedAspectX = tm->tmDigitizedAspectY = GetDeviceCaps(hdc, LOGPIXELSX);
 	return 1;
 }
 
@@ -610,12 +641,11 @@ int DrawText(void *hdc, const char *str, int count, RECT *rect, DWORD format)
 	if (format & DT_VCENTER) y = (rect->Top + rect->Bottom - tm.tmHeight) / 2.0f;
 	else if (format & DT_BOTTOM) y = (float)(rect->Bottom - tm.tmHeight);
 	void *brush;
-	if (d->bkMode != TRANSPARENT) {
-		gp.CreateSolidFill(argb(d->bkColor), &brush);
-		gp.FillRectangleI(hdc, brush, (int)x, (int)y, (int)(width + 0.5f), tm.tmHeight);
-		gp.DeleteBrush(brush);
-	}
+	if (d->bkMode != TRANSPARENT)
+		fill_rect(hdc, d->bkColor, (int)x, (int)y, (int)(width + 0.5f), tm.tmHeight);
 	RectF layout = { x, y, width + 1, (float)tm.tmHeight };
+	/* libgdiplus draws nothing of a clipped string on a print surface. */
+	gp.SetStringFormatFlags(gp.format, STRING_FORMAT_MEASURE_TRAILING_SPACES | STRING_FORMAT_NO_WRAP | (format & DT_NOCLIP ? STRING_FORMAT_NO_CLIP : 0));
 	gp.CreateSolidFill(argb(d->textColor), &brush);
 	gp.DrawString(hdc, text, length, d->font, &layout, gp.format, brush);
 	gp.DeleteBrush(brush);
@@ -626,12 +656,9 @@ int DrawText(void *hdc, const char *str, int count, RECT *rect, DWORD format)
 int FillRect(void *hdc, const RECT *rect, void *hbr)
 {
 	GdiObject *o = as_object(hbr);
-	void *brush;
 	if (!o || !gdiplus())
 		return 0;
-	gp.CreateSolidFill(argb(o->color), &brush);
-	gp.FillRectangleI(hdc, brush, rect->Left, rect->Top, rect->Right - rect->Left, rect->Bottom - rect->Top);
-	gp.DeleteBrush(brush);
+	fill_rect(hdc, o->color, rect->Left, rect->Top, rect->Right - rect->Left, rect->Bottom - rect->Top);
 	return 1;
 }
 
@@ -652,13 +679,25 @@ BOOL LineTo(void *hdc, int x, int y)
 	/* With no pen selected GDI draws with its stock black pen. */
 	uint32_t color = o ? o->color : 0;
 	int style = o ? o->style : 0;
-	if (style != PS_NULL && gdiplus()) {
-		void *pen;
-		gp.CreatePen1(argb(color), (float)(o && o->width > 0 ? o->width : 1), 2 /* UnitPixel */, &pen);
-		if (style == PS_DASH || style == PS_DOT)
-			gp.SetPenDashStyle(pen, style);
-		gp.DrawLineI(hdc, pen, d->pos.x, d->pos.y, x, y);
-		gp.DeletePen(pen);
+	float dx = (float)(x - d->pos.x), dy = (float)(y - d->pos.y), length = sqrtf(dx * dx + dy * dy);
+	if (style != PS_NULL && length > 0 && gdiplus()) {
+		/* The pen's width across the line, from pixel centres; dashes 3 widths on and 1 off,
+		 * dots 1 on and 1 off. */
+		float w = (float)(o && o->width > 0 ? o->width : 1), ux = dx / length, uy = dy / length;
+		float nx = -uy * w / 2, ny = ux * w / 2, x0 = d->pos.x + 0.5f, y0 = d->pos.y + 0.5f;
+		float on = style == PS_DASH ? 3 * w : style == PS_DOT ? w : length, off = style == PS_DASH || style == PS_DOT ? w : 0;
+		for (float a = 0; a < length; a += on + off) {
+			float b = a + on < length ? a + on : length;
+			PointF quad[4] = {
+				{ x0 + ux * a + nx, y0 + uy * a + ny }, { x0 + ux * b + nx, y0 + uy * b + ny },
+				{ x0 + ux * b - nx, y0 + uy * b - ny }, { x0 + ux * a - nx, y0 + uy * a - ny } };
+			void *path, *region;
+			gp.CreatePath(0, &path);
+			gp.AddPathPolygon(path, quad, 4);
+			if (gp.CreateRegionPath(path, &region) == 0)
+				fill_region(hdc, color, region);
+			gp.DeletePath(path);
+		}
 	}
 	d->pos.x = x;
 	d->pos.y = y;
@@ -692,15 +731,32 @@ int ReleaseDC(void *hwnd, void *hdc)
 	return 1;
 }
 
+/*
+ * Whether the HDC draws on a cairo surface that counts in points, 72 an inch: the PostScript,
+ * PDF or SVG surface that printing goes to. libgdiplus's Graphics begins with its backend and
+ * its cairo_t; other surfaces (windows, bitmaps, print preview pages) count pixels.
+ */
+static int draws_in_points(void *hdc)
+{
+	static void *(*get_target)(void *);
+	static int (*surface_type)(void *);
+	if (!get_target) {
+		void *cairo = dlopen("libcairo.so.2", RTLD_NOW);
+		if (!cairo || !(*(void **)&surface_type = dlsym(cairo, "cairo_surface_get_type")))
+			return 0;
+		*(void **)&get_target = dlsym(cairo, "cairo_get_target");
+	}
+	int type = get_target ? surface_type(get_target(*(void **)((char *)hdc + sizeof(void *)))) : -1;
+	return type == 1 || type == 2 || type == 4;
+}
+
+/* The resolution of the surface the HDC draws on; a screen is 96 dots an inch. */
 int GetDeviceCaps(void *hdc, int index)
 {
 	Dc *d = dc_of(hdc);
-	float dpi = 96;
 	if (index != LOGPIXELSX && index != LOGPIXELSY)
 		return 0;
-	if (!d->screen && gdiplus())
-		(index == LOGPIXELSX ? gp.GetDpiX : gp.GetDpiY)(hdc, &dpi);
-	return (int)(dpi + 0.5f);
+	return !d->screen && draws_in_points(hdc) ? 72 : 96;
 }
 
 /*

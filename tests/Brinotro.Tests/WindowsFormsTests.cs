@@ -41,6 +41,47 @@ namespace Brinotro.Tests
 		}
 
 		[Fact]
+		public void PrintedPageHoldsTheTextWhereThePreviewHasIt()
+		{
+			WordProcessorDocument document = new WordProcessorDocument();
+			document.Paragraphs.AddLast(new TextParagraph("Printed words"));
+			// The default printer, which .ci/run sets up, writes a PDF into ~/PDF.
+			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF"), words = "", pdf = null;
+			string[] before = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
+			new WpDocumentPrintRenderer(document).PrintDocument.Print();
+			CsuEnvironment.Pump(() =>
+			{
+				pdf = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf").Except(before).FirstOrDefault() : null;
+				if (pdf == null)
+					return false;
+				using (System.Diagnostics.Process text = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "-bbox \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+					words = text.StandardOutput.ReadToEnd();
+				return words.Contains(">Printed</word>");
+			}, 60000);
+			File.Delete(pdf);
+			// At the page's one-inch margin, 72 points in, as the preview places it.
+			Assert.Matches("<word xMin=\"7[12]\\.[0-9]+\" yMin=\"7[12]\\.[0-9]+\" [^>]+>Printed</word>", words);
+		}
+
+		[Fact]
+		public void FindNextPastTheLastMatchSaysTheSearchReachedTheEnd()
+		{
+			using (TextBox box = new TextBox { Text = "Up up UP" })
+			using (FindReplaceDialog dialog = new FindReplaceDialog { FindItem = new TextBoxFindItem(box), IsMatchCase = true })
+			{
+				dialog.Show();
+				((TextBox)CsuEnvironment.Get(dialog, "txtFindText")).Text = "up";
+				Button findNext = (Button)CsuEnvironment.Get(dialog, "btnFindNext");
+				findNext.PerformClick();
+				Assert.Equal(3, box.SelectionStart);
+				string said = null;
+				CsuEnvironment.WhenShown("MessageBoxForm", m => { said = (string)CsuEnvironment.Get(m, "msgbox_text"); m.Close(); });
+				findNext.PerformClick();
+				Assert.Equal("The search has reached the end of the text.", said);
+			}
+		}
+
+		[Fact]
 		public void MessageDialogReturnsTheButtonClicked()
 		{
 			CsuEnvironment.WhenShown("MessageDialogForm", dialog => ((Button)CsuEnvironment.Get(dialog, "buttonTwo")).PerformClick());

@@ -184,9 +184,9 @@ namespace Brinotro.Windows.Forms
             if (IsGradientBackground)
             {
                 backgroundBrush = new LinearGradientBrush(bounds, _gradientStartColor, _gradientEndColor, _gradientAngle);
-                // A Blend with no factors is left off the brush, keeping the default linear blend
-                // between the two colours.
-                if (_gradientBlend.Factors.Length > 0)
+                // A Blend of fewer than two factors (new Blend() holds one) is left off the brush,
+                // keeping the default linear blend between the two colours.
+                if (_gradientBlend.Factors.Length > 1)
                 {
                     ((LinearGradientBrush)backgroundBrush).Blend = _gradientBlend;
                 }

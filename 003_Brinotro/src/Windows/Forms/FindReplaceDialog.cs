@@ -25,6 +25,7 @@ namespace Brinotro.Windows.Forms {
     private bool _showNotFoundMessages = true;
     public FindReplaceDialog() {
       InitializeComponent();
+      _findReplace.EndOfSearch += delegate { ShowNotFoundMessage(); };
     }
     public ITextFindItem FindItem {
       get { return _findReplace.FindItem; }

@@ -61,8 +61,10 @@ namespace Brinotro.Windows.Forms
 			IntPtr hbrText = Brinotro.Win32.GDI.CreateSolidBrush(System.Drawing.ColorTranslator.ToWin32(textColor));
 			IntPtr hbrBack = Brinotro.Win32.GDI.CreateSolidBrush(System.Drawing.ColorTranslator.ToWin32(backColor));
 			// The background is filled before the text is drawn. With transparent mode set below,
-			// the glyphs land on this fill.
-			Brinotro.Win32.GDI.FillRect(hDC, ref rcDraw, hbrBack);
+			// the glyphs land on this fill. A transparent colour, as in printing, fills nothing:
+			// ToWin32 would make it opaque white.
+			if (backColor.A != 0)
+				Brinotro.Win32.GDI.FillRect(hDC, ref rcDraw, hbrBack);
 			IntPtr hFont = f.ToHfont();
 			IntPtr hOldFont = Brinotro.Win32.GDI.SelectObject(hDC, hFont);
 			IntPtr hOldBrush = Brinotro.Win32.GDI.SelectObject(hDC, hbrText);

@@ -87,6 +87,15 @@ namespace Brinotro.Tests
 		}
 
 		/// <summary>
+		/// Runs xdotool on Xvfb's display, as a user's keys and mouse, and waits for it.
+		/// </summary>
+		public static void Xdotool(string args)
+		{
+			using (Process p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }))
+				p.WaitForExit(10000);
+		}
+
+		/// <summary>
 		/// Pumps this thread's messages until the condition holds.
 		/// </summary>
 		public static void Pump(Func<bool> until, int timeoutMs = 30000)

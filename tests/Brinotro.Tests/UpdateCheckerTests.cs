@@ -59,8 +59,7 @@ namespace Brinotro.Tests
 				// A click on the greyed row's box leaves it unticked, and out of the plan.
 				Rectangle row = List(form).GetItemRect(1);
 				Point box = List(form).PointToScreen(new Point(row.Left + 8, row.Top + row.Height / 2));
-				using (Process click = Process.Start(new ProcessStartInfo("xdotool", "mousemove --sync " + box.X + " " + box.Y + " click 1") { UseShellExecute = false }))
-					click.WaitForExit(10000);
+				CsuEnvironment.Xdotool("mousemove --sync " + box.X + " " + box.Y + " click 1");
 				Stopwatch wait = Stopwatch.StartNew();
 				CsuEnvironment.Pump(() => wait.ElapsedMilliseconds > 1000);
 				Assert.False(rows[1].Checked);

@@ -36,12 +36,11 @@ namespace Brinotro.Tests
 		}
 
 		/// <summary>
-		/// Presses Enter in the visible window titled as the programs are, when there is one.
+		/// Presses the key in the visible window titled as the programs are, when there is one.
 		/// </summary>
 		static void PressKey(string key)
 		{
-			using (Process p = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name \"^Brinotro Software Update$\" windowfocus --sync key " + key) { UseShellExecute = false }))
-				p.WaitForExit(10000);
+			CsuEnvironment.Xdotool("search --onlyvisible --name \"^Brinotro Software Update$\" windowfocus --sync key " + key);
 		}
 
 		static bool InstallerRunning()

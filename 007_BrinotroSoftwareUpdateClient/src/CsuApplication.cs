@@ -17,7 +17,7 @@ namespace Brinotro.SoftwareUpdate.Client
 		public static extern int CreateBindCtx(int reserved, out System.Runtime.InteropServices.ComTypes.IBindCtx bindCtx);
 		[DllImport("oleaut32.dll")]
 		public static extern int RegisterActiveObject([MarshalAs(UnmanagedType.IUnknown)] object punk, ref Guid rclsid, uint dwFlags, out int pdwRegister);
-		[DllImport("ole32.dll")]
+		[DllImport("ole32.dll", CharSet = CharSet.Unicode)]
 		public static extern int CreateItemMoniker(
 			string  lpszDelim,
 			string  lpszItem,
@@ -31,9 +31,9 @@ namespace Brinotro.SoftwareUpdate.Client
 			_syncContext = new WindowsFormsSynchronizationContext();
 			SynchronizationContext.SetSynchronizationContext(_syncContext);
 			Guid g = System.Runtime.InteropServices.Marshal.GenerateGuidForType(typeof(CsuApplication));
-			// Flag 2 asks for a weak registration; the returned cookie is kept for Revoke and left
-			// at zero if none is given.
-			RegisterActiveObject(this, ref g, 2, out _rotId);
+			// Flag 1 (ACTIVEOBJECT_WEAK) asks for a weak registration; the returned cookie is kept
+			// for Revoke and left at zero if none is given.
+			RegisterActiveObject(this, ref g, 1, out _rotId);
 		}
 		#region ICsuInterface Members
 		void ICsuApplicationInterface.CheckForUpdates(bool showInterface, string discoveryLocations)

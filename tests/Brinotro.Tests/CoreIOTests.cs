@@ -23,7 +23,7 @@ namespace Brinotro.Tests
 		{
 			public ICollection<string> IndexNames { get { return new[] { "name" }; } }
 			public void WriteItem(int item, Stream stream) { stream.Write(BitConverter.GetBytes(item), 0, 4); }
-			public ICollection<string> KeysOfItem(string indexName, int item) { return new[] { "k" + item.ToString("00") }; }
+			public ICollection<string> KeysOfItem(string indexName, int item) { return new[] { "k\u00e9" + item.ToString("00") }; }
 			public IEnumerator<int> GetEnumerator() { return new[] { 7, 3, 11 }.AsEnumerable().GetEnumerator(); }
 			IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 			public int Read(Stream stream) { byte[] b = new byte[4]; stream.Read(b, 0, 4); return BitConverter.ToInt32(b, 0); }
@@ -36,17 +36,21 @@ namespace Brinotro.Tests
 			IndexedFile<int>.CreateIndex(file, new Numbers());
 			using (IndexedFile<int> f = IndexedFile<int>.Open(file, new Numbers()))
 			{
-				Assert.True(f.Seek("k07"));
+				Assert.True(f.Seek("k\u00e907"));
 				Assert.Equal(7, f.CurrentItem);
 				f.MoveFirst();
-				Assert.Equal("k03", f.CurrentKey);
+				Assert.Equal("k\u00e903", f.CurrentKey);
 				Assert.Equal(3, f.CurrentItem);
 				f.MoveNext();
 				Assert.Equal(7, f.CurrentItem);
 				f.MoveLast();
 				Assert.Equal(11, f.CurrentItem);
 				f.MovePrevious();
-				Assert.Equal("k07", f.CurrentKey);
+				Assert.Equal("k\u00e907", f.CurrentKey);
+				// The same key with the accent as a combining mark sorts as equal, so it is found.
+				System.Threading.Tasks.Task<bool> seek = System.Threading.Tasks.Task.Run(() => f.Seek("ke\u030111"));
+				Assert.True(seek.Wait(10000) && seek.Result);
+				Assert.Equal(11, f.CurrentItem);
 			}
 		}
 
@@ -64,6 +68,9 @@ namespace Brinotro.Tests
 			Assert.Equal(1234.56, back["N"].AsDouble());
 			Assert.Equal("text", back["T"].AsString());
 			Assert.True(back["B"].AsBoolean());
+			// Without overwrite, the file that is there stays.
+			Assert.Throws<IOException>(() => XmlFileFieldCollectionSerializer.WriteFieldCollectionFile(new FieldCollection(), file, false));
+			Assert.Equal("text", XmlFileFieldCollectionSerializer.ReadFieldCollectionFile(file)["T"].AsString());
 		}
 
 		[Fact]
@@ -84,6 +91,12 @@ namespace Brinotro.Tests
 			Assert.Equal(new[] { "two" }, mru.ToArray());
 		}
 
+		static void ReportWithoutEntryAssembly()
+		{
+			Assert.Null(System.Reflection.Assembly.GetEntryAssembly());
+			Assert.Equal(Environment.ProcessorCount, new ExceptionReport().SystemInformation.NumberOfProcessors);
+		}
+
 		[Fact]
 		public void ReportsSaveAndLoad()
 		{
@@ -98,6 +111,10 @@ namespace Brinotro.Tests
 			Assert.Equal("broken", back.Exception.Message);
 			Assert.Equal("clicked", back.UserDescription);
 			Assert.Equal(Environment.ProcessorCount, back.SystemInformation.NumberOfProcessors);
+			// A second domain has no managed entry assembly, as a process started by a host has none.
+			AppDomain domain = AppDomain.CreateDomain("no entry assembly", null, new AppDomainSetup { ApplicationBase = CsuEnvironment.BinDir });
+			try { domain.DoCallBack(ReportWithoutEntryAssembly); }
+			finally { AppDomain.Unload(domain); }
 
 			CustomerFeedbackReport feedback = new CustomerFeedbackReport { CustomerName = "Ann", Comments = "fine" };
 			feedback.Screenshots.Add(new Screenshot("shot", new Bitmap(4, 3)));

@@ -37,6 +37,21 @@ namespace Brinotro.Tests
 		}
 
 		[Fact]
+		public void DatesAndNumbersConvertAsSecondsSinceTheFirstDay()
+		{
+			DateField d = new DateField("D");
+			d.SetValue(new DateTime(1, 1, 2));
+			FieldCollection f = new FieldCollection();
+			f.Add(d);
+			Assert.Equal(86401, new ExpressionEvaluator().Evaluate("%D% + 1", f).AsDouble());
+			Assert.Equal(86400, d.AsInt());
+			NumberField n = new NumberField();
+			n.SetValue(new DateTime(1, 1, 3));
+			Assert.Equal(172800, n.AsDouble());
+			Assert.Equal(new DateTime(1, 1, 3), n.AsDateTime());
+		}
+
+		[Fact]
 		public void ModulusAndCaseInsensitiveOperatorsParse()
 		{
 			FieldCollection f = Fields("A", "abc", "B", "ABC");
@@ -60,6 +75,7 @@ namespace Brinotro.Tests
 			FunctionEvaluator f = new FunctionEvaluator();
 			Assert.Equal("yes", f.Evaluate("@IF(%A% > 1, \"yes\", \"no\")", Fields("A", 2)).AsString());
 			Assert.Equal(599.55, f.Evaluate("@PAYMENT(100000, 6, 360, 12)", new FieldCollection()).AsDouble(), 2);
+			Assert.Equal(100, f.Evaluate("@PAYMENT(1200, 0, 12, 12)", new FieldCollection()).AsDouble());
 			Assert.Equal(6.0, f.Evaluate("@APR(100000, 599.55, 6, 360)", new FieldCollection()).AsDouble(), 1);
 			Assert.Equal(DateTime.Now.Date.AddDays(2), f.Evaluate("@ADDDAYS(@DATE(), 2) ", new FieldCollection()).AsDateTime());
 		}

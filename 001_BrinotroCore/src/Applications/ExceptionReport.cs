@@ -228,9 +228,8 @@ namespace Brinotro.Core.Applications
         public ExceptionInfo(Exception e)
         {
             _source = e.Source;
-            // TargetSite is null for an exception that was never thrown, so this line fails in
-            // that case.
-            _target = e.TargetSite.Name;
+            // TargetSite is null for an exception that was never thrown; the target stays empty.
+            _target = e.TargetSite != null ? e.TargetSite.Name : "";
             _message = e.Message;
             _stackTrace = e.StackTrace;
         }

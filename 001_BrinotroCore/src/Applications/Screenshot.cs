@@ -75,8 +75,8 @@ namespace Brinotro.Core.Applications
 			// A 32-bit ARGB bitmap of the screen's full size is made; a screen not at the origin
 			// is copied from its own bounds into the bitmap's top-left.
 			Bitmap bitmap = new Bitmap(size.Width, size.Height, PixelFormat.Format32bppArgb);
-			Graphics graphics = Graphics.FromImage(bitmap);
-			graphics.CopyFromScreen(location.X, location.Y, 0, 0, size);
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+				graphics.CopyFromScreen(location.X, location.Y, 0, 0, size);
 
 			sc.Image = bitmap;
 

@@ -176,8 +176,9 @@ namespace Brinotro.Core.Applications
 		private void InitializeApplicationFiles()
 		{
 			// Assembly.GetEntryAssembly returns null when the process was not started from a
-			// managed executable, such as under some hosts or test runners.
-			AddAssemblyToApplicationFiles(Assembly.GetEntryAssembly());
+			// managed executable, such as under some hosts or test runners; then no files are listed.
+			if (Assembly.GetEntryAssembly() != null)
+				AddAssemblyToApplicationFiles(Assembly.GetEntryAssembly());
 		}
 
 

@@ -117,12 +117,13 @@ namespace Brinotro.Core.Expressions
 
         public override int AsInt()
         {
-            return Convert.ToInt32(_value);
+            return Convert.ToInt32(AsDouble());
         }
 
         public override double AsDouble()
         {
-            return Convert.ToDouble(_value);
+            // Seconds since 0001-01-01, as SetValue(double) takes them.
+            return (_value - DateTime.MinValue).TotalSeconds;
         }
 
         public override bool AsBoolean()

@@ -92,10 +92,11 @@ namespace Brinotro.Core.Expressions
 
         public override void SetValue(DateTime value)
         {
-            double newValue = Convert.ToDouble(value);
+            // Seconds since 0001-01-01, as a DateField gives them.
+            double newValue = (value - DateTime.MinValue).TotalSeconds;
             if (_value != newValue)
             {
-                _value = Convert.ToDouble(value);
+                _value = newValue;
                 NotifyFieldChanged();
             }
         }
@@ -143,13 +144,13 @@ namespace Brinotro.Core.Expressions
 
         public override DateTime AsDateTime()
         {
-            // Zero is treated as an unset date. Other values go to Convert.ToDateTime(double),
-            // which throws InvalidCastException.
+            // Zero is treated as an unset date. Other values are seconds since 0001-01-01, as a
+            // DateField takes them.
             if (_value == 0)
             {
                 return DateTime.MinValue;
             }
-            return Convert.ToDateTime( _value );
+            return DateTime.MinValue.AddSeconds( _value );
         }
 
         /// <summary>

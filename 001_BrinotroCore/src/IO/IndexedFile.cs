@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Text;
 
 namespace Brinotro.Core.IO {
 	/// <summary>
@@ -163,13 +164,12 @@ namespace Brinotro.Core.IO {
 			_currentKeyPosition = -1;
 
 			if (entryNumber >= 0 && entryNumber < _indexEntryCount) {
-				// Each entry is keyLength chars, then a 1-byte bool, then an 8-byte offset, which
-				// is keyLength+9 bytes. This only holds when the BinaryReader's default UTF-8
-				// encoding writes each key char as one byte, as ASCII does.
+				// Each entry is keyLength bytes of UTF-8 key, then a 1-byte bool, then an 8-byte
+				// offset, which is keyLength+9 bytes.
 				_indexStream.Seek(_indexDataPosition + (entryNumber * (IndexKeyLength + 9)), SeekOrigin.Begin);
 
 				BinaryReader reader = new BinaryReader(_indexStream);
-				_currentKey = new string(reader.ReadChars(_indexKeyLength));
+				_currentKey = Encoding.UTF8.GetString(reader.ReadBytes(_indexKeyLength));
 
 				int end;
 				// Keys are padded with '\0' to the fixed width when written. This strips the
@@ -214,8 +214,10 @@ namespace Brinotro.Core.IO {
 			long low = -1;
 			long high = _indexEntryCount;
 
+			// Keys are compared as the index was sorted, so a key equal under that comparison is
+			// found.
 			while (CurrentIndexEntry >= 0) {
-				if (_currentKey == key) {
+				if (_currentKey.CompareTo(key) == 0) {
 					break;
 				} else if (_currentKey.CompareTo(key) > 0) {
 					// This moves halfway back toward low. For example, at entry 8 with low = 2,
@@ -447,8 +449,9 @@ namespace Brinotro.Core.IO {
 						keys.Add("");
 
 					foreach (string key in keys) {
-						if (key.Length > maxKeyLength[indexName])
-							maxKeyLength[indexName] = key.Length;
+						// The key width is counted in UTF-8 bytes, as the keys are written.
+						if (Encoding.UTF8.GetByteCount(key) > maxKeyLength[indexName])
+							maxKeyLength[indexName] = Encoding.UTF8.GetByteCount(key);
 
 						if (!dict[indexName].ContainsKey(key))
 							dict[indexName].Add(key, new List<long>());
@@ -515,7 +518,9 @@ namespace Brinotro.Core.IO {
 					foreach (long p in index[key]) {
 						// Every record under a key gets its own entry. Only the first is flagged
 						// as the start of the series.
-						writer.Write(key.PadRight(keyLength, '\0').ToCharArray());
+						byte[] keyBytes = new byte[keyLength];
+						Encoding.UTF8.GetBytes(key, 0, key.Length, keyBytes, 0);
+						writer.Write(keyBytes);
 						writer.Write(isBeginning);
 						writer.Write(p);
 

@@ -48,13 +48,13 @@ namespace Brinotro.Core.IO {
 
 			// compare to see how many are equal in return
 			for (int i = 0; i < relParts.Length; i++) {
-				// Parts are compared one by one from the root until they first differ. The
-				// comparison is always ordinal, so the caseSensitive flag has no effect.
+				// Parts are compared one by one from the root until they first differ, ignoring
+				// case unless caseSensitive is set.
 				if (absParts.Length <= i)
 					break;
 
 				// not equal to match
-				if (relParts[i] != absParts[i])
+				if (string.Compare(relParts[i], absParts[i], caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) != 0)
 					break;
 
 				commonCount++;

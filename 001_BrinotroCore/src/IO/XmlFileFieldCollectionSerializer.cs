@@ -42,9 +42,8 @@ namespace Brinotro.Core.IO
 
 		public static void WriteFieldCollectionFile(FieldCollection fields, string filename, bool overwrite)
 		{
-			// The overwrite flag is not checked. XmlTextWriter always creates or truncates the
-			// file.
-			XmlTextWriter writer = new XmlTextWriter(filename, Encoding.UTF8);
+			// Without overwrite, an existing file is kept and the write fails with an IOException.
+			XmlTextWriter writer = new XmlTextWriter(new FileStream(filename, overwrite ? FileMode.Create : FileMode.CreateNew), Encoding.UTF8);
 
 			try
 			{

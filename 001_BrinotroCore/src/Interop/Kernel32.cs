@@ -10,7 +10,7 @@ namespace Brinotro.Core.Interop
     public class Kernel32
     {
         [DllImport( "kernel32.dll" )]
-        public static extern long GetLastError();
+        public static extern uint GetLastError();
 
         [DllImport( "kernel32.dll" )]
         public static extern IntPtr LoadLibrary( string lpFileName );

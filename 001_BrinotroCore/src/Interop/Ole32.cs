@@ -29,7 +29,7 @@ namespace Brinotro.Core.Interop
 		/// <summary>
 		/// Returns an HRESULT; the moniker is built from the delimiter plus the item name.
 		/// </summary>
-		[DllImport("ole32.dll")]
+		[DllImport("ole32.dll", CharSet = CharSet.Unicode)]
 		public static extern int CreateItemMoniker(
 			string lpszDelim,           // delim 
 			string lpszItem,            // item name

@@ -36,7 +36,9 @@ namespace Brinotro.Core.Mathematics
 			// interestRate is an annual percentage. 6 over 12 periods gives 0.005 per period.
 			double monthlyRate = interestRate / 100.0 / compoundPeriodsPerYear;
 
-			// A rate of 0 gives 0/0, which is NaN, rather than loanAmount / numberOfPayments.
+			// With no interest the loan is simply split over the payments.
+			if (monthlyRate == 0)
+				return loanAmount / numberOfPayments;
 			return loanAmount * monthlyRate * Math.Pow(1 + monthlyRate, numberOfPayments) / (Math.Pow(1 + monthlyRate, numberOfPayments) - 1);
 		}
 	}

@@ -144,9 +144,10 @@ namespace Brinotro.SoftwareUpdate.Model
             {
                 System.Diagnostics.FileVersionInfo v = System.Diagnostics.FileVersionInfo.GetVersionInfo(fileName);
                 // FileVersionInfo reports null for files without a version resource, for example a
-                // plain text edition file.
+                // plain text edition file. A version string that does not parse yields 0.0.
+                Version fileVersion;
                 if (v.FileVersion != null)
-                    return new Version(v.FileVersion);
+                    return Version.TryParse(v.FileVersion, out fileVersion) ? fileVersion : new Version();
                 try
                 {
                     value = File.ReadAllText(fileName);
@@ -218,7 +219,8 @@ namespace Brinotro.SoftwareUpdate.Model
             if (reader.Name == "CSUProjectApplication")
             {
                 settings._projectName = reader.GetAttribute("ProjectName");
-                settings._targetDirectory = reader.GetAttribute("TargetDirectory");
+                // A missing TargetDirectory stays empty, which ReadFromFile takes as the file's folder.
+                settings._targetDirectory = reader.GetAttribute("TargetDirectory") ?? "";
             }
 
             return settings;

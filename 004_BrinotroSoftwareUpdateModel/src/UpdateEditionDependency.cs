@@ -44,8 +44,7 @@ namespace Brinotro.SoftwareUpdate.Model
         {
             _projectName = projectName;
             _editionGuid = editionGuid;
-            // The version is not compared for a date check; the hash code still uses this empty
-            // version.
+            // The version is not compared for a date check.
             _editionVersion = new Version();
             _editionDate = editionDate;
             _versionCheckType = VersionCheckType.Date;
@@ -154,11 +153,12 @@ namespace Brinotro.SoftwareUpdate.Model
         /// <summary>
         /// A hash code for this instance.
         /// </summary>
-        /// <returns>an integer value built from the project name and the version</returns>
+        /// <returns>an integer value built from the project name and the date or version that is compared</returns>
         public override int GetHashCode()
         {
-            // Only the project name and the version are combined; the date and guid are left out.
-            return _projectName.GetHashCode() ^ _editionVersion.GetHashCode();
+            // The project name and the field that the check kind compares are combined, as in ==;
+            // the guid is left out.
+            return _projectName.GetHashCode() ^ (_versionCheckType == VersionCheckType.Date ? _editionDate.GetHashCode() : _editionVersion.GetHashCode());
         }
     }
 }

@@ -209,8 +209,8 @@ namespace Brinotro.SoftwareUpdate.Model
         }
 
         /// <summary>
-        /// Only Version and DateTime items get an attribute. Any other item is written as an empty
-        /// element, which ReadEditionsAvailableTo skips on load.
+        /// Guid, Version and DateTime items get an attribute. Any other item is written as an
+        /// empty element, which ReadEditionsAvailableTo skips on load.
         /// </summary>
         private static void WriteEditionsAvailableTo(XmlWriter writer, List<object> editions)
         {
@@ -218,7 +218,9 @@ namespace Brinotro.SoftwareUpdate.Model
             foreach (object item in editions)
             {
                 writer.WriteStartElement("EditionAvailableTo");
-                if (item is Version)
+                if (item is Guid)
+                    writer.WriteAttributeString("EditionGuid", item.ToString());
+                else if (item is Version)
                     writer.WriteAttributeString("Version", ((Version)item).ToString());
                 else if (item is DateTime)
                     writer.WriteAttributeString("Date", ((DateTime)item).ToString("s"));

@@ -78,6 +78,19 @@ namespace Brinotro.Tests
 			return file;
 		}
 
+		/// <summary>
+		/// Writes a library whose version resource holds the given file version string.
+		/// </summary>
+		internal static void WriteVersionedFile(string path, string fileVersion)
+		{
+			System.Reflection.Emit.AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(
+				new System.Reflection.AssemblyName("v" + Guid.NewGuid().ToString("N")), System.Reflection.Emit.AssemblyBuilderAccess.Save, Path.GetDirectoryName(path));
+			assembly.SetCustomAttribute(new System.Reflection.Emit.CustomAttributeBuilder(typeof(System.Reflection.AssemblyFileVersionAttribute).GetConstructor(new[] { typeof(string) }), new object[] { fileVersion }));
+			assembly.DefineVersionInfoResource();
+			assembly.DefineDynamicModule(Path.GetFileName(path), Path.GetFileName(path));
+			assembly.Save(Path.GetFileName(path));
+		}
+
 		static string Hex(byte[] bytes)
 		{
 			return BitConverter.ToString(bytes).Replace("-", "").ToLowerInvariant();

@@ -30,11 +30,11 @@ namespace Brinotro.SoftwareUpdate.Net
 
             if ( connection == null )
             {
-                // A new connection is connected and then added to the idle list, so callers must
-                // not use it concurrently with another GetConnection for the same server.
+                // A new connection is connected and attached to this provider; it joins the idle
+                // list only when it is released, so no other caller gets it while it is in use.
                 connection = CsuClientConnectionBase.Create( serverString );
                 connection.Connect();
-                AddConnection( connection );
+                ( (CsuClientConnectionBase) connection ).AttachToProvider( this );
             }
 
             return connection;

@@ -74,9 +74,15 @@ namespace Brinotro.SoftwareUpdate.Net
 		
 		public string ReadToEnd()
 		{
-			// Reads straight from the stream and skips any bytes already buffered by ReadLine or
-			// Read.
-			using (StreamReader reader = new StreamReader (Stream))
+			// Bytes already buffered by ReadLine or Read come first, then the rest of the stream,
+			// which stays open.
+			MemoryStream data = new MemoryStream ();
+			byte[] chunk = new byte[_bufferSize];
+			int n;
+			while ((n = Read (chunk)) > 0)
+				data.Write (chunk, 0, n);
+			data.Position = 0;
+			using (StreamReader reader = new StreamReader (data))
 				return reader.ReadToEnd ();
 		}
 
@@ -164,7 +170,7 @@ namespace Brinotro.SoftwareUpdate.Net
 				// with 100 left and 30 wanted, 30 are copied.
 				int ln = cbuf.Value.Length - (_bufferOffset + 1);
 				if (ln > length - count) ln = length - count;
-				Array.Copy (cbuf.Value, _bufferOffset + 1, buffer, count, ln);
+				Array.Copy (cbuf.Value, _bufferOffset + 1, buffer, startIndex + count, ln);
 				_bufferOffset += ln;
 				count += ln;
 				

@@ -25,22 +25,28 @@ namespace Brinotro.SoftwareUpdate.Net
 		}
 
 		/// <summary>
-		/// False once the connection has been closed on this side.
+		/// False once the connection has been closed on this side, or by the peer with no data
+		/// left to read.
 		/// </summary>
 		public bool IsConnected
 		{
-			get { return _socket.Connected; }
+			get { return _socket.Connected && !(_socket.Poll(0, SelectMode.SelectRead) && _socket.Available == 0); }
 		}
 
 		/// <summary>
-		/// Wait until there is data in the input stream
+		/// Wait until there is data in the input stream. A closed connection, or no data within
+		/// the socket's receive timeout when one is set, ends the wait with an IOException.
 		/// </summary>
 		private void WaitForAvailableData()
 		{
+			int waited = 0;
 			while (_socket.Available <= 0)
 			{
+				if (!IsConnected || (_socket.ReceiveTimeout > 0 && waited >= _socket.ReceiveTimeout))
+					throw new System.IO.IOException("The connection was closed or timed out before the data arrived");
 				// Wait just a little
 				Thread.Sleep(10);
+				waited += 10;
 			}
 		}
 

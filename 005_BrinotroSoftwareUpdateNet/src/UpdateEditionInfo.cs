@@ -536,10 +536,9 @@ namespace Brinotro.SoftwareUpdate.Net
             {
                 try
                 {
-                    // Only FormatException falls back to MinValue. The date is written with the
-                    // current culture's default format, so parsing depends on both ends sharing
-                    // that culture.
-                    return Convert.ToDateTime( Attributes[ 1 ] );
+                    // Only FormatException falls back to MinValue. The date is written in the
+                    // sortable "s" format and read without regard to either end's culture.
+                    return Convert.ToDateTime( Attributes[ 1 ], System.Globalization.CultureInfo.InvariantCulture );
                 }
                 catch ( FormatException )
                 {
@@ -547,7 +546,7 @@ namespace Brinotro.SoftwareUpdate.Net
                     return DateTime.MinValue;
                 }
             }
-            set { Attributes[ 1 ] = value.ToString(); }
+            set { Attributes[ 1 ] = value.ToString( "s" ); }
         }
     }
 

@@ -159,6 +159,8 @@ namespace Brinotro.SoftwareUpdate.Client
         
         public void WriteToFile( string fileName )
         {
+            // The folder is made first, as on a machine where nothing has been saved yet.
+            Directory.CreateDirectory( Path.GetDirectoryName( fileName ) );
             FileStream fs = new FileStream( fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None );
 
             try

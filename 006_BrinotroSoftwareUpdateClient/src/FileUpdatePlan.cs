@@ -687,7 +687,12 @@ namespace Brinotro.SoftwareUpdate.Client
 					case System.Windows.Forms.DialogResult.Ignore:
 						if (IsMoveFileExCompatibleOS())
 						{
-							MoveFileEx(sourceFileName, targetFileName, MoveFileFlags.MOVEFILE_REPLACE_EXISTING | MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT);
+							// A move that cannot be scheduled leaves the old file for good.
+							if (!MoveFileEx(sourceFileName, targetFileName, MoveFileFlags.MOVEFILE_REPLACE_EXISTING | MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT))
+							{
+								OnError(new ConnectionErrorEventArgs(new Win32Exception(Marshal.GetLastWin32Error())));
+								return UpdatePlanResult.Fail;
+							}
 						}
 						else
 						{
@@ -934,12 +939,12 @@ namespace Brinotro.SoftwareUpdate.Client
 				// Check the file version, if it's applicable
 				// If file has nonstandard version info, this may be impossible
 				FileVersionInfo info = FileVersionInfo.GetVersionInfo(targetFileName);
-				if (info.FileVersion == null)
+				Version currentTargetVersion;
+				if (info.FileVersion == null || !Version.TryParse(info.FileVersion, out currentTargetVersion))
 				{
 					_ownerPlan.LogText("Installed file doesn't contain required version info.");
 					return false;
 				}
-				Version currentTargetVersion = new Version(info.FileVersion);
 				_ownerPlan.LogText("Installed file version: {0}", currentTargetVersion);
 				_ownerPlan.LogText("Update file version: {0}", this.EditionFile.TargetFileVersion);
 				if (currentTargetVersion < this.EditionFile.TargetFileVersion)

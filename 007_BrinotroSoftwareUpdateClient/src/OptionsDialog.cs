@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Windows.Forms;
 
 namespace Brinotro.SoftwareUpdate.Client {
@@ -27,7 +26,6 @@ namespace Brinotro.SoftwareUpdate.Client {
                 settings.LaunchOnStartup = dialog.chkLaunchOnStartup.Checked;
                 settings.ShowUnavailableUpdates = dialog.chkShowUnavailableUpdates.Checked;
                 try {
-                    Directory.CreateDirectory(Path.GetDirectoryName(ApplicationSettings.DefaultSettingsFile));
                     settings.WriteDefaultSettingsFile();
                 } catch (Exception ex) {
                     MessageBox.Show("The options could not be saved.\n\n" + ex.Message, "Brinotro Software Update", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);

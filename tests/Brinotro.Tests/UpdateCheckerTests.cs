@@ -126,6 +126,11 @@ namespace Brinotro.Tests
 			ApplicationSettings saved = ApplicationSettings.ReadDefaultSettingsFile();
 			Assert.False(saved.CheckAutomatically);
 			Assert.Equal(ApplicationSettings.IntervalType.Week, saved.Interval);
+			// Saving makes the settings folder where there is none yet.
+			string fresh = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
+			saved.WriteToFile(Path.Combine(fresh, "Settings.xml"));
+			Assert.Equal(ApplicationSettings.IntervalType.Week, ApplicationSettings.ReadFromFile(Path.Combine(fresh, "Settings.xml")).Interval);
+			Directory.Delete(fresh, true);
 			using (CheckForUpdatesForm form = Check())
 				Assert.Equal(new[] { "Editor 2025" }, List(form).Items.Cast<ListViewItem>().Select(r => r.Text).ToArray());
 		}

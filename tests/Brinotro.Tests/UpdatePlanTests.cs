@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Brinotro.SoftwareUpdate.Client;
+using Brinotro.SoftwareUpdate.Model;
 using Brinotro.SoftwareUpdate.Net;
 using Xunit;
 
@@ -74,6 +75,32 @@ namespace Brinotro.Tests
 				Assert.Equal(new[] { "editor.txt", "readme.txt", "setup.sh" }, Files(plan));
 				Assert.Equal(UpdatePlanResult.Success, plan.PerformInitialize(new ConnectionProvider(), null));
 				Assert.Equal(3, Files(plan).Length);
+			}
+			finally
+			{
+				Directory.Delete(plan.CacheDirectory, true);
+			}
+		}
+
+		[Fact]
+		public void InstalledFileWhoseVersionDoesNotParseIsDownloadedAgain()
+		{
+			string folder = Path.Combine(_server.Root, "Lib"), app = Path.Combine(_server.Root, "libapp");
+			Directory.CreateDirectory(folder);
+			Directory.CreateDirectory(app);
+			File.WriteAllText(Path.Combine(folder, "project.txt"), "");
+			UpdateProjectEdition lib = new UpdateProjectEdition { Title = "Lib", ProjectName = "Lib", VersionCheckType = VersionCheckType.Date, Date = UpdateServerFixture.EditionDate };
+			UpdateEditionFile file = UpdateServerFixture.MakeFile(folder, "lib.dll", "library", false);
+			file.TargetFileVersion = new Version(2, 0);
+			lib.Files.Add(file);
+			UpdateEditionSerializer.SaveToFile(lib, Path.Combine(folder, "lib.xml"));
+			UpdateServerFixture.WriteVersionedFile(Path.Combine(app, "lib.dll"), "1.0 beta");
+			ApplicationUpdatePlan plan = new ApplicationUpdatePlan(app, "Lib", lib.Guid, "Lib", _server.HttpServer, 0);
+			try
+			{
+				Assert.Equal(UpdatePlanResult.Success, plan.PerformInitialize(new ConnectionProvider(), null));
+				Assert.Equal(UpdatePlanResult.Success, plan.PerformDownload(new ConnectionProvider()));
+				Assert.Equal(UpdatePlanPhase.Download, plan.LastCompletedPhase);
 			}
 			finally
 			{

@@ -154,9 +154,9 @@ namespace Brinotro.SoftwareUpdate {
         private void SetProgress(long current, long total) {
             if (progbarStatus.InvokeRequired) this.Invoke(new SetProgressDelegate(SetProgress), new object[] { current, total });
             else {
-                // Floors the ratio, so 1 of 3 shows 33. The value must stay within 0..100, so
-                // current must not exceed total or the setter throws.
-                progbarStatus.Value = (int)Math.Floor(((float)current / (float)total * 100.0f));
+                // Floors the ratio, so 1 of 3 shows 33; a total of zero shows 100. The value must
+                // stay within 0..100, so current must not exceed total or the setter throws.
+                progbarStatus.Value = total > 0 ? (int)Math.Floor(((float)current / (float)total * 100.0f)) : 100;
                 // N0 adds group separators, for example "1,024/2,048 (50%) complete".
                 SetProgressSubText(String.Format("{0:N0}/{1:N0} ({2}%) complete", current, total, progbarStatus.Value));
             }

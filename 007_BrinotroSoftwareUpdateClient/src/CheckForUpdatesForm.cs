@@ -86,7 +86,7 @@ namespace Brinotro.SoftwareUpdate.Client {
         protected override void WndProc(ref Message m) {
             switch (m.Msg) {
                 case 0x011:         // received a WM_QUERYENDSESSION; someone needs CSU quitting
-                    if ((m.LParam.ToInt32() & 0x1) == 1) {     // shutting down!
+                    if ((m.LParam.ToInt64() & 0x1) == 1) {     // shutting down!
                         UpdateCheckApplication.SessionLog.LogLine("CSU is being requested to shutdown.");
                         SaveUpdatePlanForRestart();
                     }
@@ -236,12 +236,17 @@ namespace Brinotro.SoftwareUpdate.Client {
         
         /// <summary>
         /// Runs on the UI thread once the scan ends. When any update is found, available or
-        /// unlicensed, the selection list is shown; otherwise a single "up to date" row is shown.
+        /// unlicensed, the selection list is shown; otherwise a single "up to date" row is shown,
+        /// or, when the scan failed, a row that says so, and the check is not recorded.
         /// </summary>
         private void CheckForUpdates_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             pictBoxWorking.Visible = false;
+            if (e.Error != null) {
+                UpdateCheckApplication.ErrorLog.LogLine("The update check failed", true);
+                UpdateCheckApplication.ErrorLog.LogLine("  " + e.Error.GetType().Name + ": " + e.Error.Message);
+            }
             
-            if (_updateChecker.UpdatesAreAvailable || _updateChecker.UpdatesAreUnavailable) {
+            if (e.Error == null && (_updateChecker.UpdatesAreAvailable || _updateChecker.UpdatesAreUnavailable)) {
                 LayoutForSelection();
                 LoadUpdatesForSelection();
                 
@@ -267,7 +272,7 @@ namespace Brinotro.SoftwareUpdate.Client {
             } else {
                 lvUpdateItems.Items.Clear();
                 ListViewItem li = new ListViewItem();
-                li.Text = "Your software is up to date";
+                li.Text = e.Error == null ? "Your software is up to date" : "The update check could not be completed";
                 li.SubItems.Add("");
                 li.SubItems.Add("");
                 lvUpdateItems.Items.Add(li);
@@ -279,6 +284,8 @@ namespace Brinotro.SoftwareUpdate.Client {
                     CheckAndCloseForm();
                 }
             }
+            if (e.Error != null)
+                return;
             UpdateCheckApplication.Status.LastUpdateCheck = DateTime.Now;
             UpdateCheckApplication.Status.WriteDefaultStatusFile();
         }
@@ -601,9 +608,15 @@ namespace Brinotro.SoftwareUpdate.Client {
         }
         private void menuEditIgnoreSelectedUpdates_Click(object sender, EventArgs e) {
             // Each pass takes element 0 because removing a row also removes it from SelectedItems.
-            // The loop stops once the selection is empty.
+            // The loop stops once the selection is empty. A status row has no update: it is only
+            // deselected.
             while (lvUpdateItems.SelectedItems.Count > 0) {
-                _ignoredEditions.Add(((UpdateItem) lvUpdateItems.SelectedItems[0].Tag).AvailableEdition);
+                UpdateItem item = lvUpdateItems.SelectedItems[0].Tag as UpdateItem;
+                if (item == null) {
+                    lvUpdateItems.SelectedItems[0].Selected = false;
+                    continue;
+                }
+                _ignoredEditions.Add(item.AvailableEdition);
                 lvUpdateItems.SelectedItems[0].Remove();
             }
             // A failure to persist is ignored, so the ignore then lasts only for this session.

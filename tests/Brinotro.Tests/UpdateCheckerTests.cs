@@ -94,6 +94,16 @@ namespace Brinotro.Tests
 				Assert.Empty(IgnoredEditionHelper.GetIgnoredEditionList());
 				Assert.Contains(List(form).Items.Cast<ListViewItem>(), r => r.Text == "Editor 2025");
 			}
+
+			// The "up to date" row is no update to ignore.
+			_env.Reset(new DateTime(2030, 1, 1), _env.Server.HttpServer);
+			using (CheckForUpdatesForm form = Check())
+			{
+				List(form).Items[0].Selected = true;
+				CsuEnvironment.Call(form, "menuEditIgnoreSelectedUpdates_Click", form, EventArgs.Empty);
+				Assert.Equal("Your software is up to date", List(form).Items[0].Text);
+				Assert.Empty(IgnoredEditionHelper.GetIgnoredEditionList());
+			}
 		}
 
 		[Fact]
@@ -146,6 +156,13 @@ namespace Brinotro.Tests
 			Assert.DoesNotContain("Adding discovery folder: /Brinotro", log);
 			Assert.Contains("End of update check.", log);
 			Assert.True(ApplicationStatus.ReadFromDefaultFile().LastUpdateCheck > DateTime.Now.AddMinutes(-1));
+
+			// A check that fails (csu:// cannot ask for item versions) is logged and not recorded.
+			_env.Reset(new DateTime(2030, 1, 1), _env.Server.TcpServer);
+			using (Process p = CsuEnvironment.Start("BrinotroSoftwareUpdateClient.exe", "/check /x /discovery=" + _env.DiscoveryDir))
+				Assert.True(p.WaitForExit(60000));
+			Assert.Contains("The update check failed", File.ReadAllText(Path.Combine(CsuUtilities.DataDirectory, "Logs/Errors.log")));
+			Assert.False(File.Exists(ApplicationStatus.DefaultStatusFile));
 		}
 
 		[Fact]

@@ -66,12 +66,25 @@ namespace Brinotro.Tests
 			Paragraphs header = document.PageHeader.EvaluateFields(new Dictionary<string, object> { { "{$PageNumber$}", 3 } });
 			Assert.Equal(new[] { "Page 3" }, Texts(header));
 			Assert.Equal(new[] { "Page {$PageNumber$}" }, Texts(document.PageHeader.Paragraphs));
+			// A value that holds its own key is put in once.
+			System.Threading.Tasks.Task<Paragraphs> again = System.Threading.Tasks.Task.Run(() => document.PageHeader.EvaluateFields(new Dictionary<string, object> { { "{$PageNumber$}", "{$PageNumber$}!" } }));
+			Assert.True(again.Wait(10000));
+			Assert.Equal(new[] { "Page {$PageNumber$}!" }, Texts(again.Result));
 		}
 
 		[Fact]
 		public void XmlFileKeepsStylesLayoutAndAttributes()
 		{
-			WordProcessorDocument back = SaveAndRead(Build());
+			WordProcessorDocument document = Build();
+			TextParagraph second = (TextParagraph)document.Paragraphs.Last;
+			second.Style.Padding = new ParagraphPadding(0.5f, 0.25f, 0.5f, 0.25f);
+			// A culture whose decimal mark is a comma writes the file.
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			WordProcessorDocument back;
+			try { back = SaveAndRead(document); }
+			finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+			Assert.Equal(0.25f, ((TextParagraph)back.Paragraphs.Last).Style.Padding.Top);
 			Assert.Equal(new[] { "Report title", "<page break>", "Second page" }, Texts(back.Paragraphs));
 			TextParagraph title = (TextParagraph)back.Paragraphs.First;
 			Assert.True(title.CharacterStyleAt(0).FontBold);
@@ -151,6 +164,39 @@ namespace Brinotro.Tests
 			p.ApplyCharacterStyle(new CharacterRange(0, 3), bold);
 			p.Text = "xyz";
 			Assert.True(p.CharacterStyleAt(2).FontBold);
+		}
+
+		[Fact]
+		public void EditsKeepTheStylesOfTheTextAroundThem()
+		{
+			CharacterStyleOverride bold = new CharacterStyleOverride(), italic = new CharacterStyleOverride(), underline = new CharacterStyleOverride();
+			bold.FontBold = italic.FontItalic = underline.FontUnderline = OverridableBoolCharacterStyle.True;
+			TextParagraph p = new TextParagraph("abcdef");
+			p.ApplyCharacterStyle(new CharacterRange(0, 2), bold);
+			p.ApplyCharacterStyle(new CharacterRange(2, 2), italic);
+			p.ApplyCharacterStyle(new CharacterRange(4, 2), underline);
+			// Clearing "cd" leaves "ab" bold and "ef" underlined, and nothing italic.
+			p.Clear(2, 2);
+			Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(0, 4).Select(i => p.CharacterStyleAt(i).FontBold).ToArray());
+			Assert.Equal(new[] { false, false, true, true }, Enumerable.Range(0, 4).Select(i => p.CharacterStyleAt(i).FontUnderline).ToArray());
+			Assert.DoesNotContain(Enumerable.Range(0, 4), i => p.CharacterStyleAt(i).FontItalic);
+			// A longer replacement of "ab" pushes "ef"'s style on with it.
+			p.Replace(new CharacterRange(0, 2), "xyz");
+			Assert.Equal(new[] { false, false, false, true, true }, Enumerable.Range(0, 5).Select(i => p.CharacterStyleAt(i).FontUnderline).ToArray());
+
+			// Edits of a new style, of a new default character style and of a copy's style all
+			// reach the paragraph's listeners.
+			int changes = 0;
+			p.Changed += delegate { changes++; };
+			p.Style = new TextParagraphStyle();
+			p.Style.HorizontalAlignment = ParagraphAlignment.Center;
+			p.Style.DefaultCharacterStyle = new CharacterStyleOverride();
+			p.Style.DefaultCharacterStyle.FontBold = OverridableBoolCharacterStyle.True;
+			Assert.Equal(3, changes);
+			TextParagraph copy = p.Clone();
+			copy.Changed += delegate { changes++; };
+			copy.Style.HorizontalAlignment = ParagraphAlignment.Right;
+			Assert.Equal(4, changes);
 		}
 	}
 }

@@ -38,6 +38,56 @@ namespace Brinotro.Tests
 			// The first page shows its text, drawn through the GDI calls.
 			using (System.Drawing.Bitmap first = new System.Drawing.Bitmap(pages[0].Image))
 				Assert.Contains(Enumerable.Range(0, first.Height / 4).SelectMany(y => Enumerable.Range(0, first.Width).Select(x => first.GetPixel(x, y))), c => c.R < 128);
+
+			// Printed again after an edit, the document is paginated anew.
+			document.Paragraphs.AddLast(new PageBreak());
+			document.Paragraphs.AddLast(new TextParagraph("fourth"));
+			print.PrintController = preview = new PreviewPrintController();
+			print.Print();
+			Assert.Equal(4, preview.GetPreviewPageInfo().Length);
+		}
+
+		[Fact]
+		public void JustifiedLineHoldsEveryCharacterWithinItsPadding()
+		{
+			WordProcessorDocument document = new WordProcessorDocument();
+			TextParagraph p = new TextParagraph("aaa bcc dd ee ff gg hh ii jj kk ll mm nn oo pp qq rr ss tt");
+			document.Paragraphs.AddLast(p);
+			// The first style run ends with "b", the first letter of a word.
+			CharacterStyleOverride bold = new CharacterStyleOverride();
+			bold.FontBold = OverridableBoolCharacterStyle.True;
+			p.ApplyCharacterStyle(new System.Drawing.CharacterRange(5, p.Length - 5), bold);
+			// The last run is the last character alone.
+			CharacterStyleOverride italic = new CharacterStyleOverride();
+			italic.FontItalic = OverridableBoolCharacterStyle.True;
+			p.ApplyCharacterStyle(new System.Drawing.CharacterRange(p.Length - 1, 1), italic);
+			p.Style.HorizontalAlignment = ParagraphAlignment.Justify;
+			p.Style.Padding = new ParagraphPadding(0.5f, 0f, 0.5f, 0f);
+			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(10, 10))
+			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
+			{
+				IntPtr hDC = g.GetHdc();
+				try
+				{
+					TextParagraphMeasurements measurements = TextParagraphMeasurements.MeasureParagraph(p, hDC, StyleDisplayMode.Screen);
+					Assert.Equal(p.Length, measurements.GetParagraphSegments().Sum(s => s.TextRange.Length));
+					ParagraphDisplay display = new TextParagraphLineParser().ParseMeasurements(measurements, hDC, 300, new UniformNumberingHelper());
+					ParagraphDisplayLine line = display.FirstLine;
+					Assert.NotNull(line.NextLine);
+					int covered = 0, right = 0;
+					for (ParagraphDisplayLineSegment s = line.FirstSegment; s != null; s = s.NextSegment)
+					{
+						covered += s.TextRange.Length;
+						right = s.Location.X + s.Width;
+					}
+					Assert.Equal(line.TextRange.Length, covered);
+					Assert.True(right <= 300 - display.InnerPadding.Horizontal, right + " past " + (300 - display.InnerPadding.Horizontal));
+				}
+				finally
+				{
+					g.ReleaseHdc(hDC);
+				}
+			}
 		}
 
 		[Fact]
@@ -79,6 +129,42 @@ namespace Brinotro.Tests
 				findNext.PerformClick();
 				Assert.Equal("The search has reached the end of the text.", said);
 			}
+		}
+
+		[Fact]
+		public void ReplacingTakesOnlyWholeMatchesAndMayDeleteThem()
+		{
+			// Replace All with nothing deletes the matches.
+			using (TextBox box = new TextBox { Text = "a cat, a cat" })
+			using (FindReplaceDialog dialog = new FindReplaceDialog { FindItem = new TextBoxFindItem(box), ShowNotFoundMessages = false })
+			{
+				dialog.Show();
+				((TextBox)CsuEnvironment.Get(dialog, "txtFindText")).Text = " cat";
+				((Button)CsuEnvironment.Get(dialog, "btnReplaceAll")).PerformClick();
+				Assert.Equal("a, a", box.Text);
+			}
+
+			TextFindItem item = new TextFindItem("the cat sat on a cat");
+			TextFindReplace find = new TextFindReplace { FindItem = item };
+			// A selection that holds more than the match is not replaced; the next match is selected.
+			item.FoundAt(0, 7);
+			Assert.Equal(17, find.Replace("cat", "dog"));
+			Assert.Equal("the cat sat on a cat", item.Text);
+			// Any one of the words is a match, and an empty search finds nothing.
+			item.FoundAt(0, 0);
+			find.MatchType = TextFindMatchType.Words;
+			Assert.True(System.Threading.Tasks.Task.Run(() => find.ReplaceAll("cat  sat", "x")).Wait(10000));
+			Assert.Equal("the x x on a x", item.Text);
+			Assert.True(System.Threading.Tasks.Task.Run(() => find.ReplaceAll("", "x")).Wait(10000));
+			Assert.Equal("the x x on a x", item.Text);
+		}
+
+		[Fact]
+		public void RoundedBorderDrawsWithASystemPen()
+		{
+			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(20, 20))
+			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
+				Brinotro.Drawing.DrawingHelper.DrawRoundedRectangle(g, System.Drawing.SystemPens.ControlDark, new System.Drawing.Rectangle(0, 0, 19, 19), 4);
 		}
 
 		[Fact]

@@ -80,6 +80,23 @@ namespace Brinotro.Tests
 			Assert.Equal("ab\r\ncd", _wp.Text);
 			Key(Keys.Control | Keys.Y);
 			Assert.Equal("abcd", _wp.Text);
+
+			// A page break deleted with the caret on it comes back on undo and goes again on redo;
+			// deleting nothing at the end of the document undoes to nothing.
+			PageBreak pageBreak = new PageBreak();
+			_wp.Document.Paragraphs.AddLast(pageBreak);
+			_wp.Document.Paragraphs.AddLast(new TextParagraph("ef"));
+			_wp.Selection.SetSelection(new DocumentPosition(pageBreak, 0));
+			Key(Keys.Delete);
+			Assert.Equal(2, _wp.Document.Paragraphs.Count);
+			Key(Keys.Control | Keys.Z);
+			Assert.IsType<PageBreak>(_wp.Document.Paragraphs.First.NextParagraph);
+			Key(Keys.Control | Keys.Y);
+			Assert.Equal(2, _wp.Document.Paragraphs.Count);
+			Key(Keys.Control | Keys.End);
+			Key(Keys.Delete);
+			Key(Keys.Control | Keys.Z);
+			Assert.Equal("abcd\r\nef", _wp.Text);
 		}
 
 		void Click(int x, int y)
@@ -151,6 +168,45 @@ namespace Brinotro.Tests
 			Assert.True(_wp.Selection.CanPaste);
 			Key(Keys.Control | Keys.V);
 			Assert.Equal("one twoone", _wp.Text);
+			// A selection made from right to left.
+			for (int i = 0; i < 3; i++)
+				Key(Keys.Shift | Keys.Left);
+			Assert.Equal("one", _wp.Selection.Text);
+		}
+
+		int Top(Paragraph paragraph)
+		{
+			return _wp.Renderer.GetDocumentPositionInformation(new DocumentPosition(paragraph, 0)).DocumentPoint.Y;
+		}
+
+		int Left(Paragraph paragraph)
+		{
+			return _wp.Renderer.GetDocumentPositionInformation(new DocumentPosition(paragraph, 0)).DocumentPoint.X;
+		}
+
+		[Fact]
+		public void LineSpacingAndNumberWidthsMoveTheText()
+		{
+			Type("a");
+			Key(Keys.Enter);
+			Type("b");
+			TextParagraph first = (TextParagraph)_wp.Document.Paragraphs.First;
+			int single = Top(first.NextParagraph);
+			first.Style.LineSpacing = LineSpacingMode.Double;
+			Application.DoEvents();
+			Assert.True(Top(first.NextParagraph) > single);
+
+			// Numbered paragraphs share the width of the widest number as soon as it appears: here
+			// VIII., when the eighth paragraph is numbered too. (The widths are not rounded to
+			// stops here.)
+			_wp.Document.NumberingSpacing = 0.01f;
+			for (int i = 0; i < 6; i++)
+				_wp.Document.Paragraphs.AddLast(new TextParagraph("item"));
+			for (Paragraph p = first; p != _wp.Document.Paragraphs.Last; p = p.NextParagraph)
+				((TextParagraph)p).Style.BulletStyle = BulletsAndNumberingStyle.Numbering;
+			Type("!");
+			((TextParagraph)_wp.Document.Paragraphs.Last).Style.BulletStyle = BulletsAndNumberingStyle.Numbering;
+			Assert.Equal(Left(_wp.Document.Paragraphs.Last), Left(first));
 		}
 
 		[Fact]

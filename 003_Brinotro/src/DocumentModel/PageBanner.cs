@@ -91,12 +91,13 @@ namespace Brinotro.DocumentModel
 
                     foreach (string key in fields.Keys)
                     {
-                        int start;
-                        // Searching restarts from index 0 after each replacement, so a value that
-                        // contains its own key never stops looping.
-                        while ((start = tPara.Text.IndexOf(key)) >= 0)
+                        int start = 0;
+                        // Searching goes on after each replacement, so a value that contains its
+                        // own key is not replaced again.
+                        while ((start = tPara.Text.IndexOf(key, start)) >= 0)
                         {
                             tPara.Replace(new CharacterRange(start, key.Length), fields[key].ToString());
+                            start += fields[key].ToString().Length;
                         }
                     }
                     answer.AddLast(tPara);

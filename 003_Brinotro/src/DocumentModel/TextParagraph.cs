@@ -85,7 +85,13 @@ namespace Brinotro.DocumentModel
 			}
 			set
 			{
+				// Style edits go through this paragraph's veto and change notification, so the
+				// handlers move from the old style object to the new one.
+				_style.Changing -= new CancelTextParagraphStyleEventHandler(style_Changing);
+				_style.Changed -= new TextParagraphStyleEventHandler(style_Changed);
 				_style = value;
+				_style.Changing += new CancelTextParagraphStyleEventHandler(style_Changing);
+				_style.Changed += new TextParagraphStyleEventHandler(style_Changed);
 			}
 		}
 
@@ -228,9 +234,10 @@ namespace Brinotro.DocumentModel
 			_text.Insert(range.First, s);
 			
 			// dif is how much the text grows. Replacing (2, 3) with "ab" gives dif -1 and startAt
-			// 4. Replacing it with "abcd" gives dif 1 and startAt 5.
+			// 4. Replacing it with "abcd" gives dif 1 and startAt 5, where a style that starts
+			// there moves with the text after the replaced range.
 			int dif = s.Length - range.Length;
-			AdjustStyleRanges(range.First + range.Length + Math.Min(dif, 0), dif);
+			AdjustStyleRanges(range.First + range.Length + Math.Min(dif, 0), dif, dif > 0);
 			CheckForParagraphBreaks();
 
 			OnChanged();
@@ -393,18 +400,31 @@ namespace Brinotro.DocumentModel
 		}
 
 		/// <summary>
-		/// Adjusts all the character styles to factor in for adding text.
+		/// Adjusts all the character styles to factor in for adding text, or for removing -amount
+		/// characters at startAt.
 		/// </summary>
-		protected void AdjustStyleRanges(int startAt, int amount)
+		protected void AdjustStyleRanges(int startAt, int amount, bool moveRangesAtStart = false)
 		{
-			// Only ranges starting after startAt move. A range that starts at startAt or reaches
-			// it changes length instead. With amount 2 at startAt 2, (2, 3) becomes (2, 5) and (4,
-			// 1) becomes (6, 1).
+			// Only ranges starting after startAt (or at it, with moveRangesAtStart) move. A range
+			// that starts at startAt or reaches it changes length instead. With amount 2 at
+			// startAt 2, (2, 3) becomes (2, 5) and (4, 1) becomes (6, 1). On removal each end of a
+			// range before startAt stays, one after the removed text moves back, and one inside it
+			// lands on startAt: removing 2 at 2 leaves (0, 2) as it is and makes (3, 3) (2, 2).
 			LinkedListNode<CharacterStyleAssignment> node = _characterStyles.First;
 			while (node != null)
 			{
 				CharacterRange range = node.Value.Range;
-				if (range.First > startAt)
+				if (amount < 0)
+				{
+					int end = range.First + range.Length;
+					if (range.First > startAt)
+						range.First = Math.Max(range.First + amount, startAt);
+					if (end > startAt)
+						end = Math.Max(end + amount, startAt);
+					range.Length = end - range.First;
+					node.Value.SetRange(range);
+				}
+				else if (range.First > startAt || (moveRangesAtStart && range.First == startAt))
 				{
 					range.First += amount;
 					node.Value.SetRange(range);
@@ -736,7 +756,7 @@ namespace Brinotro.DocumentModel
 
 			// Unlike TextParagraph(model), this carries the text and every character style
 			// assignment, each through its own Clone.
-			para._style = _style.Clone();
+			para.Style = _style.Clone();
 			para._text = new StringBuilder(_text.ToString());
 
 			para._characterStyles = new LinkedList<CharacterStyleAssignment>();

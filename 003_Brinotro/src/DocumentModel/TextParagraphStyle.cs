@@ -173,13 +173,17 @@ namespace Brinotro.DocumentModel
 			get { return _characterStyle; }
 			set
 			{
-				// Replaces the reference only. Listeners are told that all character attributes
-				// changed.
+				// Replaces the reference, and the forwarding of its changes moves to the new object.
+				// Listeners are told that all character attributes changed.
 				if (_characterStyle != value)
 				{
 					if (OnChanging(TextParagraphStyleAttributes.CharacterStyle, CharacterStyleAttributes.All))
 					{
+						_characterStyle.Changing -= new CancelCharacterStyleOverrideEventHandler(characterStyle_Changing);
+						_characterStyle.Changed -= new CharacterStyleOverrideEventHandler(characterStyle_Changed);
 						_characterStyle = value;
+						_characterStyle.Changing += new CancelCharacterStyleOverrideEventHandler(characterStyle_Changing);
+						_characterStyle.Changed += new CharacterStyleOverrideEventHandler(characterStyle_Changed);
 						OnChanged(TextParagraphStyleAttributes.CharacterStyle, CharacterStyleAttributes.All);
 					}
 				}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -335,7 +336,9 @@ namespace Brinotro.DocumentModel
 			if (style.MarginRight != 0 || Verbose) spacingMarginEl.SetAttribute("Right", style.MarginRight.ToString());
 			// Stored as "Left,Top,Right,Bottom"; the reader takes the four values back in that
 			// order.
-			if (!style.Padding.IsEmpty || Verbose) spacingMarginEl.SetAttribute("InnerPadding", style.Padding.Left.ToString() + "," + style.Padding.Top.ToString() + "," + style.Padding.Right.ToString() + "," + style.Padding.Bottom.ToString());
+			// The values are written with the invariant culture, whose decimal point cannot be
+			// taken for the separator.
+			if (!style.Padding.IsEmpty || Verbose) spacingMarginEl.SetAttribute("InnerPadding", style.Padding.Left.ToString(CultureInfo.InvariantCulture) + "," + style.Padding.Top.ToString(CultureInfo.InvariantCulture) + "," + style.Padding.Right.ToString(CultureInfo.InvariantCulture) + "," + style.Padding.Bottom.ToString(CultureInfo.InvariantCulture));
 			if (!ElementIsEmpty(spacingMarginEl)) styleEl.AppendChild(spacingMarginEl);
 
 			XmlElement alignmentEl = XmlDocument.CreateElement("Alignment");
@@ -987,7 +990,7 @@ namespace Brinotro.DocumentModel
 							{
 								try
 								{
-									style.Padding = new ParagraphPadding((float)Convert.ToDouble(padding[0]), (float)Convert.ToDouble(padding[1]), (float)Convert.ToDouble(padding[2]), (float)Convert.ToDouble(padding[3]));
+									style.Padding = new ParagraphPadding((float)Convert.ToDouble(padding[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(padding[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(padding[2], CultureInfo.InvariantCulture), (float)Convert.ToDouble(padding[3], CultureInfo.InvariantCulture));
 								}
 								catch (FormatException)
 								{

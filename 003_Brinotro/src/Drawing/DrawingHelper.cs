@@ -65,10 +65,13 @@ namespace Brinotro.Drawing
         /// </summary>
         public static void DrawRoundedRectangle(Graphics g, Pen pen, Rectangle rect, int radius)
         {
-            // This changes the alignment of the caller's Pen itself, and the change remains after
-            // the call returns.
-            pen.Alignment = PenAlignment.Inset;
-            g.DrawPath(pen, RoundedRectanglePath(rect, radius));
+            // A copy takes the inset alignment, so the caller's pen, which may be a read-only
+            // system pen, is left as it is.
+            using (Pen insetPen = (Pen)pen.Clone())
+            {
+                insetPen.Alignment = PenAlignment.Inset;
+                g.DrawPath(insetPen, RoundedRectanglePath(rect, radius));
+            }
         }
 
         public static void FillRoundedRectangle(Graphics g, Brush brush, Rectangle rect, int radius)

@@ -72,10 +72,12 @@ namespace Brinotro.Windows.Forms
             set
             {
                 // A size change needs a new native caret, because the size is fixed at creation.
+                // Without one (the control has no focus) the size waits for the next focus.
                 if (_size != value)
                 {
                     _size = value;
-                    RecreateCaret();
+                    if (_hasCaret)
+                        RecreateCaret();
                 }
             }
         }

@@ -72,10 +72,10 @@ namespace Brinotro.Windows.Forms {
       Close();
     }
     private void txtReplaceWith_TextChanged(object sender,System.EventArgs e) {
-      // Replacing is allowed only with a replacement that has non-whitespace text, so an empty
-      // replacement never reaches Replace or ReplaceAll.
-      btnReplace.Enabled = txtReplaceWith.Text.Trim() != "";
-      btnReplaceAll.Enabled = txtReplaceWith.Text.Trim() != "";
+      // Replacing needs text to find; the replacement may be empty, which deletes the matches,
+      // or only spaces.
+      btnReplace.Enabled = txtFindText.Text != "";
+      btnReplaceAll.Enabled = txtFindText.Text != "";
     }
     private void chkMatchWholeWords_CheckedChanged(object sender,System.EventArgs e) {
       _findReplace.IsMatchWholeWord = chkMatchWholeWords.Checked;
@@ -198,6 +198,7 @@ namespace Brinotro.Windows.Forms {
       txtFindText.Name = "txtFindText";
       txtFindText.Size = new Size(226,21);
       txtFindText.TabIndex = 1;
+      txtFindText.TextChanged += new System.EventHandler(txtReplaceWith_TextChanged);
       // txtReplaceWith
       txtReplaceWith.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
       txtReplaceWith.Location = new Point(89,34);

@@ -93,7 +93,8 @@ namespace Brinotro.Windows.Forms
         /// </summary>
         public static MessageDialogButtons ShowMessage(IWin32Window owner, string caption, string message, MessageDialogButtons buttonOne, string buttonOneText, MessageDialogButtons buttonTwo, string buttonTwoText, MessageDialogButtons buttonThree, string buttonThreeText, MessageDialogIcon icon, bool showCheckbox, string checkboxText, ref bool checkboxChecked)
         {
-            MessageDialogForm md = new MessageDialogForm();
+            // The form is disposed once the method returns, with its answers read.
+            using MessageDialogForm md = new MessageDialogForm();
             md.Text = caption;
             md.Message = message;
             md.ButtonOneType = buttonOne;

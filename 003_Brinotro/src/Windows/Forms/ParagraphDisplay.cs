@@ -318,15 +318,15 @@ namespace Brinotro.Windows.Forms
                     switch (((TextParagraph)Paragraph).Style.LineSpacing)
                     {
                         case LineSpacingMode.SinglePlusHalf:
-                            this.Height += (int)Math.Round((double)(((float)line.Height) / 2f));
+                            preferredSize.Height += (int)Math.Round((double)(((float)line.Height) / 2f));
                             break;
                         case LineSpacingMode.Double:
-                            this.Height += line.Height;
+                            preferredSize.Height += line.Height;
                             break;
                     }
                 }
                 else if ((Paragraph is PageBreak))
-                    this.Height += line.Height;
+                    preferredSize.Height += line.Height;
             }
             Size = preferredSize;
         }

@@ -266,12 +266,17 @@ namespace Brinotro.Windows.Forms
         }
 
         /// <summary>
-        /// Segments are dropped without unhooking their event handlers or clearing their list
-        /// nodes.
+        /// Segments are dropped with their event handlers unhooked; their list nodes are not
+        /// cleared.
         /// </summary>
         public void ClearSegments()
         {
             this.Size = new Size(0, 0);
+            for (ParagraphDisplayLineSegment segment = this.FirstSegment; segment != null; segment = segment.NextSegment)
+            {
+                segment.SizeChanged -= new EventHandler(segment_Resize);
+                segment.LocationChanged -= new EventHandler(segment_LocationChanged);
+            }
             _segments.Clear();
         }
 

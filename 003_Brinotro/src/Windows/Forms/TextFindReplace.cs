@@ -175,9 +175,9 @@ namespace Brinotro.Windows.Forms
             switch (_matchType)
             {
                 case TextFindMatchType.Words:
-                    // Splits on single spaces only, so doubled spaces give empty alternatives. For
-                    // "cat dog" the pattern is (cat|dog).
-                    string[] ss = findText.Split(' ');
+                    // Runs of spaces give no empty alternatives. For "cat dog" the pattern is
+                    // (cat|dog).
+                    string[] ss = findText.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 0; i < ss.Length; i++)
                     {
                         // Each word is escaped so characters such as '.' or '*' are matched
@@ -250,17 +250,18 @@ namespace Brinotro.Windows.Forms
         /// <returns>true if selection is found</returns>
         protected bool IsSelectionMatch(string findText)
         {
-            // Shortcut: a selection shorter than the search text cannot contain it.
-            if (_findItem.SelectionLength < findText.Length)
+            // Shortcut: a selection shorter than the phrase cannot be it. (With Words, one word
+            // is enough.)
+            if (_matchType == TextFindMatchType.Phrase && _findItem.SelectionLength < findText.Length)
                 return false;
 
             // Reversal is turned off because the selected text is in forward order.
             Regex regex = GetRegex(findText, false); ;
-            // This is an unanchored Match, so it succeeds when the pattern occurs anywhere inside
-            // the selection, not only when the selection equals it.
-            Match match = regex.Match(_findItem.Text.Substring(_findItem.SelectionStart, _findItem.SelectionLength));
+            // The selection matches only when it is a whole match, as FindNext selects one.
+            string selection = _findItem.Text.Substring(_findItem.SelectionStart, _findItem.SelectionLength);
+            Match match = regex.Match(selection);
 
-            return match.Success;
+            return match.Length > 0 && match.Value == selection;
         }
 
         /// <summary>Finds the next or previous and selects any match</summary>
@@ -283,7 +284,8 @@ namespace Brinotro.Windows.Forms
             // agree.
             string sourceText = NormalizeTextForSearch(_findItem.Text, true);
             Match match = regex.Match(sourceText, startAt);
-            if (match.Success)
+            // An empty match (an empty search text) finds nothing.
+            if (match.Success && match.Length > 0)
             {
                 int reversedStartAt = match.Index;
                 if (_isSearchUp)

@@ -224,10 +224,10 @@ namespace Brinotro.Windows.Forms
                             try
                             {
                                 int extentCorrect = lastPreviousLimit;
-                                // Slack left on the line: maxWidth minus offset minus the line's
-                                // measured width. Example: width 500, offset 0, text 440 gives 60,
-                                // and with 3 gaps 20 per gap.
-                                int nRightExtentSpace = maxWidth - rowLoc.X - (lineRange.Length > 0 ? measurements[lineRange.First + lineRange.Length - 1].Extent - (measurements[lineRange.First].Extent - measurements[lineRange.First].Width) : 0);
+                                // Slack left on the line: maxWidth minus both paddings, the offset
+                                // and the line's measured width. Example: width 500, no padding,
+                                // offset 0, text 440 gives 60, and with 3 gaps 20 per gap.
+                                int nRightExtentSpace = maxWidth - (paragraphDisplay.InnerPadding.Horizontal + paragraphDisplay.OuterPadding.Horizontal) - rowLoc.X - (lineRange.Length > 0 ? measurements[lineRange.First + lineRange.Length - 1].Extent - (measurements[lineRange.First].Extent - measurements[lineRange.First].Width) : 0);
                                 // decimal keeps fractional per-gap shares so truncated running
                                 // totals distribute the remainder without drift.
                                 decimal nSpaceWidth = numWhiteSpace > 0 ? ((decimal)nRightExtentSpace / (decimal)numWhiteSpace) : 0;
@@ -248,20 +248,19 @@ namespace Brinotro.Windows.Forms
                                             !isLastLine && numWhiteSpace > 0)
                                         {
                                             // Splits the run at each word start so each piece can
-                                            // carry its own extra gap width.
+                                            // carry its own extra gap width. The step one past the
+                                            // run's end closes its last piece, even when the run
+                                            // ends with the first character of a word.
                                             int segmentStart = newRange.First;
-                                            for (int i = newRange.First; i < newRange.First + newRange.Length; i++)
+                                            for (int i = newRange.First; i <= newRange.First + newRange.Length; i++)
                                             {
-                                                char c = _paragraph.Text[i];
+                                                bool runEnd = i == newRange.First + newRange.Length;
+                                                char c = runEnd ? '\0' : _paragraph.Text[i];
                                                 char f = i > 0 ? _paragraph.Text[i - 1] : '\0';
-                                                if (i == newRange.First + newRange.Length - 1 ||
+                                                if (runEnd ||
                                                     ((c != ' ' && c != '\t') && (f == ' ' || f == '\t')))
                                                 {
                                                     int length = i - segmentStart;
-                                                    if (c == ' ' || c == '\t' || f != ' ' && f != '\t')
-                                                    {
-                                                        length++;
-                                                    }
                                                     if (length > 0)
                                                     {
                                                         CharacterRange range = new CharacterRange(segmentStart, length);
@@ -270,7 +269,7 @@ namespace Brinotro.Windows.Forms
                                                         // The first piece never gets extra space; the
                                                         // running total is clamped so the whole slack is
                                                         // never exceeded.
-                                                        if (i > lineRange.First && nRightExtentSpace > nTotalExtraSpace)
+                                                        if ((runEnd ? i - 1 : i) > lineRange.First && nRightExtentSpace > nTotalExtraSpace)
                                                         {
                                                             nAccumulatedSpace += nSpaceWidth;
                                                             if (Math.Truncate(nAccumulatedSpace) > nTotalExtraSpace)

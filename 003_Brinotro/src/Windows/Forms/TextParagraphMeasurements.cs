@@ -117,7 +117,7 @@ namespace Brinotro.Windows.Forms
 
         public LinkedList<CharacterParagraphSegment> GetParagraphSegments()
         {
-            return GetParagraphSegments(0, _paragraph.Text.Length - 1);
+            return GetParagraphSegments(0, _paragraph.Text.Length);
         }
 
         /// <summary>

@@ -10,9 +10,9 @@ namespace Brinotro.Windows.Forms
     {
         public static string GetPlainText(WordProcessorDocument document, DocumentPosition startPos, DocumentPosition endPos)
         {
-            // Only paragraph order is compared here, so positions in different paragraphs are
-            // swapped to put the earlier one first.
-            if (endPos.Paragraph.IsBefore(startPos.Paragraph))
+            // Positions are swapped to put the earlier one first, by paragraph order or, within
+            // one paragraph, by index.
+            if (endPos.Paragraph.IsBefore(startPos.Paragraph) || (endPos.Paragraph == startPos.Paragraph && endPos.InsertIndex < startPos.InsertIndex))
             {
                 DocumentPosition tmp = startPos;
                 startPos = endPos;

@@ -18,7 +18,8 @@ namespace Brinotro.Windows.Forms
         }
 
         #region Private Data
-        private string _text;
+        // Nothing deleted (the end of the document) leaves nothing to put back.
+        private string _text = "";
         // Where the text was deleted, as the selection's flat start index.
         private int _index;
         #endregion
@@ -96,6 +97,7 @@ namespace Brinotro.Windows.Forms
                     {
                         Paragraph nextParagraph = wordProcessor.Selection.End.Paragraph.NextParagraph;
                         wordProcessor.Document.Paragraphs.Remove(wordProcessor.Selection.End.Paragraph);
+                        _text = "__PAGEBREAK__";
                         // Removing the last paragraph leaves nowhere for the caret, so a new text
                         // paragraph modelled on the new last paragraph is added.
                         if (nextParagraph == null)

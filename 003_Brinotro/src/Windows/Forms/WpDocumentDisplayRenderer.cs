@@ -129,13 +129,13 @@ namespace Brinotro.Windows.Forms {
 		/// Updates the renderer. Overrides base <see cref="Brinotro.Windows.Forms.WpDocumentRenderer.Update"/>.
 		/// </summary>
 		public override void Update() {
-			// Uniform-numbering levels are checked before the queue is drained. That way
-			// paragraphs whose numbering width changed are added to the same pass.
+			// Uniform-numbering levels are checked once the queue is drained, so the levels that
+			// this pass's parsing flagged have their paragraphs laid out again at once.
+			base.Update();
+
 			if (!this.IsUpdatingLocked) {
 				this.CheckUniformNumberingFlags();
 			}
-
-			base.Update();
 		}
 
 		private void CheckUniformNumberingFlags() {

@@ -67,11 +67,13 @@ namespace Brinotro.Windows.Forms
 		protected void InitializePages(IntPtr hDC)
 		{
 			_documentPages = new DocumentPaginator(hDC, _document, _printDocument.PrinterSettings,
-				_printDocument.PrinterSettings.DefaultPageSettings, Brinotro.DocumentModel.StyleDisplayMode.Print).Paginate();
+				_printDocument.DefaultPageSettings, Brinotro.DocumentModel.StyleDisplayMode.Print).Paginate();
 		}
 
 		void PrintDocument_BeginPrint(object sender, PrintEventArgs e)
 		{
+			// Each print job paginates the document as it is now.
+			_documentPages = null;
 			PrintRange range = _printDocument.PrinterSettings.PrintRange;
 			if (range == PrintRange.SomePages)
 			{
@@ -125,8 +127,8 @@ namespace Brinotro.Windows.Forms
 				Win32.GDI.SetWindowExtEx(hDC, ptWindowExt.X, ptWindowExt.Y, ref oldWindowExt);
 				Size oldViewportExt = new Size();
 				GDI.SetViewportExtEx(hDC, ptViewportExt.X, ptViewportExt.Y, ref oldViewportExt);
-				// Pages are computed once, under the mapping just set, and reused for later pages
-				// of the same print job.
+				// Pages are computed once per print job, under the mapping just set, and reused for
+				// its later pages.
 				if (_documentPages == null)
 				{
 					InitializePages(hDC);

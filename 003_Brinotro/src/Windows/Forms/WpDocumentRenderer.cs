@@ -214,9 +214,9 @@ namespace Brinotro.Windows.Forms {
 			} else {
 				ParagraphChangeData changeData = this._invalidatedParagraphInfo[paragraph];
 				// A paragraph already queued is not queued again. Its data is replaced only if the
-				// mode differs or the new index is larger, so the last differing mode wins. For
-				// example, Added followed by Modified becomes Modified.
-				if (changeData.Mode != data.Mode || changeData.Index < data.Index) {
+				// mode differs or the new index is larger, so the last differing mode wins, except
+				// that a paragraph not yet laid out stays Added when it is modified.
+				if ((changeData.Mode != data.Mode && !(changeData.Mode == InvalidationMode.Added && data.Mode == InvalidationMode.Modified)) || changeData.Index < data.Index) {
 					this._invalidatedParagraphInfo[paragraph] = data;
 					this.Update();
 				}

@@ -22,6 +22,10 @@ namespace Brinotro.Windows.Forms
         }
         private void RestoreSelection(WordProcessor wordProcessor)
         {
+            // A selection already at these offsets stays as it is, so a caret on a page break,
+            // which has no offset of its own, is not moved off it.
+            if (wordProcessor.Selection.StartIndex == _selectionInfo.StartIndex && wordProcessor.Selection.EndIndex == _selectionInfo.EndIndex)
+                return;
             wordProcessor.Selection.SetSelection(_selectionInfo.StartIndex, _selectionInfo.StartIsAfterChar,
                 _selectionInfo.EndIndex, _selectionInfo.EndIsAfterChar);
         }

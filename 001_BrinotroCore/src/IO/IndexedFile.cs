@@ -217,9 +217,10 @@ namespace Brinotro.Core.IO {
 			// Keys are compared as the index was sorted, so a key equal under that comparison is
 			// found.
 			while (CurrentIndexEntry >= 0) {
-				if (_currentKey.CompareTo(key) == 0) {
+				int comparison = _currentKey.CompareTo(key);
+				if (comparison == 0) {
 					break;
-				} else if (_currentKey.CompareTo(key) > 0) {
+				} else if (comparison > 0) {
 					// This moves halfway back toward low. For example, at entry 8 with low = 2,
 					// the next entry is 8 - ceil(6/2) = 5.
 					long possible = CurrentIndexEntry - (long)Math.Ceiling((CurrentIndexEntry - (low > 0 ? low : 0)) / 2.0);
@@ -231,7 +232,7 @@ namespace Brinotro.Core.IO {
 						GoToIndexEntry(possible);
 					} else
 						GoToIndexEntry(-1);
-				} else if (_currentKey.CompareTo(key) < 0) {
+				} else {
 					// This moves halfway up toward high, capped at the last entry. For example, at
 					// entry 5 with high = 8, the next entry is 5 + ceil(3/2) = 7.
 					long possible = CurrentIndexEntry + (long)Math.Ceiling(((high < _indexEntryCount ? high : _indexEntryCount - 1) - CurrentIndexEntry) / 2.0);
@@ -450,8 +451,7 @@ namespace Brinotro.Core.IO {
 
 					foreach (string key in keys) {
 						// The key width is counted in UTF-8 bytes, as the keys are written.
-						if (Encoding.UTF8.GetByteCount(key) > maxKeyLength[indexName])
-							maxKeyLength[indexName] = Encoding.UTF8.GetByteCount(key);
+						maxKeyLength[indexName] = Math.Max(maxKeyLength[indexName], Encoding.UTF8.GetByteCount(key));
 
 						if (!dict[indexName].ContainsKey(key))
 							dict[indexName].Add(key, new List<long>());

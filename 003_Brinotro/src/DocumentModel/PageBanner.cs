@@ -92,12 +92,13 @@ namespace Brinotro.DocumentModel
                     foreach (string key in fields.Keys)
                     {
                         int start = 0;
+                        string value = fields[key].ToString();
                         // Searching goes on after each replacement, so a value that contains its
                         // own key is not replaced again.
                         while ((start = tPara.Text.IndexOf(key, start)) >= 0)
                         {
-                            tPara.Replace(new CharacterRange(start, key.Length), fields[key].ToString());
-                            start += fields[key].ToString().Length;
+                            tPara.Replace(new CharacterRange(start, key.Length), value);
+                            start += value.Length;
                         }
                     }
                     answer.AddLast(tPara);

@@ -71,7 +71,7 @@ namespace Brinotro.Windows.Forms {
     private void btnClose_Click(object sender,System.EventArgs e) {
       Close();
     }
-    private void txtReplaceWith_TextChanged(object sender,System.EventArgs e) {
+    private void txtFindText_TextChanged(object sender,System.EventArgs e) {
       // Replacing needs text to find; the replacement may be empty, which deletes the matches,
       // or only spaces.
       btnReplace.Enabled = txtFindText.Text != "";
@@ -198,7 +198,7 @@ namespace Brinotro.Windows.Forms {
       txtFindText.Name = "txtFindText";
       txtFindText.Size = new Size(226,21);
       txtFindText.TabIndex = 1;
-      txtFindText.TextChanged += new System.EventHandler(txtReplaceWith_TextChanged);
+      txtFindText.TextChanged += new System.EventHandler(txtFindText_TextChanged);
       // txtReplaceWith
       txtReplaceWith.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
       txtReplaceWith.Location = new Point(89,34);
@@ -206,7 +206,6 @@ namespace Brinotro.Windows.Forms {
       txtReplaceWith.Name = "txtReplaceWith";
       txtReplaceWith.Size = new Size(226,21);
       txtReplaceWith.TabIndex = 3;
-      txtReplaceWith.TextChanged += new System.EventHandler(txtReplaceWith_TextChanged);
       // lblFindText
       lblFindText.AutoSize = true;
       lblFindText.Location = new Point(6,11);

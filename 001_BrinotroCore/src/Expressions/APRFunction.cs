@@ -25,14 +25,14 @@ namespace Brinotro.Core.Expressions
 		{
 			// Each argument is evaluated and converted to a double in argument order.
 			double loanAmount = args[0].Evaluate().AsDouble();
-			double finAmount = args[1].Evaluate().AsDouble();
+			double paymentAmount = args[1].Evaluate().AsDouble();
 			double percent = args[2].Evaluate().AsDouble();
 			double periods = args[3].Evaluate().AsDouble();
 
 			NumberField result = new NumberField();
             // APR.Calculate takes the loan amount, the payment amount, the number of payments
             // and the starting rate.
-            result.SetValue(APR.Calculate(loanAmount, finAmount, periods, percent));
+            result.SetValue(APR.Calculate(loanAmount, paymentAmount, periods, percent));
 			return result;
 		}
 

@@ -823,86 +823,86 @@ namespace Brinotro.Core.Expressions
                             switch (op.TokenType)
                             {
                                 case TokenTypes.Addition:
-                                    double a = value1.AsDouble() + value2.AsDouble();
+                                    double sum = value1.AsDouble() + value2.AsDouble();
                                     value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
-                                    value1.SetValue(a);
+                                    value1.SetValue(sum);
                                     break;
                                 case TokenTypes.And:
-                                    bool ab = value1.AsBoolean() && value2.AsBoolean();
+                                    bool both = value1.AsBoolean() && value2.AsBoolean();
                                     value1 = new BooleanField();
-                                    value1.SetValue(ab);
+                                    value1.SetValue(both);
                                     break;
                                 case TokenTypes.Concatenation:
-                                    string sc = value1.AsString() + value2.AsString();
+                                    string text = value1.AsString() + value2.AsString();
                                     value1 = new TextField();
-                                    value1.SetValue(sc);
+                                    value1.SetValue(text);
                                     break;
                                 // This is double arithmetic: a zero divisor gives infinity or NaN,
                                 // not an exception.
                                 case TokenTypes.Division:
-                                    double d = value1.AsDouble() / value2.AsDouble();
+                                    double quotient = value1.AsDouble() / value2.AsDouble();
                                     value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
-                                    value1.SetValue(d);
+                                    value1.SetValue(quotient);
                                     break;
                                 case TokenTypes.Equals:
-                                    bool ae = value1.IsEqual(value2, false);
+                                    bool equal = value1.IsEqual(value2, false);
                                     value1 = new BooleanField();
-                                    value1.SetValue(ae);
+                                    value1.SetValue(equal);
                                     break;
                                 case TokenTypes.EqualsCaseInsensitive:
-                                    bool af = value1.IsEqual(value2, true);
+                                    bool equalIgnoringCase = value1.IsEqual(value2, true);
                                     value1 = new BooleanField();
-                                    value1.SetValue(af);
+                                    value1.SetValue(equalIgnoringCase);
                                     break;
                                 case TokenTypes.GreaterThan:
-                                    bool ag = value1.AsDouble() > value2.AsDouble();
+                                    bool greater = value1.AsDouble() > value2.AsDouble();
                                     value1 = new BooleanField();
-                                    value1.SetValue(ag);
+                                    value1.SetValue(greater);
                                     break;
                                 case TokenTypes.LessThan:
-                                    bool ah = value1.AsDouble() < value2.AsDouble();
+                                    bool less = value1.AsDouble() < value2.AsDouble();
                                     value1 = new BooleanField();
-                                    value1.SetValue(ah);
+                                    value1.SetValue(less);
                                     break;
                                 case TokenTypes.LessThanOrEqual:
-                                    bool ai = value1.AsDouble() <= value2.AsDouble();
+                                    bool lessOrEqual = value1.AsDouble() <= value2.AsDouble();
                                     value1 = new BooleanField();
-                                    value1.SetValue(ai);
+                                    value1.SetValue(lessOrEqual);
                                     break;
                                 case TokenTypes.GreaterThanOrEqual:
-                                    bool aj = value1.AsDouble() >= value2.AsDouble();
+                                    bool greaterOrEqual = value1.AsDouble() >= value2.AsDouble();
                                     value1 = new BooleanField();
-                                    value1.SetValue(aj);
+                                    value1.SetValue(greaterOrEqual);
                                     break;
                                 case TokenTypes.Modulus:
-                                    double m = value1.AsDouble() % value2.AsDouble();
+                                    double remainder = value1.AsDouble() % value2.AsDouble();
                                     value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
-                                    value1.SetValue(m);
+                                    value1.SetValue(remainder);
                                     break;
                                 case TokenTypes.Multiplication:
-                                    double ap = value1.AsDouble() * value2.AsDouble();
+                                    double product = value1.AsDouble() * value2.AsDouble();
                                     value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
-                                    value1.SetValue(ap);
+                                    value1.SetValue(product);
                                     break;
                                 case TokenTypes.NotEquals:
-                                    bool ak = !value1.IsEqual(value2, false);
+                                    bool notEqual = !value1.IsEqual(value2, false);
                                     value1 = new BooleanField();
-                                    value1.SetValue(ak);
+                                    value1.SetValue(notEqual);
                                     break;
                                 case TokenTypes.NotEqualsCaseInsensitive:
-                                    bool al = !value1.IsEqual(value2, true);
+                                    bool notEqualIgnoringCase = !value1.IsEqual(value2, true);
                                     value1 = new BooleanField();
-                                    value1.SetValue(al);
+                                    value1.SetValue(notEqualIgnoringCase);
                                     break;
                                 case TokenTypes.Or:
-                                    bool bm = value1.AsBoolean() || value2.AsBoolean();
+                                    bool either = value1.AsBoolean() || value2.AsBoolean();
                                     value1 = new BooleanField();
-                                    value1.SetValue(bm);
+                                    value1.SetValue(either);
                                     break;
                                 case TokenTypes.Subtraction:
-                                    double bs = value1.AsDouble() - value2.AsDouble();
+                                    double difference = value1.AsDouble() - value2.AsDouble();
                                     value1 = new NumberField { DecimalPlaces = GetMaxDecimalPlaces(value1, value2) };
-                                    value1.SetValue(bs);
+                                    value1.SetValue(difference);
                                     break;
                             }
                         }
@@ -1143,24 +1143,24 @@ namespace Brinotro.Core.Expressions
                             result.Add(identifier);
                         break;
                     case TokenTypes.Function:
-                        List<string> fields = _functions[token].GetIdentifiers();
-                        foreach (string docField in fields)
+                        List<string> functionFields = _functions[token].GetIdentifiers();
+                        foreach (string docField in functionFields)
                         {
                             if (!result.Contains(docField))
                                 result.Add(docField);
                         }
                         break;
                     case TokenTypes.Group:
-                        List<string> docFields = _parsers[token].GetIdentifiers();
-                        foreach (string docField in docFields)
+                        List<string> groupFields = _parsers[token].GetIdentifiers();
+                        foreach (string docField in groupFields)
                         {
                             if (!result.Contains(docField))
                                 result.Add(docField);
                         }
                         break;
                     case TokenTypes.StringLiteral:
-                        List<string> docFieldss = _strings[token].GetIdentifiers();
-                        foreach (string docField in docFieldss)
+                        List<string> stringFields = _strings[token].GetIdentifiers();
+                        foreach (string docField in stringFields)
                         {
                             if (!result.Contains(docField))
                                 result.Add(docField);

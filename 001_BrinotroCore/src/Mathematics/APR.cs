@@ -8,10 +8,10 @@ namespace Brinotro.Core.Mathematics {
 		/// ratio actually given. The rate is in percent per year, and /1200 turns it into a monthly
 		/// fraction.
 		/// </summary>
-		private static double f0(double apr, double loadAmount, double paymentAmount, double numberOfPayments) {
+		private static double f0(double apr, double loanAmount, double paymentAmount, double numberOfPayments) {
 			double i = apr / 1200.0;
 
-			return i * Math.Pow(1 + i, numberOfPayments) / (Math.Pow(1 + i, numberOfPayments) - 1) - paymentAmount / loadAmount;
+			return i * Math.Pow(1 + i, numberOfPayments) / (Math.Pow(1 + i, numberOfPayments) - 1) - paymentAmount / loanAmount;
 		}
 
 		/// <summary>
@@ -19,14 +19,12 @@ namespace Brinotro.Core.Mathematics {
 		/// and paymentAmount cancel out of it.
 		/// </summary>
 		private static double f1(double apr, double loanAmount, double paymentAmount, double numberOfPayments) {
-			double Ipr = apr;
-			double i = Ipr / 1200.0;
+			double i = apr / 1200.0;
 			double z = numberOfPayments;
-			double j = Ipr / 1200.0 * Math.Pow(1 + Ipr / 1200.0, z);
-			double x = 1.0 / 1200.0 * Math.Pow(1 + i, z) + i * (z / 1200.0) * Math.Pow(1 + Ipr / 1200.0, z - 1);
+			double j = apr / 1200.0 * Math.Pow(1 + apr / 1200.0, z);
+			double x = 1.0 / 1200.0 * Math.Pow(1 + i, z) + i * (z / 1200.0) * Math.Pow(1 + apr / 1200.0, z - 1);
 			double y = Math.Pow(1 + i, z) - 1;
-			double a = z / 1200.0 * Math.Pow(1 + Ipr / 1200.0, z - 1);
-			double c = paymentAmount / loanAmount;
+			double a = z / 1200.0 * Math.Pow(1 + apr / 1200.0, z - 1);
 
 			return (x * y - j * a) / Math.Pow(y, 2);
 		}

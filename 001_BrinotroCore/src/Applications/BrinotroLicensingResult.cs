@@ -6,15 +6,15 @@ namespace Brinotro.Core.Applications
         /// Base and Success share one value, so a switch cannot have separate cases for both.
         /// Failures count up from it.
         /// </summary>
-        Base = unchecked((int)0x20000000),
-        Success = unchecked((int)0x20000000),
-        InvalidData = unchecked((int)0x20000001),
-        FinalDelimiter = unchecked((int)0x20000002),
-        InitialDelimiter = unchecked((int)0x20000003),
-        PrivateDelimiter = unchecked((int)0x20000004),
-        BufferTooSmall = unchecked((int)0x20000005),
-        NoEligibleProduct = unchecked((int)0x20000006),
-        DataStore = unchecked((int)0x20000007),
-        Argument= unchecked((int)0x20000008),
+        Base = 0x20000000,
+        Success = 0x20000000,
+        InvalidData = 0x20000001,
+        FinalDelimiter = 0x20000002,
+        InitialDelimiter = 0x20000003,
+        PrivateDelimiter = 0x20000004,
+        BufferTooSmall = 0x20000005,
+        NoEligibleProduct = 0x20000006,
+        DataStore = 0x20000007,
+        Argument= 0x20000008,
     }
 }

@@ -10,8 +10,7 @@ namespace Brinotro.Core.Expressions
         /// </summary>
         public static string Unescape(string s)
         {
-            string res = s.Replace( @"\\", "\0" ).Replace( @"\t", "\t" ).Replace( @"\n", "\n" ).Replace( @"\r", "\r" ).Replace( @"\p", "\r\n" ).Replace( @"\%", "%" ).Replace( "\\\"", "\"" ).Replace( "\0", "\\" );
-            return res;
+            return s.Replace( @"\\", "\0" ).Replace( @"\t", "\t" ).Replace( @"\n", "\n" ).Replace( @"\r", "\r" ).Replace( @"\p", "\r\n" ).Replace( @"\%", "%" ).Replace( "\\\"", "\"" ).Replace( "\0", "\\" );
         }
     }
 }

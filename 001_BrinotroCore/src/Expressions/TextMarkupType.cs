@@ -18,7 +18,7 @@ namespace Brinotro.Core.Expressions
         /// </summary>
         Field,
         /// <summary>
-        /// Unlike the members above, this one has no summary text.
+        /// Function call
         /// </summary>
         Function
     };

@@ -129,9 +129,7 @@ namespace Brinotro.Core.IO {
 			if (!relativeToPath.EndsWith("\\"))
 				relativeToPath += "\\";
 
-			string value = Path.GetFullPath(relativeToPath + relativePath);
-
-			return value;
+			return Path.GetFullPath(relativeToPath + relativePath);
 		}
 	}
 }

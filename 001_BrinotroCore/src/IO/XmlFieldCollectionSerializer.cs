@@ -93,9 +93,7 @@ namespace Brinotro.Core.IO
 
 			while (reader.Read())
 			{
-				XmlNodeType nType = reader.NodeType;
-
-				if (nType == XmlNodeType.Element)
+				if (reader.NodeType == XmlNodeType.Element)
 				{
 					// Every "fields" element under the root is merged into the same collection.
 					if (reader.Name == "fields")

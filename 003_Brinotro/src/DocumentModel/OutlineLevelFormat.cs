@@ -48,8 +48,8 @@ namespace Brinotro.DocumentModel
         private string ToAlpha(int value)
         {
             // Float division and Ceiling work out how many times the letter repeats.
-            int numChars = (int)Math.Ceiling((float)value / 26.0f);
-            int charValue = 0;
+            int numChars = (int)Math.Ceiling(value / 26.0f);
+            int charValue;
 
             Math.DivRem(value - 1, 26, out charValue);
             return "".PadRight(numChars, (char)(charValue + 65));

@@ -552,7 +552,7 @@ namespace Brinotro.DocumentModel
 				if (list[i] > 126)
 				{
 					b.Remove(i + changedSize, 1);
-					string esc = "&#x" + Convert.ToString((int)list[i], 16) + ";";
+					string esc = "&#x" + Convert.ToString(list[i], 16) + ";";
 					b.Insert(i + changedSize, esc);
 					// Each replacement shifts every later position by the escape's length minus
 					// the one removed char; this running offset maps index i in the original
@@ -653,7 +653,7 @@ namespace Brinotro.DocumentModel
 				if (!XmlReader.ReadToFollowing("BrinotroXMLWPData")) DoInvalidFormatException();
 
 				// A missing or unknown Content value makes Enum.Parse throw and stops the load.
-				WordProcessorDocumentContent paraContent = (WordProcessorDocumentContent)Enum.Parse(typeof(WordProcessorDocumentContent), XmlReader.GetAttribute("Content"));
+				Enum.Parse(typeof(WordProcessorDocumentContent), XmlReader.GetAttribute("Content"));
 				string version = XmlReader.GetAttribute("FormatVersion");
 
 				if (version == null) version = "0";

@@ -33,7 +33,6 @@ namespace Brinotro.Windows.Forms
 
 			int currentHeight = 0;
 
-			PaperSize paperSize = _pageSettings.PaperSize;
 			SizeF documentPageSize = new SizeF(_document.PageSize);
 
 			// For landscape, width and height are swapped, so fit tests measure against the

@@ -266,7 +266,7 @@ namespace Brinotro.Windows.Forms
                     // Works out to the length without trailing whitespace. For "  ab  " that is 4.
                     int diff = lineString.Length - (lineString.Length - lineStringTrimEnd.Length);
                     int trimStart = 0;
-                    int width = line.Size.Width;
+                    int width;
                     switch (paragraph.Style.HorizontalAlignment)
                     {
                         case ParagraphAlignment.Center:
@@ -318,7 +318,7 @@ namespace Brinotro.Windows.Forms
                     switch (((TextParagraph)Paragraph).Style.LineSpacing)
                     {
                         case LineSpacingMode.SinglePlusHalf:
-                            preferredSize.Height += (int)Math.Round((double)(((float)line.Height) / 2f));
+                            preferredSize.Height += (int)Math.Round(line.Height / 2f);
                             break;
                         case LineSpacingMode.Double:
                             preferredSize.Height += line.Height;

@@ -230,7 +230,7 @@ namespace Brinotro.Windows.Forms
                                 int nRightExtentSpace = maxWidth - (paragraphDisplay.InnerPadding.Horizontal + paragraphDisplay.OuterPadding.Horizontal) - rowLoc.X - (lineRange.Length > 0 ? measurements[lineRange.First + lineRange.Length - 1].Extent - (measurements[lineRange.First].Extent - measurements[lineRange.First].Width) : 0);
                                 // decimal keeps fractional per-gap shares so truncated running
                                 // totals distribute the remainder without drift.
-                                decimal nSpaceWidth = numWhiteSpace > 0 ? ((decimal)nRightExtentSpace / (decimal)numWhiteSpace) : 0;
+                                decimal nSpaceWidth = numWhiteSpace > 0 ? ((decimal)nRightExtentSpace / numWhiteSpace) : 0;
                                 decimal nAccumulatedSpace = 0;
                                 int nTotalExtraSpace = 0;
                                 

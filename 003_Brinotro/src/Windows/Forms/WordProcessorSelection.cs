@@ -643,7 +643,7 @@ namespace Brinotro.Windows.Forms
 
 		public bool Replace( string s )
 		{
-			return this.Replace( s, (CharacterStyleOverride)null );
+			return this.Replace( s, null );
 		}
 
 		public bool Replace( string s, CharacterStyleOverride style )

@@ -62,17 +62,17 @@ namespace Brinotro.Windows.Forms
             {
                 if (wordProcessor.Selection.End.Paragraph is TextParagraph)
                 {
-                    TextParagraph Tp = (TextParagraph)wordProcessor.Selection.End.Paragraph;
+                    TextParagraph paragraph = (TextParagraph)wordProcessor.Selection.End.Paragraph;
                     // The caret is inside the paragraph, so a single character is deleted.
-                    if (wordProcessor.Selection.End.InsertIndex < Tp.Length)
+                    if (wordProcessor.Selection.End.InsertIndex < paragraph.Length)
                     {
-                        _text = Tp.Text[wordProcessor.Selection.End.InsertIndex].ToString();
-                        Tp.Clear(new CharacterRange(wordProcessor.Selection.End.InsertIndex, 1));
+                        _text = paragraph.Text[wordProcessor.Selection.End.InsertIndex].ToString();
+                        paragraph.Clear(new CharacterRange(wordProcessor.Selection.End.InsertIndex, 1));
                         wordProcessor.UpdateCaretPosition();
                     }
                     else
                     {
-                        Paragraph nextParagraph = Tp.NextParagraph;
+                        Paragraph nextParagraph = paragraph.NextParagraph;
                         if (nextParagraph != null)
                         {
                             if (nextParagraph is TextParagraph)
@@ -80,7 +80,7 @@ namespace Brinotro.Windows.Forms
                                 // At the end of a paragraph, deleting merges the next text
                                 // paragraph into this one, and "\r\n" stands for the removed
                                 // break.
-                                Tp.Join((TextParagraph)nextParagraph);
+                                paragraph.Join((TextParagraph)nextParagraph);
                                 _text = "\r\n";
                             }
                             else if (nextParagraph is PageBreak)

@@ -571,7 +571,7 @@ namespace Brinotro.Windows.Forms {
 
 			Point pt = segment.SegmentToParagraph(segment.Location);
 
-			int lastIndex = pos.InsertIndex;
+			int lastIndex;
 			if (segment.Line.ParagraphDisplay.HasMeasurements) {
 				lastIndex = pos.InsertIndex;
 				// The index is clamped to the number of measurements, so an insert point after the

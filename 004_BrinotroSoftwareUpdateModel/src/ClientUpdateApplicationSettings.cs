@@ -205,8 +205,7 @@ namespace Brinotro.SoftwareUpdate.Model
             xmlsettings.IgnoreWhitespace = true;
             XmlReader reader = XmlReader.Create(stream, xmlsettings);
 
-            ClientUpdateApplicationSettings settings = ReadFromXml(reader);
-            return settings;
+            return ReadFromXml(reader);
         }
 
         public static ClientUpdateApplicationSettings ReadFromXml(XmlReader reader)

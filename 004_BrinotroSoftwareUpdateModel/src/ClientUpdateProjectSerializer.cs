@@ -58,10 +58,10 @@ namespace Brinotro.SoftwareUpdate.Model
 			settings.NewLineOnAttributes = true;
 
 			XmlWriter writer = XmlTextWriter.Create(stream, settings);
-			SavetoXml(projectSettings, writer);
+			SaveToXml(projectSettings, writer);
 			stream.Flush();
 		}
-		public static void SavetoXml(ClientUpdateProjectSettings projectSettings, XmlWriter writer)
+		public static void SaveToXml(ClientUpdateProjectSettings projectSettings, XmlWriter writer)
 		{
 			writer.WriteStartElement("CSUUpdateProjectSettings");
 			// The format version is always written as "1.0".

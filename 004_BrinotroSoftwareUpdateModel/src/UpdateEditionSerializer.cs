@@ -62,7 +62,7 @@ namespace Brinotro.SoftwareUpdate.Model
 
             using (XmlWriter writer = XmlWriter.Create(stream, settings))
             {
-                SavetoXml(edition, writer);
+                SaveToXml(edition, writer);
                 stream.Flush();
             }
         }
@@ -71,7 +71,7 @@ namespace Brinotro.SoftwareUpdate.Model
         /// Writes the root element with its scalar settings as attributes and its collections as
         /// child elements. Attribute names must match those read in LoadFromXml.
         /// </summary>
-        public static void SavetoXml(UpdateProjectEdition edition, XmlWriter writer)
+        public static void SaveToXml(UpdateProjectEdition edition, XmlWriter writer)
         {
             writer.WriteStartElement("CSUProjectEditionSettings");
             // The format version is always written as 1.1. LoadFromXml requires this attribute,
@@ -221,7 +221,7 @@ namespace Brinotro.SoftwareUpdate.Model
                 if (item is Guid)
                     writer.WriteAttributeString("EditionGuid", item.ToString());
                 else if (item is Version)
-                    writer.WriteAttributeString("Version", ((Version)item).ToString());
+                    writer.WriteAttributeString("Version", item.ToString());
                 else if (item is DateTime)
                     writer.WriteAttributeString("Date", ((DateTime)item).ToString("s"));
 

@@ -167,7 +167,7 @@ namespace Brinotro.SoftwareUpdate.Net
 							attributes[3],
 							(VersionCheckType)(Enum.Parse(typeof(VersionCheckType), attributes[4])),
 							attributes[5],
-							(long)Convert.ToInt32(attributes[6]),
+							Convert.ToInt32(attributes[6]),
 							attributes[7],
 							false, 
 							false,

@@ -239,7 +239,7 @@ namespace Brinotro.SoftwareUpdate.Net
         public abstract bool NotifyLicense(string productCode, string licenseId, bool requiresVerification, out string verificationCode, out bool bRejected);
 
 
-        #region Event Foo
+        #region Event raisers
 
         public void OnError(ConnectionErrorEventArgs e)
         {

@@ -97,11 +97,8 @@ namespace Brinotro.SoftwareUpdate.Net
 			{
 				if (currentBuffer == null)
 				{
-					if(currentBuffer == null)
-					{
-						// Nothing is available yet
-						WaitForAvailableData();
-					}
+					// Nothing is available yet
+					WaitForAvailableData();
 					ReadNextBuffer();
 					currentBuffer = _buffers.First;
 					_bufferOffset = -1;

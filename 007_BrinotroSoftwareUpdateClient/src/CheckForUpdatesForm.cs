@@ -117,7 +117,7 @@ namespace Brinotro.SoftwareUpdate.Client {
             } catch {
             }
         }
-        #endregion WorkerThreadHelpers
+        #endregion Thread Synchronization
         
         #region Session State Serialization
         /// <summary>
@@ -386,9 +386,9 @@ namespace Brinotro.SoftwareUpdate.Client {
             // example, 5,242,880 bytes gives 5.12, shown as "5.1MB". 500,000 bytes rounds to 0.5
             // and shows "< 1MB". 2,000,000,000 bytes gives 1953.1 in the first step, which is over
             // 1000, so it is divided again to 1.95 and shows as "2GB".
-            float amount = (float)Math.Round((float)value / 1024f / 1000f, 1);
+            float amount = (float)Math.Round(value / 1024f / 1000f, 1);
             if (amount > 1000f) 
-                result = Math.Round((float)value / 1024f / 1000f / 1000f, 1) + "GB";
+                result = Math.Round(value / 1024f / 1000f / 1000f, 1) + "GB";
             else {
                 if (amount < 1f)
                     result = "< 1";
@@ -464,7 +464,7 @@ namespace Brinotro.SoftwareUpdate.Client {
             psi.UseShellExecute = true;
             
             try {
-                Process p = Process.Start(psi);
+                Process.Start(psi);
             } catch {
                 MessageBox.Show(this, "An error occurred while trying to install the udpates.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }

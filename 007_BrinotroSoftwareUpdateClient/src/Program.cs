@@ -239,8 +239,7 @@ namespace Brinotro.SoftwareUpdate.Client
         {
             _errorLog = InitializeLogFile("Errors.log");
 
-            string sessionLogFile = "Session.log";
-            _sessionLog = InitializeLogFile(sessionLogFile);
+            _sessionLog = InitializeLogFile("Session.log");
 
             // A session log is started fresh unless the process was relaunched with /restart, in
             // which case the earlier session is kept.

@@ -49,15 +49,15 @@ namespace Brinotro.SoftwareUpdate {
             // The result is negative, so the form shrinks by the picture's extent below the title
             // label. With the designer values, -(115 - 26) = -89. Unlike ShowCommercial this has
             // no visibility guard, so call it only while the picture is shown.
-            var coldelta = -(this.pictAdvertisement.Bounds.Bottom - this.label1.Bottom);
+            var heightDelta = -(this.pictAdvertisement.Bounds.Bottom - this.label1.Bottom);
             pictAdvertisement.Visible = false;
-            Height += coldelta;
+            Height += heightDelta;
         }
         private void ShowCommercial() {
             if (!pictAdvertisement.Visible) {
-                var coldelta = pictAdvertisement.Bounds.Bottom - this.label1.Bottom;
+                var heightDelta = pictAdvertisement.Bounds.Bottom - this.label1.Bottom;
                 pictAdvertisement.Visible = true;
-                Height += coldelta;
+                Height += heightDelta;
             }
         }
         private void Cancel() {
@@ -156,7 +156,7 @@ namespace Brinotro.SoftwareUpdate {
             else {
                 // Floors the ratio, so 1 of 3 shows 33; a total of zero shows 100. The value must
                 // stay within 0..100, so current must not exceed total or the setter throws.
-                progbarStatus.Value = total > 0 ? (int)Math.Floor(((float)current / (float)total * 100.0f)) : 100;
+                progbarStatus.Value = total > 0 ? (int)Math.Floor(((float)current / total * 100.0f)) : 100;
                 // N0 adds group separators, for example "1,024/2,048 (50%) complete".
                 SetProgressSubText(String.Format("{0:N0}/{1:N0} ({2}%) complete", current, total, progbarStatus.Value));
             }
@@ -321,7 +321,7 @@ namespace Brinotro.SoftwareUpdate {
         /// </summary>
         private void UpdatePlan_DownloadProgressChanged(object sender, ProgressEventArgs e) {
             if (bgwkrDownloader.CancellationPending || _isCancelled) {
-                ((CancelEventArgs)e).Cancel = true;
+                e.Cancel = true;
             }
         }
         #endregion
@@ -341,21 +341,21 @@ namespace Brinotro.SoftwareUpdate {
 
             e.Cancel = false;
 
-            foreach (var editionFile in UpdateInstallerApplication.UpdatePlans) {
+            foreach (var updatePlan in UpdateInstallerApplication.UpdatePlans) {
                 if (bgwkrDownloader.CancellationPending) {
                     e.Cancel = true;
                     break;
                 }
 
-                SetProgressMainText(String.Format("Initializing downloads for {0}", editionFile.Title));
+                SetProgressMainText(String.Format("Initializing downloads for {0}", updatePlan.Title));
                 SetProgressToMarquee(true);
 
                 // Hook up our event handlers for progress and reporting
-                editionFile.Error += UpdatePlan_Error;
-                editionFile.DownloadProgressChanged += UpdatePlan_DownloadProgressChanged;
-                editionFile.DownloadStarted += UpdatePlan_DownloadStarted;
-                editionFile.DownloadCompleted += UpdatePlan_DownloadCompleted;
-                editionFile.TotalProgressChanged += UpdatePlan_TotalProgressChanged;
+                updatePlan.Error += UpdatePlan_Error;
+                updatePlan.DownloadProgressChanged += UpdatePlan_DownloadProgressChanged;
+                updatePlan.DownloadStarted += UpdatePlan_DownloadStarted;
+                updatePlan.DownloadCompleted += UpdatePlan_DownloadCompleted;
+                updatePlan.TotalProgressChanged += UpdatePlan_TotalProgressChanged;
 
                 if (bgwkrDownloader.CancellationPending) {
                     e.Cancel = true;
@@ -363,7 +363,7 @@ namespace Brinotro.SoftwareUpdate {
                 }
 
                 // Get the connection
-                var initResult = editionFile.PerformInitialize(_connectionProvider, UpdateInstallerApplication.SessionLog);
+                var initResult = updatePlan.PerformInitialize(_connectionProvider, UpdateInstallerApplication.SessionLog);
                 // A failed initialization ends all downloading.
                 if (initResult == UpdatePlanResult.Success) {
                         if (bgwkrDownloader.CancellationPending) {
@@ -372,7 +372,7 @@ namespace Brinotro.SoftwareUpdate {
                         }
 
                         // Get the file; a failed or cancelled download cancels the process.
-                        switch (editionFile.PerformDownload(_connectionProvider)) {
+                        switch (updatePlan.PerformDownload(_connectionProvider)) {
                             case UpdatePlanResult.Fail:
                             case UpdatePlanResult.NoUpdateServerAvailable:
                             case UpdatePlanResult.UserCancel:
@@ -440,8 +440,8 @@ namespace Brinotro.SoftwareUpdate {
         /// </summary>
         private bool DownloadCompleted() {
             bool completed = true;
-            foreach (var editionFile in UpdateInstallerApplication.UpdatePlans) {
-                if (editionFile.LastCompletedPhase == UpdatePlanPhase.Initialize || editionFile.LastCompletedPhase == UpdatePlanPhase.NotStarted) {
+            foreach (var updatePlan in UpdateInstallerApplication.UpdatePlans) {
+                if (updatePlan.LastCompletedPhase == UpdatePlanPhase.Initialize || updatePlan.LastCompletedPhase == UpdatePlanPhase.NotStarted) {
                     completed = false;
                     break;
                 }
@@ -450,8 +450,8 @@ namespace Brinotro.SoftwareUpdate {
         }
         private bool InstallCompleted() {
             bool completed = true;
-            foreach (var editionFile in UpdateInstallerApplication.UpdatePlans) {
-                if (editionFile.LastCompletedPhase != UpdatePlanPhase.Complete) {
+            foreach (var updatePlan in UpdateInstallerApplication.UpdatePlans) {
+                if (updatePlan.LastCompletedPhase != UpdatePlanPhase.Complete) {
                     completed = false;
                     break;
                 }

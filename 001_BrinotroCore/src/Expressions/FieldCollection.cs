@@ -40,12 +40,12 @@ namespace Brinotro.Core.Expressions
 
         public void Remove(string fieldName)
         {
-            var l = _fields.FirstOrDefault(f => f.Name == fieldName);
-            if (l == null)
+            var field = _fields.FirstOrDefault(f => f.Name == fieldName);
+            if (field == null)
             {
                 throw new FieldException("Field does not exist in the collection.");
             }
-            _fields.Remove(l);
+            _fields.Remove(field);
         }
 
         /// <summary>

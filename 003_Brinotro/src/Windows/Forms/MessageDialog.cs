@@ -28,8 +28,8 @@ namespace Brinotro.Windows.Forms
         /// </summary>
         public static MessageDialogButtons ShowMessage(IWin32Window owner, string caption, string message, MessageDialogButtonSet buttonSet, MessageDialogIcon icon)
         {
-            bool c = false;
-            return ShowMessage(owner, caption, message, buttonSet, icon, false, "", ref c);
+            bool checkboxChecked = false;
+            return ShowMessage(owner, caption, message, buttonSet, icon, false, "", ref checkboxChecked);
         }
 
         public static MessageDialogButtons ShowMessage(IWin32Window owner, string caption, string message, MessageDialogButtonSet buttonSet, MessageDialogIcon icon, bool showCheckbox, string checkboxText, ref bool checkboxChecked)
@@ -77,8 +77,8 @@ namespace Brinotro.Windows.Forms
         /// </summary>
         public static MessageDialogButtons ShowMessage(IWin32Window owner, string caption, string message, MessageDialogButtons buttonOne, MessageDialogButtons buttonTwo, MessageDialogButtons buttonThree, MessageDialogIcon icon)
         {
-            bool c = false;
-            return ShowMessage(owner, caption, message, buttonOne, buttonTwo, buttonThree, icon, false, "", ref c);
+            bool checkboxChecked = false;
+            return ShowMessage(owner, caption, message, buttonOne, buttonTwo, buttonThree, icon, false, "", ref checkboxChecked);
         }
 
         public static MessageDialogButtons ShowMessage(IWin32Window owner, string caption, string message, MessageDialogButtons buttonOne, MessageDialogButtons buttonTwo, MessageDialogButtons buttonThree, MessageDialogIcon icon, bool showCheckbox, string checkboxText, ref bool checkboxChecked)

@@ -255,10 +255,10 @@ namespace Brinotro.Windows.Forms
                                             for (int i = newRange.First; i <= newRange.First + newRange.Length; i++)
                                             {
                                                 bool runEnd = i == newRange.First + newRange.Length;
-                                                char c = runEnd ? '\0' : _paragraph.Text[i];
-                                                char f = i > 0 ? _paragraph.Text[i - 1] : '\0';
+                                                char current = runEnd ? '\0' : _paragraph.Text[i];
+                                                char previous = i > 0 ? _paragraph.Text[i - 1] : '\0';
                                                 if (runEnd ||
-                                                    ((c != ' ' && c != '\t') && (f == ' ' || f == '\t')))
+                                                    ((current != ' ' && current != '\t') && (previous == ' ' || previous == '\t')))
                                                 {
                                                     int length = i - segmentStart;
                                                     if (length > 0)
